@@ -1,0 +1,10 @@
+namespace Rendalio.SwfSource.Tags.Shapes
+{
+	public class DefineShape3 : DefineShape
+	{
+		public DefineShape3() : base(32)
+		{
+		}
+	}
+	
+}

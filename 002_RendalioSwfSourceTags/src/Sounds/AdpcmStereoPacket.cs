@@ -1,0 +1,89 @@
+using System;
+
+namespace Rendalio.SwfSource.Tags.Sounds
+{
+	public class AdpcmStereoPacket : AdpcmPacket
+	{
+		private ushort _initialSampleLeft;
+		private byte _initialIndexLeft;
+		private ushort _initialSampleRight;
+		private byte _initialIndexRight;
+		private byte[] _data;
+
+		public AdpcmStereoPacket(AdpcmSoundData parent) : base(parent)
+		{
+		}
+
+		public ushort InitialSampleLeft
+		{
+			get {return _initialSampleLeft;}
+			set {_initialSampleLeft = value;}
+		}
+
+		public byte InitialIndexLeft
+		{
+			get {return _initialIndexLeft;}
+			set {_initialIndexLeft = value;}
+		}
+
+		public ushort InitialSampleRight
+		{
+			get {return _initialSampleRight;}
+			set {_initialSampleRight = value;}
+		}
+
+		public byte InitialIndexRight
+		{
+			get {return _initialIndexRight;}
+			set {_initialIndexRight = value;}
+		}
+		public byte[] Data
+		{
+			get {return _data;}
+			set {_data = value;}
+		}
+
+
+
+		public override void Read(BitStreamReader reader)
+		{
+			_initialSampleLeft = reader.ReadWord();
+			_initialIndexLeft = (byte)reader.ReadBits(6);
+
+			_initialSampleRight = reader.ReadWord();
+			_initialIndexRight = (byte)reader.ReadBits(6);
+
+			// Twice as large as mono
+			int size = 8192 * ((int)this.Parent.CodeSize + 2);
+
+			_data = new byte[size];
+
+			for(int i = 0; i < size; i++)
+			{
+				_data[i] = reader.ReadByte();
+			}
+			
+		}
+
+		public override void Write(BitStreamWriter writer)
+		{
+			int size = 8192 * ((int)this.Parent.CodeSize + 2);
+
+			if(size != _data.Length)
+			{
+				throw new Exception("Invalid ADPCM packet data");
+			}
+
+			writer.Write(_initialSampleLeft);
+			writer.WriteBits(_initialIndexLeft, 6);
+			writer.Write(_initialSampleRight);
+			writer.WriteBits(_initialIndexRight, 6);
+
+			foreach(byte b in _data)
+			{
+				writer.Write(b);
+			}
+		}
+
+	}
+}
