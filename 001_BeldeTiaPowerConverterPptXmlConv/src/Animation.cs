@@ -10,7 +10,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 	using System;
 	using System.Collections;
 
-	public delegate int CalculatePositionHandler(object target, int time, int duration);
+	public delegate double CalculatePositionHandler(object target, int duration, int time);
 
 	public class Animation
 	{

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using BeldeTia.PowerConverter.Integration;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {

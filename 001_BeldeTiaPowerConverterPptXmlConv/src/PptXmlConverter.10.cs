@@ -10,8 +10,6 @@ using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Shapes;
 using Rendalio.SwfSource.Tags.Actions;
-using Rendalio.SwfSource.Tags.Binary;
-using Rendalio.SwfSource.Tags.Events;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {
@@ -45,17 +43,17 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// Synchronized locks on the instance, so concurrent subscribe and unsubscribe calls
 			// cannot interleave.
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { c += value; }
+			add { AddToPackageInternal += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { c -= value; }
+			remove { AddToPackageInternal -= value; }
 		}
 
 		public event StatusEventHandler StatusMessage
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { d += value; }
+			add { StatusMessageInternal += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { d -= value; }
+			remove { StatusMessageInternal -= value; }
 		}
 		#endregion
     }

@@ -8,11 +8,7 @@
  */
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {
-[System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.AutoDual),
-	System.Runtime.InteropServices.ComSourceInterfaces(typeof(IPptXmlConverterEvents)),
-	System.Runtime.InteropServices.GuidAttribute("7912BDFD-EEE5-4767-B7A9-D608AF1DF6BB"),
-	System.Runtime.InteropServices.IDispatchImplAttribute(System.Runtime.InteropServices.IDispatchImplType.CompatibleImpl)]
-public class PptXmlConverter : IPptXmlConverter
+public partial class PptXmlConverter : IPptXmlConverter
 {
 
 	void WriteViewerMask(Rendalio.SwfSource.BitStreamWriter writer)

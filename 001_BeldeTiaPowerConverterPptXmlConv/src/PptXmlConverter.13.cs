@@ -16,17 +16,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
     using System.Web;
     using System.Xml.XPath;
     using Rendalio.SwfSource;
-    using Rendalio.SwfSource.Filters;
     using Rendalio.SwfSource.Tags.Display;
-    using Rendalio.SwfSource.Tags.Bounding;
     using Rendalio.SwfSource.Tags.Movie;
-    using Rendalio.SwfSource.Tags.Security;
     using Rendalio.SwfSource.Tags.Shapes;
     using Rendalio.SwfSource.Tags.Fonts;
-    using Rendalio.SwfSource.Tags.External;
     using Rendalio.SwfSource.Tags;
     using Rendalio.SwfSource.Tags.Actions;
-    using BeldeTia.PowerConverter.PptRenderer;
 
     public partial class PptXmlConverter : IPptXmlConverter
     {

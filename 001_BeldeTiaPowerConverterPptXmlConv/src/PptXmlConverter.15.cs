@@ -14,7 +14,6 @@ using System;
 using System.Reflection;
 using System.Drawing.Imaging;
 using Rendalio.SwfSource;
-using Rendalio.SwfSource.XpsReader;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Control;

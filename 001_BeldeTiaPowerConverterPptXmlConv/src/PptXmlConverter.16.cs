@@ -11,14 +11,9 @@ using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Control;
 using Rendalio.SwfSource.Tags.Actions;
-using Rendalio.SwfSource.Tags.Data;
-using Rendalio.SwfSource.Tags.FontText;
-using Rendalio.SwfSource.Tags.Visual;
 using BeldeTia.PowerConverter.PptXmlConverter;
 
 //IMAGES 
-using Metafile;
-using Rendalio.Biga;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {

@@ -26,7 +26,6 @@ using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Control;
 using Rendalio.SwfSource.Tags.Buttons;
 using Rendalio.SwfSource.Tags.Fonts;
-using PPTLib;
 using System.Xml.Serialization;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
@@ -37,7 +36,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         /// Runs the whole conversion and returns nothing. Callers never see an exception: every
         /// failure is caught and sent to StatusMessage as ErrorPresentation, with the stage name
         /// last stored in ConversionContext.Current.ProcessingStage. Progress goes out through
-        /// StatusMessage and PostStatusMessage, and file names go out through RaiseLinkedFileEvent.
+        /// StatusMessage and PostStatusMessage, and file names go out through AddToPackageInternal.
         /// </summary>
         public void ConvertPresentation(XmlDocument pptXml)
         {
@@ -75,8 +74,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                 // Sent with the GeneralDebug class, so a host can tell this dump apart from
                 // ordinary progress messages.
-                if (StatusMessage != null)
-                    StatusMessage(this, new StatusMessageEventArgs(
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs(
                         "Conversion Options:\r\n " + builder.ToString(), 0, 0,
                         StatusMessageClass.GeneralDebug));
 
@@ -85,8 +84,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 XmlNode root = 
                     pptXml.SelectSingleNode("//PresPro/ActivePresentation"); 
 
-                if (StatusMessage!=null)
-                    StatusMessage(this, new StatusMessageEventArgs( 
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs( 
                         "Parsing Presentation Info...", 0, 0, 
                         StatusMessageClass.General)); 
 
@@ -101,8 +100,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 // through pres.
                 ConversionContext.Current.Presentation = pres;
 
-                if (StatusMessage != null)
-                    StatusMessage(
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(
                         this, new StatusMessageEventArgs("Building SWF...", 0, 0,
                                  StatusMessageClass.General));
 
@@ -117,8 +116,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 Stream output = File.Create(_outputFilename);
 
                 // Reports the output file name to the host before the movie is built.
-                if (RaiseLinkedFileEvent != null)
-                    RaiseLinkedFileEvent(
+                if (AddToPackageInternal != null)
+                    AddToPackageInternal(
                         "SWFFilename", _outputFilename,
                         Integration.ElementType.PkgPresSWF);
 
@@ -466,8 +465,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     // Progress is counted against pres.Slides.Length, the full count including
                     // rejected slides, so the total can exceed the number of slides written.
-                    if (StatusMessage!=null)
-                        StatusMessage(this, new StatusMessageEventArgs("Writing Slide Info " + i + "...", i, pres.Slides.Length, StatusMessageClass.General));
+                    if (StatusMessageInternal != null)
+                        StatusMessageInternal(this, new StatusMessageEventArgs("Writing Slide Info " + i + "...", i, pres.Slides.Length, StatusMessageClass.General));
 
 					SlideInfo slide = slides[i] as SlideInfo;
 
@@ -1224,8 +1223,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     DoAction showSlides = new DoAction();
                     showSlides.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
 
-                    if (StatusMessage!=null)
-                        StatusMessage(this, new StatusMessageEventArgs("Writing Slide " + i + "...", i, pres.Slides.Length, StatusMessageClass.General));
+                    if (StatusMessageInternal != null)
+                        StatusMessageInternal(this, new StatusMessageEventArgs("Writing Slide " + i + "...", i, pres.Slides.Length, StatusMessageClass.General));
 
                     SlideInfo slide = slides[i] as SlideInfo;
 
@@ -1302,8 +1301,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             // A failing slide is reported and the loop moves on. serverIncrement
                             // still advances below, so later slides keep the numbers the
                             // navigation scripts expect.
-                            if (StatusMessage != null)
-                                StatusMessage(this, new StatusMessageEventArgs(
+                            if (StatusMessageInternal != null)
+                                StatusMessageInternal(this, new StatusMessageEventArgs(
                                                 ex.Message, 0, 0, 
                                                 StatusMessageClass.ErrorPresentation,
                                                 ex.StackTrace));
@@ -1375,8 +1374,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     (Single) this._conversionOptions.FrameRate, 
                     (UInt16) frames);
 
-                if (StatusMessage != null)
-                    StatusMessage(this, new StatusMessageEventArgs("Writing SWF...", 0, 0, StatusMessageClass.General));
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs("Writing SWF...", 0, 0, StatusMessageClass.General));
 
                 // The header above uses the presentation size in twips as its frame rectangle, the
                 // frame rate from the options, and frames cast to UInt16. CompressOutput chooses
@@ -1386,19 +1385,19 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 else
                     SwfHeader.WriteSwfCompressed(output, swfHeader, slideCode.ToArray());
 
-                if (StatusMessage!=null)
-                    StatusMessage(this, new StatusMessageEventArgs( "Complete", 0, 0, StatusMessageClass.General));
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs( "Complete", 0, 0, StatusMessageClass.General));
 
                 // The output stream is closed only after the body has been written.
                 output.Close();
 
                 // Each ExternalFiles entry is reported as LinkedSWF, and only after the SWF has
                 // been written and closed.
-                if (this.RaiseLinkedFileEvent != null)
+                if (this.AddToPackageInternal != null)
                     foreach (string externalFile in 
                              ConversionContext.Current.ExternalFiles)
                     {
-                        this.RaiseLinkedFileEvent("LinkedSWF",
+                        this.AddToPackageInternal("LinkedSWF",
                                      externalFile,
                                      Integration.ElementType.PkgLinkedSWF);
                     }
@@ -1409,8 +1408,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 // the stage set last. A cancellation, for example, reads "Error in REGION Set up
                 // Thumbnails, Slide Titles, and SpeakerNotes: User canceled conversion", because
                 // the stage is not changed during the slide loop.
-                if (StatusMessage != null)
-                    StatusMessage(this, new StatusMessageEventArgs(
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs(
                           String.Format("Error in REGION {0}: {1}", 
                                         ConversionContext.Current.ProcessingStage,
                                         ex.Message),

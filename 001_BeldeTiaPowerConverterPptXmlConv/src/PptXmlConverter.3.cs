@@ -13,7 +13,6 @@ using System.Collections;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Shapes;
-using Rendalio.SwfSource.Tags.Text;
 using Rendalio.SwfSource.Tags.Actions;
 using Rendalio.SwfSource.Tags.Movie;
 

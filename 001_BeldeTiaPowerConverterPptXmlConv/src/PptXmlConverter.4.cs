@@ -16,15 +16,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
     using System.IO;
     using System.Xml.XPath;
     using Rendalio.SwfSource;
-    using Rendalio.SwfSource.Fonts.Glyph;
     using Rendalio.SwfSource.Tags;
     using Rendalio.SwfSource.Tags.Actions;
     using Rendalio.SwfSource.Tags.Display;
     using Rendalio.SwfSource.Tags.Fonts;
     using Rendalio.SwfSource.Tags.Movie;
     using Rendalio.SwfSource.Tags.Shapes;
-    using Rendalio.SwfSource.Tools;
-    using BeldeTia.PowerConverter.PptXmlConverter.PptXMLConvertTool;
 
     public partial class PptXmlConverter : IPptXmlConverter
     {

@@ -12,17 +12,14 @@ using System.IO;
 using System.Drawing;
 using System.Collections;
 using System.Web;
-using BeldeTia.PresentationParts;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Shapes;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Actions;
-using Rendalio.SwfSource.Tags.Text;
 using Rendalio.SwfSource.Tags.Sounds;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Buttons;
-using Rendalio.SwfSource.Tags.Image;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {

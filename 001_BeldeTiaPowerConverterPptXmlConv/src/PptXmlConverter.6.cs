@@ -20,16 +20,9 @@ using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Shapes;
 using Rendalio.SwfSource.Tags.Sounds;
-using Rendalio.SwfSource.Tags.Text;
-using BeldeTia.PowerConverter.PptXmlConverter.DrawingTools;
-using MorphColorInfo = BeldeTia.PowerConverter.PptXmlConverter.Effects.MorphColorInfo;
 using Point = System.Drawing.Point;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter {
-    [IDispatchImpl(IDispatchImplType.CompatibleImpl)]
-    [ClassInterface(ClassInterfaceType.AutoDual)]
-    [Guid("7912BDFD-EEE5-4767-B7A9-D608AF1DF6BB")]
-    [ComSourceInterfaces("BeldeTia.PowerConverter.PptXmlConverter.IPptXmlConverterEvents")]
     public partial class PptXmlConverter : IPptXmlConverter {
 
         /// <summary>
@@ -38,8 +31,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter {
         /// </summary>
         private ushort ProcessMediaMp3(BitStreamWriter writer, ShapeInfo shape, ushort currentDepth, ArrayList rects,
                                        ArrayList ids, ArrayList depths, string mediaFilename, String sourceMediaFilename) {
-            if (d != null)
-                d(this,
+            if (StatusMessageInternal != null)
+                StatusMessageInternal(this,
                                 new StatusMessageEventArgs(
                                     "Encoding mp3 " + Path.GetFileName(mediaFilename), 0, 0, StatusMessageClass.General));
             // Encoding only runs when an encoder program is configured; otherwise mediaFilename
@@ -61,8 +54,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter {
             catch (Exception ex) {
                 // The error carries the slide index and slide count so it is reported against that
                 // slide, and conversion goes on with the other shapes.
-                if (d != null)
-                    d(this,
+                if (StatusMessageInternal != null)
+                    StatusMessageInternal(this,
                                     new StatusMessageEventArgs(
                                         ex.Message, shape.Slide.Index, ConversionContext.Current.Presentation.Slides.Length,
                                         StatusMessageClass.ErrorSlide, ex.StackTrace));

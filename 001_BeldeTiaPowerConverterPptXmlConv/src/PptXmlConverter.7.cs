@@ -25,11 +25,9 @@ using System.Drawing.Drawing2D;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Actions;
-using Rendalio.SwfSource.Tags.Img;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Shapes;
-using Rendalio.SwfSource.Tags.Text;
 using Rendalio.SwfSource.Tags.Sounds;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
@@ -308,8 +306,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			}
 			catch (Exception ex)
 			{
-				if (d != null)
-                    d(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
+				if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
 			}
 
             // These four tables, keyed by ShapeInfo, carry each shape's written character IDs and
@@ -393,8 +391,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					}
 					catch (Exception ex)
 					{
-						if (d != null)
-                            d(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
+						if (StatusMessageInternal != null)
+                            StatusMessageInternal(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
 					}
 				}
             }
@@ -601,8 +599,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			}
 			catch (Exception ex)
 			{
-				if (d != null)
-                    d(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
+				if (StatusMessageInternal != null)
+                    StatusMessageInternal(this, new StatusMessageEventArgs(ex.Message, slide.Number, ConversionContext.Current.Presentation.Slides.Length, StatusMessageClass.ErrorSlide, ex.StackTrace));
 			}
 		}
 	}

@@ -1,17 +1,15 @@
 using System;
 #if FULL
 #else
-using BeldeTia.PowerConverter.InteropServices;
 #endif
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using Matrix = Rendalio.SwfSource.Matrix;
 using System.Drawing.Imaging;
 //-----------namespaces from rendalio  libs--------//
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
-using Rendalio.SwfSource.Tags.ActionScript2;
 using Rendalio.SwfSource.Tags.Actions;
-using Rendalio.SwfSource.Tags.ActionScript;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Control;
@@ -22,11 +20,6 @@ using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Checksums;
 #else
-using BeldeTia.PowerConverter.Encoding.Compression;
-using BeldeTia.PowerConverter.Encoding.Compression.Zip;
-using BeldeTia.PowerConverter.Encoding.Compression.Zip.Compression.Streams;
-using BeldeTia.PowerConverter.Encoding.Compression.GZip;
-using BeldeTia.PowerConverter.Encoding.Compression.Checksums;
 #endif
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {
@@ -75,8 +68,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     po.Depth = (ushort)o.Depth;
                     po.HasCharacterID = true;
                     po.CharacterID = (ushort)o.ID;
-                    if (BeldeTia.PowerConverter.ConversionContext.Current.InstanceNames[o.ID] != null)
-                        po.Name = BeldeTia.PowerConverter.ConversionContext.Current.InstanceNames[o.ID].ToString();
+                    if (ConversionContext.Current.InstanceNames[o.ID] != null)
+                        po.Name = ConversionContext.Current.InstanceNames[o.ID].ToString();
                     foreach (ClipActionRecord c in e.ClipActions)
                     {
                         po.ClipActions.Add(c);
@@ -106,8 +99,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             cx.Multiply = Rendalio.SwfSource.TransformColor.FromArgb(0, 255, 255, 255);
                         else
                         {
-                            if (o.Source != null && ((ShapeInfo)o.Source).FillInfo != null && BeldeTia.PowerConverter.ConversionContext.Current.TextGroupMappings[o.ID] == null)
-                                if (BeldeTia.PowerConverter.ConversionContext.Current.TextGroupMappings[o.ID] == null)
+                            if (o.Source != null && ((ShapeInfo)o.Source).FillInfo != null && ConversionContext.Current.TextGroupMappings[o.ID] == null)
+                                if (ConversionContext.Current.TextGroupMappings[o.ID] == null)
                                     cx.Multiply = Rendalio.SwfSource.TransformColor.FromArgb(o.Alpha != -1 ? Math.Min(255, o.Alpha * ((ShapeInfo)o.Source).FillInfo.Transparency / 255) : 255, o.Brightness, o.Brightness, o.Brightness);
                                 else
                                     cx.Multiply = Rendalio.SwfSource.TransformColor.FromArgb((o.Alpha != -1 ? Math.Min(255, o.Alpha * 255) : 255), 255, 255, 255);
@@ -197,7 +190,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     if (o.Visibility == 0)
                         po.Matrix.Translation = new Point(30000, 30000);
 
-                    if (shape != null && BeldeTia.PowerConverter.ConversionContext.Current.TextGroupMappings[o.ID] == null)
+                    if (shape != null && ConversionContext.Current.TextGroupMappings[o.ID] == null)
                     {
                         if (shape.HorizontalFlip)
                             po.Matrix.Scale = new PointF(po.Matrix.Scale.X * -1, po.Matrix.Scale.Y);

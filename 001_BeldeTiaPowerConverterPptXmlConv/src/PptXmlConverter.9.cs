@@ -24,17 +24,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
   using Rendalio.SwfSource;
   using Rendalio.SwfSource.Tags;
   using Rendalio.SwfSource.Tags.Actions;
-  using Rendalio.SwfSource.Tags.ClipActions;
   using Rendalio.SwfSource.Tags.Buttons;
   using Rendalio.SwfSource.Tags.Control;
   using Rendalio.SwfSource.Tags.Display;
   using Rendalio.SwfSource.Tags.Fonts;
   using Rendalio.SwfSource.Tags.Movie;
   using Rendalio.SwfSource.Tags.Shapes;
-  using Rendalio.SwfSource.Tags.Text;
-  using Rendalio.SwfSource.Tags.Sound;
 
-  using BeldeTia.Utilities.Serialization;
 
   public partial class PptXmlConverter: IPptXmlConverter
   {
@@ -544,8 +540,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
           SwfHeader header = new SwfHeader(
             version, useNetwork, framesize, rate, framecount);
 
-          if (OnProgress != null)
-            OnProgress(this, new StatusMessageEventArgs(
+          if (StatusMessageInternal != null)
+            StatusMessageInternal(this, new StatusMessageEventArgs(
               "Writing SWF...", 0, 0, StatusMessageClass.General));
 
           // The CompressOutput option chooses between the compressed and uncompressed SWF writer

@@ -93,6 +93,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         }
 
         /// <summary>
+        /// The converter's version, that of its assembly.
+        /// </summary>
+        public string GetVersion()
+        {
+            return typeof(PptXmlConverter).Assembly.GetName().Version.ToString();
+        }
+
+        /// <summary>
         /// Starts false; CancelConversion sets it to true, and no code here sets it back.
         /// </summary>
         private bool _cancel = false;

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 #if !__MonoCS__
-using BeldeTia.Data.PowerConverter.Schema;
 #endif
 
 namespace BeldeTia.PowerConverter.PptXmlConverter

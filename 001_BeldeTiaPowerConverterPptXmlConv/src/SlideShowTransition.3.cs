@@ -13,21 +13,8 @@ using Rendalio.SwfSource.Tags.Actions;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {
-    public class SlideShowTransition
+    public partial class SlideShowTransition
     {
-        /// <summary>
-        /// Fixed length of a transition in frames; the push effects use all four and the fade uses
-        /// half.
-        /// </summary>
-        public int FrameDuration
-        {
-            get
-            {
-                return 4;
-            }
-        }
-
-        public PpEntryEffect EntryEffect;
 
         public void GetTransitionExitAnimations(AnimationTable table,  AnimatedObject slide, int startFrame, BitStreamWriter writer)
         {

@@ -5,11 +5,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Drawing.Imaging;
-using Rendalio.SwfSource.SwfClasses;
-using SmartGraphics;
 using System.Xml.Schema;
-using csSWF_SOURCE1;
-using ConverterServices;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {

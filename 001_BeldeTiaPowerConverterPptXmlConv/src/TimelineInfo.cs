@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {
     [XmlRoot("TimeLine")]
-    public class TimelineInfo
+    public partial class TimelineInfo
     {
         //------------ Objects ------------
         private double[] NarrationTimings = null;

@@ -10,7 +10,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections;
-using BeldeTia.PowerConverter.PptPowerConvertor;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
 {

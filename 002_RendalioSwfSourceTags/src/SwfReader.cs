@@ -53,8 +53,6 @@ namespace Rendalio.SwfSource.Tags
 			get { return _length; }
 		}
 	}
-	public delegate void SwfHeaderReadEvent(object sender, SwfHeaderReadEventArgs e);
-	public delegate void TagReadEventHandler(object sender, TagReadEventArgs e);
 
 	/// <summary>
 	/// Summary description for SwfReader.

@@ -51,7 +51,7 @@ namespace Rendalio.SwfSource.Tags.Actions
 		/// <summary>
 		/// A null array becomes empty, which gives a zero-length payload.
 		/// </summary>
-		public ComplexActionRecord(ActionCode code, object[] parameters) : base(code)
+		public ComplexActionRecord(ActionCode code, params object[] parameters) : base(code)
 		{
 			if((int)code < 0x80)
 				throw new InvalidOperationException("Complex actions are only valid for action codes > 0x80");

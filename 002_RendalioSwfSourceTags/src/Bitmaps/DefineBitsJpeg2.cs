@@ -24,13 +24,13 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 			set { _data = value; }
 		}
 		
-		protected override void WriteContent(Rendalio.SwfSource.Tags.BitStreamWriter stream)
+		protected override void WriteContent(Rendalio.SwfSource.BitStreamWriter stream)
 		{
 			stream.Write(this.CharacterID);
 			stream.Write(_data);
 		}
 
-		protected override void ReadContent(Rendalio.SwfSource.Tags.BitStreamReader stream)
+		protected override void ReadContent(Rendalio.SwfSource.BitStreamReader stream)
 		{
 			this.CharacterID = stream.ReadWord();
 			_data = new JpegBitmapData();

@@ -15,7 +15,7 @@ using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 namespace Rendalio.SwfSource.Tags.Bitmaps
 {
-	public class JpegBitmapData : Rendalio.SwfSource.Tags.IBitStreamWriteable, Rendalio.SwfSource.Tags.IBitStreamReadable
+	public class JpegBitmapData : Rendalio.SwfSource.IBitStreamWriteable, Rendalio.SwfSource.IBitStreamReadable
 	{
 		private byte[] _data = null;
 		private byte[] _alphaData = null;
@@ -98,7 +98,7 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 
 		#region IBitStreamWriteable Members
 
-		public void Write(Rendalio.SwfSource.Tags.BitStreamWriter writer)
+		public void Write(Rendalio.SwfSource.BitStreamWriter writer)
 		{
 			// Aligns the bit buffer, because the bytes below go straight to the underlying stream.
 			writer.Flush();
@@ -129,7 +129,7 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 		
 		#region IBitStreamReadable Members
 
-		public void Read(Rendalio.SwfSource.Tags.BitStreamReader reader)
+		public void Read(Rendalio.SwfSource.BitStreamReader reader)
 		{
 			reader.Align();
 			

@@ -16,7 +16,7 @@ using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 namespace Rendalio.SwfSource.Tags.Bitmaps
 {
-	public partial class LosslessBitmapData : Rendalio.SwfSource.Tags.IBitStreamWriteable, Rendalio.SwfSource.Tags.IBitStreamReadable
+	public partial class LosslessBitmapData : Rendalio.SwfSource.IBitStreamWriteable, Rendalio.SwfSource.IBitStreamReadable
 	{
 		private Rendalio.SwfSource.Tags.Bitmaps.BitmapFormat _bitmapFormat;
 		private System.Drawing.Size _size;
@@ -176,7 +176,7 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 
 		#region IBitStreamWriteable Members
 
-		public void Write(Rendalio.SwfSource.Tags.BitStreamWriter writer)
+		public void Write(Rendalio.SwfSource.BitStreamWriter writer)
 		{
 			writer.Write((byte)_bitmapFormat);
 			writer.Write((ushort)_size.Width);
@@ -225,5 +225,46 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Reads the header, then inflates the rest of the tag into the palette and the pixels.
+		/// </summary>
+		public void Read(Rendalio.SwfSource.BitStreamReader reader)
+		{
+			_bitmapFormat = (BitmapFormat)reader.ReadByte();
+			_size = new Size(reader.ReadWord(), reader.ReadWord());
+
+			int colors = 0;
+			uint headerLength = 7;
+			if(_bitmapFormat == BitmapFormat.Format8Bit)
+			{
+				colors = reader.ReadByte() + 1;
+				headerLength++;
+			}
+
+			DefineBits tag = (DefineBits)reader.Context["tag"];
+			byte[] compressed = new byte[tag.Length - headerLength];
+			reader.Stream.Read(compressed, 0, compressed.Length);
+
+			MemoryStream ms = new MemoryStream();
+			InflaterInputStream iis = new InflaterInputStream(new MemoryStream(compressed));
+			byte[] buffer = new byte[4096];
+			int read;
+			while((read = iis.Read(buffer, 0, buffer.Length)) > 0)
+				ms.Write(buffer, 0, read);
+			byte[] data = ms.ToArray();
+
+			bool alpha = tag is DefineBitsLossless2;
+			int entry = alpha ? 4 : 3;
+			_palette = new Color[colors];
+			for(int i=0; i<colors; i++)
+			{
+				int n = i * entry;
+				_palette[i] = Color.FromArgb(alpha ? data[n+3] : 255, data[n], data[n+1], data[n+2]);
+			}
+
+			_data = new byte[data.Length - colors * entry];
+			Array.Copy(data, colors * entry, _data, 0, _data.Length);
+		}
 	}
 }

@@ -10,13 +10,13 @@ using Rendalio.SwfSource.Tags.Shapes;
 
 namespace Rendalio.SwfSource.Tags.Buttons
 {
-	public class ButtonRecord : Rendalio.SwfSource.Tags.IBitStreamWriteable, Rendalio.SwfSource.Tags.IBitStreamReadable, Rendalio.SwfSource.Tags.ICharacter
+	public class ButtonRecord : Rendalio.SwfSource.IBitStreamWriteable, Rendalio.SwfSource.IBitStreamReadable, Rendalio.SwfSource.Tags.ICharacter
 	{
 		private Buttons.ButtonStates _states;
 		private ushort _characterID;
 		private ushort _depth;
-		private Rendalio.SwfSource.Tags.Matrix _matrix = new Matrix();
-		private Rendalio.SwfSource.Tags.ColorTransform _colorTransform = new ColorTransform();
+		private Rendalio.SwfSource.Matrix _matrix = new Matrix();
+		private Rendalio.SwfSource.ColorTransform _colorTransform = new ColorTransform();
 		/// <summary>
 		/// Reserved bits are kept from Read so Write puts them back unchanged.
 		/// </summary>
@@ -58,7 +58,7 @@ namespace Rendalio.SwfSource.Tags.Buttons
 
 		#region IBitStreamWriteable Members
 
-		public void Write(Rendalio.SwfSource.Tags.BitStreamWriter writer)
+		public void Write(Rendalio.SwfSource.BitStreamWriter writer)
 		{
 			// A record whose first byte is all zero (no flags and no reserved bits) would be taken
 			// by DefineButton's reader as the end of the record list.
@@ -80,7 +80,7 @@ namespace Rendalio.SwfSource.Tags.Buttons
 
 		#region IBitStreamReadable Members
 
-		public void Read(Rendalio.SwfSource.Tags.BitStreamReader reader)
+		public void Read(Rendalio.SwfSource.BitStreamReader reader)
 		{
 			_reserved0 = (byte)reader.ReadBits(4);
 			// Flags are ORed into the existing value, so a record read twice keeps earlier flags.

@@ -4,7 +4,7 @@
  */
 namespace Rendalio.SwfSource.Tags.Control
 {
-	public class Asset: Rendalio.SwfSource.Tags.IBitStreamWriteable, Rendalio.SwfSource.Tags.IBitStreamReadable
+	public class Asset: Rendalio.SwfSource.IBitStreamWriteable, Rendalio.SwfSource.IBitStreamReadable
 	{
 		private string _name;
 		private ushort _id;
@@ -33,7 +33,7 @@ namespace Rendalio.SwfSource.Tags.Control
 		
 		#region IBitStreamWriteable Members
 
-		public void Write(Rendalio.SwfSource.Tags.BitStreamWriter writer)
+		public void Write(Rendalio.SwfSource.BitStreamWriter writer)
 		{
 			writer.Write(_id);
 			writer.Write(_name);
@@ -43,7 +43,7 @@ namespace Rendalio.SwfSource.Tags.Control
 		
 		#region IBitStreamReadable Members
 
-		public void Read(Rendalio.SwfSource.Tags.BitStreamReader stream)
+		public void Read(Rendalio.SwfSource.BitStreamReader stream)
 		{
 			_id = stream.ReadWord();
 			_name = stream.ReadString();

@@ -18,7 +18,7 @@ namespace Rendalio.SwfSource.Tags.Display
 		/// Created up front because ReadContent reads into this existing instance rather than
 		/// creating one.
 		/// </summary>
-		private Rendalio.SwfSource.Tags.Matrix _matrix = new Matrix();
+		private Rendalio.SwfSource.Matrix _matrix = new Matrix();
 
 		public PlaceObject(): base(4)
 		{

@@ -151,8 +151,8 @@ namespace Rendalio.SwfSource.Tags.Shapes
 
 		public virtual void Write(BitStreamWriter writer)
 		{
-			ushort fillSize = (ushort)Rendalio.SwfSource.Tags.BitOps.GetUsedBits((ushort)((System.Collections.IList)writer.Context["fillStyles"]).Count);
-			ushort lineSize = (ushort) Rendalio.SwfSource.Tags.BitOps.GetUsedBits((ushort)((System.Collections.IList)writer.Context["lineStyles"]).Count);
+			ushort fillSize = (ushort)Rendalio.SwfSource.BitOps.GetUsedBits((ushort)((System.Collections.IList)writer.Context["fillStyles"]).Count);
+			ushort lineSize = (ushort) Rendalio.SwfSource.BitOps.GetUsedBits((ushort)((System.Collections.IList)writer.Context["lineStyles"]).Count);
 			
 			writer.WriteBits((uint)fillSize, 4);
 			writer.WriteBits((uint)lineSize, 4);
@@ -194,8 +194,8 @@ namespace Rendalio.SwfSource.Tags.Shapes
 		public override void Write(BitStreamWriter writer)
 		{
 			//The fillBits and LineBits are the number of bits used to index into the fill and line style arrays respectivley
-			ushort fillBits = (ushort)Rendalio.SwfSource.Tags.BitOps.GetUsedBits((ushort)_fillStyles.Count);
-			ushort lineBits = (ushort)Rendalio.SwfSource.Tags.BitOps.GetUsedBits((ushort)this._lineStyles.Count);
+			ushort fillBits = (ushort)Rendalio.SwfSource.BitOps.GetUsedBits((ushort)_fillStyles.Count);
+			ushort lineBits = (ushort)Rendalio.SwfSource.BitOps.GetUsedBits((ushort)this._lineStyles.Count);
 
 			// Store fillstyles and linestyles in context
 			writer.Context["fillStyles"] = this._fillStyles;

@@ -190,5 +190,50 @@ namespace Rendalio.SwfSource.Tags.Shapes
 				}
 			}
 		}
+
+		/// <summary>
+		/// Reads what follows the non-edge flag that the record collection has already taken,
+		/// resolving style indices against the reader's context as Write does.
+		/// </summary>
+		public override void Read(BitStreamReader reader)
+		{
+			bool stateNewStyles = reader.ReadBit();
+			this._changeLineStyle = reader.ReadBit();
+			this._changeFillStyle1 = reader.ReadBit();
+			this._changeFillStyle0 = reader.ReadBit();
+			this._move = reader.ReadBit();
+
+			if(this._move)
+			{
+				int[] p = reader.ReadPackedSDWords(5, 0, 2);
+				this._moveTo = new Point(p[0], p[1]);
+			}
+
+			uint bitsFill = Convert.ToUInt32(reader.Context["fillBits"]);
+			uint bitsLine = Convert.ToUInt32(reader.Context["lineBits"]);
+
+			if(this._changeFillStyle0)
+				this._fillStyle0 = (FillStyleBase)GetStyle(reader.Context["fillStyles"], reader.ReadBits(bitsFill));
+			if(this._changeFillStyle1)
+				this._fillStyle1 = (FillStyleBase)GetStyle(reader.Context["fillStyles"], reader.ReadBits(bitsFill));
+			if(this._changeLineStyle)
+				this._lineStyle = (LineStyleBase)GetStyle(reader.Context["lineStyles"], reader.ReadBits(bitsLine));
+
+			if(stateNewStyles && reader.Context["tag"] is DefineShape)
+			{
+				reader.Read(this._fillStyles);
+				reader.Read(this._lineStyles);
+
+				reader.Context["fillStyles"] = this._fillStyles;
+				reader.Context["lineStyles"] = this._lineStyles;
+				reader.Context["fillBits"] = (int)reader.ReadBits(4);
+				reader.Context["lineBits"] = (int)reader.ReadBits(4);
+			}
+		}
+
+		private static object GetStyle(object styles, ulong index)
+		{
+			return index == 0 ? null : ((System.Collections.IList)styles)[(int)index - 1];
+		}
 	}
 }

@@ -39,5 +39,12 @@ namespace Rendalio.SwfSource.Tags.Shapes
 			Size cP = this.OffsetControl, aP = this.OffsetAnchor;
 			writer.WritePackedBits(new int[]{cP.Width,cP.Height, aP.Width, aP.Height}, 4, -2);			
 		}
+
+		public override void Read(BitStreamReader reader)
+		{
+			int[] v = reader.ReadPackedSDWords(4, 2, 4);
+			_offsetControl = new Size(v[0], v[1]);
+			_offsetAnchor = new Size(v[2], v[3]);
+		}
 	}
 }

@@ -20,6 +20,11 @@ namespace Rendalio.SwfSource.Tags.Shapes
 			_offset = offset;
 		}
 
+		public ShapeRecordStraight(int dx, int dy)
+		{
+			_offset = new System.Drawing.Size(dx, dy);
+		}
+
 		public System.Drawing.Size Offset
 		{
 			get{return _offset;}
@@ -58,6 +63,25 @@ namespace Rendalio.SwfSource.Tags.Shapes
 				writer.WriteBits(BitOps.PackBits(_offset.Width), numBits);
 				writer.WriteBits(BitOps.PackBits(_offset.Height), numBits);
 			}
+		}
+
+		/// <summary>
+		/// Reads what follows the two flags that the record collection has already taken.
+		/// </summary>
+		public override void Read(BitStreamReader reader)
+		{
+			uint numBits = (uint)reader.ReadBits(4) + 2;
+			int width = 0, height = 0;
+			if(reader.ReadBit())
+			{
+				width = (int)BitOps.UnpackBits(reader.ReadBits(numBits), numBits);
+				height = (int)BitOps.UnpackBits(reader.ReadBits(numBits), numBits);
+			}
+			else if(reader.ReadBit())
+				height = (int)BitOps.UnpackBits(reader.ReadBits(numBits), numBits);
+			else
+				width = (int)BitOps.UnpackBits(reader.ReadBits(numBits), numBits);
+			_offset = new System.Drawing.Size(width, height);
 		}
    }
 }
