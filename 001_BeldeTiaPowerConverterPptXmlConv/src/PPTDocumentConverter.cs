@@ -62,6 +62,134 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         public SlideInfo Slide = null;
         public bool IsBackground = false;
         public bool IsPlaceholder { get { return ShapeType == MsoShapeType.Placeholder; } }
+
+        /// <summary>
+        /// Reads one Shape element: its name, kind, box, turn and flips, the PRESPRO tag's special
+        /// role, the grouping marks, then its fill, line, text, media and action settings through
+        /// their own readers. A missing node gives null.
+        /// </summary>
+        public static ShapeInfo GetShapeInfo(System.Xml.XmlNode shapeNode)
+        {
+            if (shapeNode == null)
+                return null;
+            ShapeInfo shape = new ShapeInfo();
+            shape.SourceNode = shapeNode;
+            shape.Name = Attribute(shapeNode, "Name", "");
+            shape.ShapeType = (MsoShapeType)Convert.ToInt32(Attribute(shapeNode, "Type", "1"));
+            shape.AutoShapeType = (MsoAutoShapeType)Convert.ToInt32(Attribute(shapeNode, "AutoShapeType", "1"));
+            shape.Bounds = new Rectangle((int)Convert.ToDouble(shapeNode.Attributes["Left"].Value), (int)Convert.ToDouble(shapeNode.Attributes["Top"].Value),
+                (int)Convert.ToDouble(shapeNode.Attributes["Width"].Value), (int)Convert.ToDouble(shapeNode.Attributes["Height"].Value));
+            shape.OrgBounds = shape.Bounds;
+            shape.Rotation = Convert.ToSingle(Attribute(shapeNode, "Rotation", "0"));
+            shape.HorizontalFlip = PptXmlUtility.ConvertToBoolean(Attribute(shapeNode, "HorizontalFlip", "0"));
+            shape.VerticalFlip = PptXmlUtility.ConvertToBoolean(Attribute(shapeNode, "VerticalFlip", "0"));
+            shape.WasGrouped = PptXmlUtility.ConvertToBoolean(Attribute(shapeNode, "WasGrouped", "0"));
+            shape.EndOfGroup = PptXmlUtility.ConvertToBoolean(Attribute(shapeNode, "EndOfGroup", "0"));
+
+            System.Xml.XmlNode tag = shapeNode.SelectSingleNode("Tags/Tag[@Name='PRESPRO']");
+            string special = tag == null ? null : PptXmlUtility.ExtractTagField(tag.Attributes["Value"].Value, "SpecialShape");
+            if (special != null)
+                shape.SpecialShapeType = (SpecialShapeType)Enum.Parse(typeof(SpecialShapeType), special, true);
+
+            if (shapeNode["Fill"] != null)
+                shape.FillInfo = FillInfo.GetFillInfo(shape, shapeNode["Fill"]);
+            if (shapeNode["Line"] != null)
+                shape.LineInfo = LineInfo.GetLineInfo(shape, shapeNode["Line"]);
+            if (shapeNode["MediaFormat"] != null)
+                shape.MediaInfo = MediaInfo.GetMediaInfo(shapeNode["MediaFormat"]);
+            if (shapeNode["ActionSettings"] != null)
+                shape.ActionSettings = new System.Xml.Serialization.XmlSerializer(typeof(ActionSettings)).Deserialize(new System.Xml.XmlNodeReader(shapeNode["ActionSettings"])) as ActionSettings;
+
+            System.Xml.XmlNodeList runNodes = shapeNode.SelectNodes("TextFrame/Paragraph/Run");
+            if (runNodes.Count > 0)
+            {
+                shape.TextInfo = new TextInfo();
+                shape.TextInfo.Shape = shape;
+                shape.TextInfo.Bounds = shape.Bounds;
+                System.Xml.XmlNodeList paragraphNodes = shapeNode.SelectNodes("TextFrame/Paragraph");
+                shape.TextInfo.Paragraphs = new ParagraphInfo[paragraphNodes.Count];
+                System.Text.StringBuilder allText = new System.Text.StringBuilder();
+                for (int p = 0; p < paragraphNodes.Count; p++)
+                {
+                    ParagraphInfo paragraph = new ParagraphInfo();
+                    paragraph.Index = p;
+                    paragraph.Bounds = shape.Bounds;
+                    System.Xml.XmlNodeList runs = paragraphNodes[p].SelectNodes("Run");
+                    TextCollectionInfo line = new TextCollectionInfo();
+                    line.Bounds = shape.Bounds;
+                    line.TextRuns = new RunInfo[runs.Count];
+                    for (int r = 0; r < runs.Count; r++)
+                    {
+                        RunInfo run = RunInfo.GetRunInfo(runs[r]);
+                        run.Text = runs[r].Attributes["Text"].Value;
+                        run.Bounds = shape.Bounds;
+                        if (runs[r]["Font"] != null)
+                            run.FontInfo = FontInfo.GetFontInfo(runs[r]["Font"], false, Color.Black);
+                        line.TextRuns[r] = run;
+                        allText.Append(run.Text);
+                    }
+                    paragraph.TextCollections = new TextCollectionInfo[] { line };
+                    shape.TextInfo.Paragraphs[p] = paragraph;
+                    if (p < paragraphNodes.Count - 1)
+                        allText.Append("\r");
+                }
+                shape.AllText = allText.ToString();
+                shape.LetterCount = shape.AllText.Replace("\r", "").Replace(" ", "").Length;
+                shape.WordCount = shape.AllText.Split(new char[] { ' ', '\r' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            }
+            return shape;
+        }
+
+        private static string Attribute(System.Xml.XmlNode node, string name, string defaultValue)
+        {
+            return node.Attributes[name] == null ? defaultValue : node.Attributes[name].Value;
+        }
+
+        /// <summary>
+        /// Builds the shape's character: a DefineShape3 of its outline, fill and stroke (a picture
+        /// fill writes its bitmap first), with bounds in twips around the centre. A picture-filled
+        /// shape is recorded as prerotated and a hyperlink is recorded under the character's ID. A
+        /// shape with neither fill nor stroke gives no character.
+        /// </summary>
+        public void GetShapes(Rendalio.SwfSource.BitStreamWriter writer, out Rendalio.SwfSource.Tags.ICharacter[] shapes, out Rectangle[] shapeBounds)
+        {
+            bool preRotated;
+            Rendalio.SwfSource.Tags.Shapes.ShapeRecord[] edges = GetEdges(out preRotated);
+            Rendalio.SwfSource.Tags.Shapes.FillStyle fill = GetFillStyle(writer);
+            Rendalio.SwfSource.Tags.Shapes.LineStyle line = GetLineStyle(writer);
+            if (fill == null && line == null)
+            {
+                shapes = new Rendalio.SwfSource.Tags.ICharacter[0];
+                shapeBounds = new Rectangle[0];
+                return;
+            }
+
+            Rendalio.SwfSource.Tags.Shapes.DefineShape3 define = new Rendalio.SwfSource.Tags.Shapes.DefineShape3();
+            define.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+            Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange start = (Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange)edges[0];
+            if (fill != null)
+            {
+                define.Shape.FillStyles.Add(fill);
+                start.FillStyle0 = fill;
+                start.ChangeFillStyle0 = true;
+            }
+            if (line != null)
+            {
+                define.Shape.LineStyles.Add(line);
+                start.LineStyle = line;
+                start.ChangeLineStyle = true;
+            }
+            foreach (Rendalio.SwfSource.Tags.Shapes.ShapeRecord record in edges)
+                define.Shape.Records.Add(record);
+
+            if (preRotated)
+                ConversionContext.Current.PrerotatedShapes[define.CharacterID] = true;
+            if (ActionSettings != null && ActionSettings.MouseClick != null && ActionSettings.MouseClick.Hyperlink != null)
+                ConversionContext.Current.Hyperlinks[define.CharacterID] = ActionSettings.MouseClick.Hyperlink;
+
+            shapes = new Rendalio.SwfSource.Tags.ICharacter[] { define };
+            shapeBounds = new Rectangle[] { new Rectangle(-Bounds.Width * 10, -Bounds.Height * 10, Bounds.Width * 20, Bounds.Height * 20) };
+        }
         /// <summary>
         /// Starts from a matrix translated to the centre of Bounds; with rotate false that is all
         /// the caller gets, with no scale, turn or flip.

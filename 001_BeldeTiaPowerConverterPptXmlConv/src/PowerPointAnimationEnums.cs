@@ -36,8 +36,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
 	public enum MsoAnimType
 	{
+		Motion = 1,
+		Color = 2,
+		Scale = 3,
+		Rotation = 4,
 		Property = 5,
-		Filter = 7
+		Command = 6,
+		Filter = 7,
+		Set = 8
 	}
 
 	/// <summary>

@@ -19,6 +19,7 @@ using System.Xml.Xsl;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Movie;
+using Rendalio.SwfSource.Tags.Actions;
 using DEBUG = System.Diagnostics.Debug;
 
 namespace BeldeTia.PowerConverter.PptXmlConverter
@@ -140,6 +141,42 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 if (StatusMessageInternal != null)
                     StatusMessageInternal(this, new StatusMessageEventArgs("Error in ConvertPresentation(Stream s): " + e.Message, 0, 0, StatusMessageClass.ErrorPresentation, e.StackTrace));
             }
+        }
+
+        /// <summary>
+        /// Reports a processing stage to the host as a debug message.
+        /// </summary>
+        private void PostStatusMessage(string message)
+        {
+            if (StatusMessageInternal != null)
+                StatusMessageInternal(this, new StatusMessageEventArgs(message, 0, 0, StatusMessageClass.GeneralDebug));
+        }
+
+        /// <summary>
+        /// Ordinary and closing slides are written; hidden ones only with IncludeHiddenSlides. The
+        /// other special slides (viewer, navigation, loading) only lend their shapes.
+        /// </summary>
+        private bool ShouldProcessSlide(SlideInfo slide)
+        {
+            if (slide.SpecialSlideType != SpecialSlideType.None && slide.SpecialSlideType != SpecialSlideType.Closing)
+                return false;
+            return !slide.Hidden || this._conversionOptions.IncludeHiddenSlides;
+        }
+
+        /// <summary>
+        /// Declares the main timeline's globals ahead of the slides: HiddenSlides, the list that
+        /// each converted hidden slide's number is pushed on.
+        /// </summary>
+        private void WriteGlobals(BitStreamWriter writer)
+        {
+            DoAction globals = new DoAction();
+            ByteCodeGenerator generator = globals.GetActionBuilder().GetByteCodeGenerator();
+            generator.Emit(ActionCode.Push, PushType.String, "HiddenSlides");
+            generator.Emit(ActionCode.Push, PushType.Int, 0);
+            generator.Emit(ActionCode.Push, PushType.String, "Array");
+            generator.Emit(ActionCode.NewObject);
+            generator.Emit(ActionCode.SetVariable);
+            writer.Write(globals);
         }
 
         /// <summary>

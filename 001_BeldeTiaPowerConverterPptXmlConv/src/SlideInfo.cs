@@ -263,6 +263,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				slideInfo.Timeline = TimelineInfo.GetTimelineInfo(slideInfo, slideNode.SelectSingleNode("TimeLine"));
 				slideInfo.Timeline.Slide = slideInfo;
 			}
+			else
+			{
+				// No TimeLine element: an empty timeline, as for an empty MainSequence
+				slideInfo.Timeline = new TimelineInfo();
+				slideInfo.Timeline.MainSequence = new TimelineEffect[] { };
+				slideInfo.Timeline.Slide = slideInfo;
+			}
 			return slideInfo;
 		}
 		

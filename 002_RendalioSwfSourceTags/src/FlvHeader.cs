@@ -45,7 +45,9 @@ namespace Rendalio.SwfSource.Tags
 			writer.WriteBits(0, 1);		// reserved
 			writer.Write(_containsVideo);
 
-			writer.Write((uint)0x09);	// header length
+			// FLV numbers are big-endian, which WriteBits gives.
+			writer.WriteBits((uint)0x09, 32);	// header length
+			writer.WriteBits((uint)0, 32);	// size of the tag before the first, none
 		}
 
 	}

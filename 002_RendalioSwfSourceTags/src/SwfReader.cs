@@ -93,7 +93,14 @@ namespace Rendalio.SwfSource.Tags
 			RegisterTag(22, typeof(DefineShape2));
 			RegisterTag(32, typeof(DefineShape3));
 			RegisterTag(39, typeof(DefineSprite));
+			RegisterTag(38, typeof(DefineMovie));
 			RegisterTag(7, typeof(DefineButton));
+			RegisterTag(34, typeof(DefineButton2));
+			RegisterTag(11, typeof(DefineText));
+			RegisterTag(33, typeof(DefineText2));
+			RegisterTag(37, typeof(DefineEditText));
+			RegisterTag(13, typeof(DefineFontInfo));
+			RegisterTag(62, typeof(DefineFontInfo2));
             RegisterTag(60, typeof(DefineVideoStream));
             RegisterTag(61, typeof(VideoFrame));
 			RegisterTag(46, typeof(DefineMorphShape));
@@ -109,7 +116,7 @@ namespace Rendalio.SwfSource.Tags
 			Read(reader, false);
 		}
 
-	    public void ReadHeader(BitStreamReader reader)
+	    public BitStreamReader ReadHeader(BitStreamReader reader)
 	    {
 		    SwfHeader header = new SwfHeader();
 		    header.ReadBegin(reader);
@@ -147,11 +154,14 @@ namespace Rendalio.SwfSource.Tags
 
 		    if (_headerRead != null)
 			    _headerRead(this, args);
+
+		    return reader;
 	    }
 
 		public void Read(BitStreamReader reader, bool skipHeader)
 		{
-			if (!skipHeader) ReadHeader(reader);
+			// A compressed movie goes on in the inflated stream that ReadHeader returns.
+			if (!skipHeader) reader = ReadHeader(reader);
 
             MemoryStream headerStream;
 

@@ -31,8 +31,8 @@ namespace Rendalio.SwfSource.Tags.Actions
 			_actionParameters.Add(ActionCode.WaitForFrame, new Type[] {typeof(ushort), typeof(byte)});
 			_actionParameters.Add(ActionCode.SetTarget, new Type[] {typeof(string)});
 			_actionParameters.Add(ActionCode.GotoLabel, new Type[] {typeof(string)});
-			_actionParameters.Add(ActionCode.Jump, new Type[] {typeof(ushort)});
-			_actionParameters.Add(ActionCode.If, new Type[] {typeof(ushort)});
+			_actionParameters.Add(ActionCode.Jump, new Type[] {typeof(short)});
+			_actionParameters.Add(ActionCode.If, new Type[] {typeof(short)});
 			_actionParameters.Add(ActionCode.WaitForFrame2, new Type[] {typeof(byte)});
 			_actionParameters.Add(ActionCode.StoreRegister, new Type[] {typeof(byte)});
 		}
@@ -195,7 +195,7 @@ namespace Rendalio.SwfSource.Tags.Actions
 					switch(pushType)
 					{
 						case PushType.Boolean:
-							list.Add(Convert.ToBoolean(reader.ReadByte()));
+							list.Add(reader.ReadByte());
 							break;
 						case PushType.Constant8:
 							list.Add(reader.ReadByte());
@@ -207,7 +207,7 @@ namespace Rendalio.SwfSource.Tags.Actions
 							list.Add(reader.ReadQWord());
 							break;
 						case PushType.FloatingPointLiteral:
-							list.Add(reader.ReadWord());
+							list.Add(reader.ReadDWord());
 							break;
 						case PushType.Integer:
 							list.Add((int)reader.ReadDWord());

@@ -137,11 +137,14 @@ namespace Rendalio.SwfSource.Tags.Actions
 			}
 			ushort codeLength = reader.ReadWord();
 
-			// The body is read until ActionReader meets a zero code byte, and each record reaches
+			// The body is the next codeLength bytes, with no end byte of its own; it is read
+			// with a zero byte after it, where ActionReader stops, and each record reaches
 			// Actions through the handler below.
+			byte[] body = new byte[codeLength + 1];
+			reader.Stream.Read(body, 0, codeLength);
 			ActionReader actionReader = new ActionReader();
 			actionReader.ActionRead += new ActionReadEventHandler(reader_ActionRead);
-			actionReader.Read(reader);
+			actionReader.Read(new BitStreamReader(new MemoryStream(body)));
 		}
 
 		private void reader_ActionRead(object sender, ActionReadEventArgs e)
@@ -299,9 +302,12 @@ namespace Rendalio.SwfSource.Tags.Actions
 			}
 			ushort codeLength = reader.ReadWord();
 
+			// As for DefineFunction, the body is the next codeLength bytes.
+			byte[] body = new byte[codeLength + 1];
+			reader.Stream.Read(body, 0, codeLength);
 			ActionReader actionReader = new ActionReader();
 			actionReader.ActionRead += new ActionReadEventHandler(reader_ActionRead);
-			actionReader.Read(reader);
+			actionReader.Read(new BitStreamReader(new MemoryStream(body)));
 		}
 
 		private void reader_ActionRead(object sender, ActionReadEventArgs e)

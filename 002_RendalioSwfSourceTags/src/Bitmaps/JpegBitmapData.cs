@@ -3,7 +3,8 @@
  * both to and from GDI+ bitmaps. Read and Write look up the tag stored under "tag" in the stream
  * context. For DefineBitsJpeg3 the JPEG bytes are preceded by their length and followed by alpha
  * bytes; otherwise only the JPEG bytes are used. Read sizes the data from the enclosing tag's
- * Length, which includes the 2-byte character ID read just before.
+ * Length, which includes the 2-byte character ID read just before and, for DefineBitsJpeg3, the
+ * 4-byte length.
  */
 using System.IO;
 using System.Drawing;
@@ -138,10 +139,12 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 				throw new InvalidDataException("Tag length is too small for bitmap data");
 			
 			uint len;
+			uint header = 2;
 			if(reader.Context["tag"] is DefineBitsJpeg3)
 			{
-				len = reader.ReadWord();
-				if(len > tagLength - 2)
+				len = reader.ReadDWord();
+				header += 4;
+				if(len > tagLength - header)
 					throw new InvalidDataException("Image data length exceeds tag length");
 			}
 			else
@@ -157,11 +160,19 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 			
 			if(reader.Context["tag"] is DefineBitsJpeg3)
 			{
-				// Alpha takes what remains, e.g. tag length 1000 and image length 600 leave 398
-				// bytes, copied as they appear in the stream.
-				_alphaData = new byte[tagLength - len - 2];
+				// Alpha takes what remains, e.g. tag length 1000 and image length 600 leave 394
+				// bytes, inflated as Write deflated them.
+				byte[] alpha = new byte[tagLength - len - header];
 				
-				reader.Stream.Read(_alphaData, 0, (int)_alphaData.Length);
+				reader.Stream.Read(alpha, 0, (int)alpha.Length);
+
+				MemoryStream ms = new MemoryStream();
+				InflaterInputStream iis = new InflaterInputStream(new MemoryStream(alpha));
+				byte[] buffer = new byte[4096];
+				int read;
+				while((read = iis.Read(buffer, 0, buffer.Length)) > 0)
+					ms.Write(buffer, 0, read);
+				_alphaData = ms.ToArray();
 			}
 		}
 

@@ -57,10 +57,12 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 				{
 					for(int x=0; x<this.Size.Width; x++)
 					{
-						int index = x+y*bmpWidth*2;
-						int r = (int)this._data[index+0] >> 2;
-						int g = (((int)this._data[index+0] & 3) << 2) | ((int)this._data[index+1] >> 5);
-						int bl = (int)this._data[index+1] & 0xe0;
+						// Each pixel is a reserved bit and 5 bits each of red, green and blue, first
+						// byte first, scaled up to 8 bits.
+						int index = (x+y*bmpWidth)*2;
+						int r = (((int)this._data[index+0] >> 2) & 0x1f) << 3;
+						int g = ((((int)this._data[index+0] & 3) << 3) | ((int)this._data[index+1] >> 5)) << 3;
+						int bl = ((int)this._data[index+1] & 0x1f) << 3;
 											   
 						b.SetPixel(x, y, Color.FromArgb(255, r, g, bl));
 					}
@@ -97,11 +99,12 @@ namespace Rendalio.SwfSource.Tags.Bitmaps
 				
 				if(bmpBD.Stride > 0)
 				{
-					bd._data = new byte[bitmap.Width*bitmap.Height];
+					bd._data = new byte[bmpBD.Stride*bitmap.Height];
 					bd._bitmapFormat = BitmapFormat.Format8Bit;
 				
-					// Width*Height bytes are copied straight from Scan0 as one block.
-					Marshal.Copy(bmpBD.Scan0, bd._data, 0, bitmap.Width*bitmap.Height);
+					// The rows are copied straight from Scan0 as one block, each padded to the
+					// stride, a multiple of 4 bytes as the format's rows are.
+					Marshal.Copy(bmpBD.Scan0, bd._data, 0, bmpBD.Stride*bitmap.Height);
 				}
 				else
 				{

@@ -60,8 +60,7 @@ namespace Rendalio.SwfSource.Tags.Buttons
 			w.WriteBits((uint)_keyPress, 7);
 			w.Write((_conditions & ButtonActionConditions.OverDownToIdle) != 0);
 			
-			// Each action is cast to TagBase while enumerating, so every element must be one.
-			foreach(TagBase r in this.Actions)
+			foreach(ActionRecord r in this.Actions)
 				w.Write(r);
 			
 			// Last action
@@ -69,9 +68,11 @@ namespace Rendalio.SwfSource.Tags.Buttons
 			
 			w.Flush();
 			
-			// The size counts the flags, actions and end byte but not this word, e.g. no actions
-			// gives 3.
-			writer.Write((ushort)(ms.Position));
+			// The size counts this word, the flags, actions and end byte, e.g. no actions gives
+			// 5; the last block of a DefineButton2 has 0 instead.
+			DefineButton2 button = writer.Context["tag"] as DefineButton2;
+			bool last = button != null && button.Actions.IndexOf(this) == button.Actions.Count - 1;
+			writer.Write((ushort)(last ? 0 : ms.Position + 2));
 			writer.Flush();
 
 			byte[] data = ms.ToArray();

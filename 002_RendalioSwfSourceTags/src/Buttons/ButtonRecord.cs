@@ -3,7 +3,7 @@
  * DefineButton2, a colour transform. Write and Read use the same order: a byte of 4 reserved bits
  * and the HitTest, Down, Over and Up flags, then two words and the bit-packed matrix. Both then
  * re-align to a byte before the optional transform, which appears only when the stream context tag
- * is DefineButton2.
+ * is DefineButton2, carries alpha and also ends on a byte.
  */
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Shapes;
@@ -16,7 +16,7 @@ namespace Rendalio.SwfSource.Tags.Buttons
 		private ushort _characterID;
 		private ushort _depth;
 		private Rendalio.SwfSource.Matrix _matrix = new Matrix();
-		private Rendalio.SwfSource.ColorTransform _colorTransform = new ColorTransform();
+		private Rendalio.SwfSource.ColorTransform _colorTransform = new ColorTransformWithAlpha();
 		/// <summary>
 		/// Reserved bits are kept from Read so Write puts them back unchanged.
 		/// </summary>
@@ -73,7 +73,10 @@ namespace Rendalio.SwfSource.Tags.Buttons
 			writer.Flush();
 
 			if(writer.Context["tag"] is Buttons.DefineButton2)
+			{
 				writer.Write(_colorTransform);
+				writer.Flush();
+			}
 		}
 
 		#endregion
@@ -96,8 +99,9 @@ namespace Rendalio.SwfSource.Tags.Buttons
 
 			if(reader.Context["tag"] is Buttons.DefineButton2)
 			{
-				_colorTransform = new ColorTransform();
+				_colorTransform = new ColorTransformWithAlpha();
 				reader.Read(_colorTransform);
+				reader.Align();
 			}
 		}
 

@@ -24,20 +24,22 @@ namespace Rendalio.SwfSource.Tags.Control
 		
 		protected override void ReadContent(BitStreamReader stream)
 		{
-			_md5Password = stream.ReadString();
+			// A tag without content has no password.
+			if(base.Length > 0)
+				_md5Password = stream.ReadString();
 		}
 
 		public override uint Length
 		{
 			get
 			{
-				// Null or empty gives a length of 0; otherwise one byte per character, with no
-				// terminator counted.
-				if(_md5Password == null || _md5Password.Length == 0)
+				// Null gives a length of 0; otherwise one byte per character and the terminator
+				// that WriteContent writes.
+				if(_md5Password == null)
 					return 0;
 
 				// This is based on the ANSI/ASCI being one byte
-				return (uint)_md5Password.Length;
+				return (uint)_md5Password.Length + 1;
 			}
 		}
 	}

@@ -369,7 +369,7 @@ namespace Rendalio.SwfSource.Tags.Display
         /// <param name="stream">The BitStreamReader to read from.</param>
         protected override void ReadContent( BitStreamReader stream )
         {
-            stream.ReadBit(); // clipactions: not implemented
+            bool	hasClipActions = stream.ReadBit();
             // The remaining flags are read in the same order WriteContent writes them; the name,
             // color transform and matrix flags are kept in locals because their presence is then
             // shown by non-null fields.
@@ -397,8 +397,9 @@ namespace Rendalio.SwfSource.Tags.Display
 
             if( hasColorTransform )
             {
-                _colorTransform = new ColorTransform();
+                _colorTransform = new ColorTransformWithAlpha();
                 stream.Read( _colorTransform );
+                stream.Align();
             }
 
             if( _hasRatio )
@@ -409,6 +410,32 @@ namespace Rendalio.SwfSource.Tags.Display
 
             if( _hasClipDepth )
                 _clipDepth = stream.ReadWord();
+
+            if( hasClipActions )
+            {
+                // Reserved word and the combined event mask, then records up to a zero mask.
+                stream.ReadWord();
+                stream.ReadBits( 32 );
+                ClipEvents events;
+                while( (events = (ClipEvents)stream.ReadBits( 32 )) != ClipEvents.None )
+                {
+                    ClipActionRecord r = new ClipActionRecord();
+                    r.Events = events;
+                    _clipActions.Add( r );
+                    stream.ReadDWord(); // byte size
+                    if( (events & ClipEvents.KeyPress) == ClipEvents.KeyPress )
+                        r.KeyCode = stream.ReadByte();
+
+                    ActionReader reader = new ActionReader();
+                    reader.ActionRead += new ActionReadEventHandler( this.actionReader_ActionRead );
+                    reader.Read( stream );
+                }
+            }
+        }
+
+        private void actionReader_ActionRead( object sender, ActionReadEventArgs e )
+        {
+            _clipActions[ _clipActions.Count - 1 ].Actions.Add( e.Action );
         }
         #endregion
 
@@ -426,7 +453,7 @@ namespace Rendalio.SwfSource.Tags.Display
         private ushort _clipDepth;
 
         /// <summary>
-        /// Shared by the ClipActions property and WriteContent; ReadContent does not fill it.
+        /// Shared by the ClipActions property, WriteContent and ReadContent.
         /// </summary>
         private ClipActionRecordCollection	_clipActions = new ClipActionRecordCollection();
         #endregion

@@ -20,6 +20,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
         /// </summary>
         public DefineEditText() : base( 37 )
         {
+            AutoCalcLength = true;
         }
 
         #region Properties
@@ -190,6 +191,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
         {
             stream.Write( _characterID );
             SwfUtility.Write( stream, _bounds );
+            stream.Align();
 
             // Two flag bits are inverted on the way out: the font flag is written as not
             // UseDefaultFont and the select flag as not AllowSelect. ReadContent inverts them
@@ -256,6 +258,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
         {
             _characterID = stream.ReadWord();
             _bounds = SwfUtility.ReadRect( stream );
+            stream.Align();
 
             bool hasInitalText = stream.ReadBit();
             _wordWrap = stream.ReadBit();

@@ -136,21 +136,19 @@ namespace Rendalio.SwfSource.Tags.Fonts
             _characterID = stream.ReadWord();
             stream.Align(); // just so we know where we are.
 
-            // Calculate the current position in the stream.
-            long offset = stream.Stream.Position;
-
             // Read the first offset of the offset table.
             ushort firstOffset = stream.ReadWord();
 
-            // Calculate the number of glyphs that this font contains.
-            int numGlyphs = (int)(firstOffset - (offset/2));
+            // Calculate the number of glyphs that this font contains: the first shape follows
+            // the table of two bytes per glyph.
+            int numGlyphs = firstOffset / 2;
 
             // Read the offset table.
             ArrayList offsets = new ArrayList();
             offsets.Add( firstOffset );
             // The remaining offsets are read to advance past the table; the shapes below are then
             // read one after another from the current position rather than by seeking to these
-            // offsets.
+            // offsets, each aligned as written.
             for( int i = 1; i < numGlyphs; ++i )
             {
                 offsets.Add( stream.ReadWord() );
@@ -162,6 +160,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
             {
                 Shape shape = new Shape();
                 stream.Read( shape );
+                stream.Align();
 
                 // With no code table in this tag, each glyph's key is its index, so the third
                 // shape is stored under char 2.

@@ -177,8 +177,8 @@ namespace Rendalio.SwfSource.Tags.Fonts
             stream.Write( _encoding == FontEncoding.ShiftJIS ); // shift
             stream.Write( _smallText );
             stream.Write( _encoding == FontEncoding.Ansi ); // ansi
-            // This flag bit is always written as set, independent of Encoding.
-            stream.Write( true ); // always wide codes
+            // Offsets and codes are wide for Unicode only, as written below.
+            stream.Write( _encoding == FontEncoding.Unicode ); // wide offsets
             stream.Write( _encoding == FontEncoding.Unicode ); // unicode
             stream.Write( _italic );
             stream.Write( _bold );

@@ -89,12 +89,47 @@ namespace Rendalio.SwfSource.Tags.Fonts
             }
         }
 
+        /// <summary>
+        /// Reads the fields in the order WriteContent writes them. The font is found by its id in
+        /// the reader's "characters" context, and its glyphs are keyed again by the codes read,
+        /// keeping their order.
+        /// </summary>
+        protected override void ReadContent( BitStreamReader stream )
+        {
+            _font = (DefineFont)((System.Collections.IDictionary)stream.Context[ "characters" ])[ stream.ReadWord() ];
+            _name = stream.ReadString( false, stream.ReadByte() );
+            stream.ReadBits( 2 );
+            _smallText = stream.ReadBit();
+            bool shiftJIS = stream.ReadBit();
+            stream.ReadBit(); // ansi, the encoding when neither of the others is set
+            _italic = stream.ReadBit();
+            _bold = stream.ReadBit();
+            bool wideCodes = stream.ReadBit();
+            _encoding = wideCodes ? FontEncoding.Unicode : (shiftJIS ? FontEncoding.ShiftJIS : FontEncoding.Ansi);
+            ReadCodes( stream, wideCodes );
+        }
+
+        /// <summary>
+        /// Reads one code per glyph of the font and keys the glyphs by them, in their order.
+        /// </summary>
+        protected void ReadCodes( BitStreamReader stream, bool wideCodes )
+        {
+            System.Collections.ArrayList glyphs = new System.Collections.ArrayList();
+            foreach( char key in new System.Collections.ArrayList( _font.GlyphTable.Keys ) )
+            {
+                glyphs.Add( _font.GlyphTable[ key ] );
+                _font.GlyphTable.Remove( key );
+            }
+            foreach( Glyph glyph in glyphs )
+                _font.GlyphTable.Add( wideCodes ? (char)stream.ReadWord() : (char)stream.ReadByte(), glyph );
+        }
+
         public override uint Length
         {
             // Two bytes of font id and one name-length byte make 3, then the name bytes, then one
-            // flag byte, then 2 bytes per code. For example, a 4-character name and 10 glyphs give
-            // 3+4+1+20=28.
-            get { return (uint)(3 + _name.Length + 1 + _font.GlyphTable.Count*2); }
+            // flag byte, then 2 bytes per Unicode code or 1 per other code. For example, a
+            // 4-character name and 10 Unicode glyphs give 3+4+1+20=28.
+            get { return (uint)(3 + _name.Length + 1 + _font.GlyphTable.Count*(_encoding == FontEncoding.Unicode ? 2 : 1)); }
         }
         #endregion
         #region Member Variables

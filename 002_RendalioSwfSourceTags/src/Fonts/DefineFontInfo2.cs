@@ -54,6 +54,27 @@ namespace Rendalio.SwfSource.Tags.Fonts
                 stream.Write( (ushort)code );
             }
         }
+
+        protected override void ReadContent( BitStreamReader stream )
+        {
+            Font = (DefineFont)((System.Collections.IDictionary)stream.Context[ "characters" ])[ stream.ReadWord() ];
+            Name = stream.ReadString( false, stream.ReadByte() );
+            stream.ReadBits( 2 );
+            SmallText = stream.ReadBit();
+            stream.ReadBits( 2 ); // shift j'iz, ansi
+            Italic = stream.ReadBit();
+            Bold = stream.ReadBit();
+            stream.ReadBit(); // unicode
+            Encoding = FontEncoding.Unicode;
+            _languageCode = (LanguageCode)stream.ReadByte();
+            ReadCodes( stream, true );
+        }
+
+        public override uint Length
+        {
+            // The base layout with the language byte, and 2 bytes per code.
+            get { return (uint)(3 + Name.Length + 2 + Font.GlyphTable.Count*2); }
+        }
         #endregion
         #region Member Variables
         private LanguageCode _languageCode;

@@ -19,8 +19,6 @@ namespace Rendalio.SwfSource.Tags.Fonts
         /// </summary>
         public DefineText() : base( 11 )
         {
-            // Only the public constructor sets AutoCalcLength; the protected one passes its code
-            // through and leaves it as the base sets it.
             AutoCalcLength = true;
         }
 
@@ -29,6 +27,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
         /// </summary>
         protected DefineText( ushort code ) : base( code )
         {
+            AutoCalcLength = true;
         }
 
         #region Properties
@@ -119,6 +118,31 @@ namespace Rendalio.SwfSource.Tags.Fonts
 
             // null-terminate the text records
             stream.Write( (byte)0 );
+        }
+
+        /// <summary>
+        /// Reads the fields in the order WriteContent writes them; the records end at a zero
+        /// byte.
+        /// </summary>
+        protected override void ReadContent( BitStreamReader stream )
+        {
+            _characterID = stream.ReadWord();
+            _bounds = SwfUtility.ReadRect( stream );
+            stream.Align();
+            _matrix = new Matrix();
+            stream.Read( _matrix );
+            stream.Align();
+
+            stream.Context[ "glyphBits" ] = (uint)stream.ReadByte();
+            stream.Context[ "advanceBits" ] = (uint)stream.ReadByte();
+
+            while( stream.Peek() != 0 )
+            {
+                TextRecord rec = new TextRecord();
+                stream.Read( rec );
+                _records.Add( rec );
+            }
+            stream.ReadByte();
         }
         #endregion
         #region Member Variables

@@ -168,10 +168,10 @@ namespace Rendalio.SwfSource.Tags.Fonts
 
 		[DllImport("usp10.dll", CharSet = CharSet.Unicode)]
 		private static extern int ScriptShape(IntPtr hdc, ref IntPtr psc,
-			string pwcChars, short cChars, short cMaxGlyphs,
+			string pwcChars, int cChars, int cMaxGlyphs,
 			ref ScriptAnalysis sa, ushort[] pwOutGlyphs,
 			ushort[] pwLogClust, ScriptVisualAttr[] attr,
-			out short pcGlyphs);
+			out int pcGlyphs);
 
 		[DllImport("gdi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
 		public static extern int GetCharacterPlacement(IntPtr dev, string text,
@@ -206,9 +206,9 @@ namespace Rendalio.SwfSource.Tags.Fonts
 			/// <summary>
 			/// GetGlyphAdvance adds A, B and C together to get the full advance.
 			/// </summary>
-			public short A;
-			public ushort B;
-			public short C;
+			public int A;
+			public uint B;
+			public int C;
 		}
 
 		#endregion // Structures
@@ -279,7 +279,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 					ushort[] clust = new ushort[1];
 			
 					ScriptVisualAttr[] attributes = new ScriptVisualAttr[2];
-					short glyphCount;
+					int glyphCount;
 					IntPtr cacheRef = IntPtr.Zero;
 					// Maps the character to a glyph index in the selected font, leaving room for
 					// up to two glyphs.
@@ -318,7 +318,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 							// DefineFont.FontFace.
 							for (offset = 0; offset < bufferSize; ) {
 								TTPOLYGONHEADER tph = (TTPOLYGONHEADER)Marshal.PtrToStructure(
-									new IntPtr(buffer.ToInt32() + offset),
+									new IntPtr(buffer.ToInt64() + offset),
 									typeof(TTPOLYGONHEADER)
 									);
 
@@ -342,7 +342,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 								offset += ttph;
 								while (offset < endOffset) {
 									TTPOLYCURVEHEADER tpch = (TTPOLYCURVEHEADER)Marshal.PtrToStructure(
-										new IntPtr(buffer.ToInt32() + offset),
+										new IntPtr(buffer.ToInt64() + offset),
 										typeof(TTPOLYCURVEHEADER)
 										);
 									
@@ -354,7 +354,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 									for (int n = 0; n < tpch.cpfx; n++) {
 										ref POINTFX p = ref pts[n];
 										p = (POINTFX)Marshal.PtrToStructure(
-											new IntPtr(buffer.ToInt32() + offset),
+											new IntPtr(buffer.ToInt64() + offset),
 											typeof(POINTFX)
 											);
 
@@ -809,7 +809,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 		/// first item by reference to ScriptShape.
 		/// </summary>
 		private struct ScriptItem {
-			public short iCharPos;
+			public int iCharPos;
 			[MarshalAs(UnmanagedType.Struct)]
 			public ScriptAnalysis Analysis;
 		}

@@ -18,7 +18,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 	/// Fields are only read when Write runs, so they can be set in any order. XOffset and YOffset
 	/// are emitted only when their matching Use flag is true.
 	/// </summary>
-	public class TextRecord : IBitStreamWriteable {
+	public class TextRecord : IBitStreamWriteable, IBitStreamReadable {
 		private DefineFont _font;
 		private Color _color;
 		private short _xOffset;
@@ -121,7 +121,9 @@ namespace Rendalio.SwfSource.Tags.Fonts
 				writer.Write((ushort)_xOffset);
 			if (_useYOffset)
 				writer.Write((ushort)_yOffset);
-			writer.Write(_fontHeight);
+			// The height goes with the font.
+			if (_font != null)
+				writer.Write(_fontHeight);
 
 			// The count is cast to a byte, so it can only hold 0 to 255; 300 entries would give
 			// 44.
@@ -136,6 +138,46 @@ namespace Rendalio.SwfSource.Tags.Fonts
 				writer.WriteBits((uint)(ushort)_font.GlyphTable.IndexOf(entry.Code), glyphBits);
 				writer.WriteBits((uint)(ushort)entry.Advance, advanceBits);
 			}
+			// Each record starts on a whole byte.
+			writer.Align();
+		}
+
+		/// <summary>
+		/// Reads what Write writes. The font is found by its id in the reader's "characters"
+		/// context; a record without one uses the font of the record before it to turn glyph
+		/// indices back into codes.
+		/// </summary>
+		public void Read(BitStreamReader reader) {
+			reader.ReadBits(4);
+			bool hasFont = reader.ReadBit();
+			bool hasColor = reader.ReadBit();
+			_useYOffset = reader.ReadBit();
+			_useXOffset = reader.ReadBit();
+
+			if (hasFont)
+				reader.Context["textFont"] = ((IDictionary)reader.Context["characters"])[reader.ReadWord()];
+			_font = hasFont ? (DefineFont)reader.Context["textFont"] : null;
+			if (hasColor)
+				_color = SwfUtility.ReadColor(reader, reader.Context["tag"] is DefineText2);
+			if (_useXOffset)
+				_xOffset = (short)reader.ReadWord();
+			if (_useYOffset)
+				_yOffset = (short)reader.ReadWord();
+			if (hasFont)
+				_fontHeight = reader.ReadWord();
+
+			int count = reader.ReadByte();
+			uint glyphBits = (uint)reader.Context["glyphBits"];
+			uint advanceBits = (uint)reader.Context["advanceBits"];
+			DefineFont font = (DefineFont)reader.Context["textFont"];
+			for (int i = 0; i < count; i++) {
+				GlyphEntry entry = new GlyphEntry();
+				int index = (int)reader.ReadBits(glyphBits);
+				entry.Code = font != null ? (char)((IList)font.GlyphTable.Keys)[index] : (char)index;
+				entry.Advance = (short)BitOps.UnpackBits(reader.ReadBits(advanceBits), advanceBits);
+				_glyphEntries.Add(entry);
+			}
+			reader.Align();
 		}
 	}
 

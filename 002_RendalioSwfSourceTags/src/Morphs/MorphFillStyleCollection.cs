@@ -80,10 +80,12 @@ namespace Rendalio.SwfSource.Tags.Morphs
 				else if(Enum.IsDefined(typeof(GradientType), (int)type))
 				{
 					r = new MorphGradientFillStyle();
+					((MorphGradientFillStyle)r).GradientType = (GradientType)type;
 				}
 				else if(Enum.IsDefined(typeof(BitmapFillType), (int)type))
 				{
 					r = new MorphBitmapFillStyle();
+					((MorphBitmapFillStyle)r).Type = (BitmapFillType)type;
 				}
 				else
 				{

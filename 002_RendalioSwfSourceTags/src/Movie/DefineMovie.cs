@@ -34,6 +34,12 @@ namespace Rendalio.SwfSource.Tags.Movie
 			stream.Write(_url);
 		}
 
+		protected override void ReadContent(BitStreamReader stream)
+		{
+			_characterID = stream.ReadWord();
+			_url = stream.ReadString();
+		}
+
 		public override uint Length
 		{
 			get

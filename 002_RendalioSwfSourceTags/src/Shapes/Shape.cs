@@ -156,6 +156,9 @@ namespace Rendalio.SwfSource.Tags.Shapes
 			
 			writer.WriteBits((uint)fillSize, 4);
 			writer.WriteBits((uint)lineSize, 4);
+			// The records index the styles at the widths just written.
+			writer.Context["fillBits"] = fillSize;
+			writer.Context["lineBits"] = lineSize;
 			writer.Write(_records);
 
 			writer.Context["fillBits"] = null;

@@ -173,7 +173,8 @@ namespace Rendalio.SwfSource.Tags.Shapes
 				{
 					// The indices above were resolved against the previous lists and widths; the
 					// context switches to the new ones only after this record's own arrays are
-					// written.
+					// written. The arrays start on a whole byte.
+					writer.Align();
 					writer.Write(this._fillStyles);
 					writer.Write(this._lineStyles);
 
@@ -221,6 +222,7 @@ namespace Rendalio.SwfSource.Tags.Shapes
 
 			if(stateNewStyles && reader.Context["tag"] is DefineShape)
 			{
+				reader.Align();
 				reader.Read(this._fillStyles);
 				reader.Read(this._lineStyles);
 

@@ -5,7 +5,7 @@ namespace Rendalio.SwfSource.Tags.Video
 	/// </summary>
 	public class AudioFlvTag : FlvTagBase
 	{
-		public AudioFlvTag() : base(FlvTagType.Video)
+		public AudioFlvTag() : base(FlvTagType.Audio)
 		{
 		}
 

@@ -71,5 +71,16 @@ namespace Rendalio.SwfSource.Tags.Video
 			stream.Write(_smoothing);
 			stream.Write((byte)_codec);
 		}
+
+		protected override void ReadContent(BitStreamReader stream)
+		{
+			_characterID = stream.ReadWord();
+			_numFrames = stream.ReadWord();
+			_size = new Size(stream.ReadWord(), stream.ReadWord());
+			_reserved0 = (byte)stream.ReadBits(5);
+			_deblocking = (Deblocking)stream.ReadBits(2);
+			_smoothing = stream.ReadBit();
+			_codec = (VideoCodec)stream.ReadByte();
+		}
 	}
 }

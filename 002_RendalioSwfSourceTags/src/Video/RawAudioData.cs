@@ -3,7 +3,7 @@ namespace Rendalio.SwfSource.Tags.Video
 	/// <summary>
 	/// Summary description for RawAudioData.
 	/// </summary>
-	public abstract class RawAudioData : AudioData
+	public class RawAudioData : AudioData
 	{
 		private byte[] _rawData;
 		public byte[] RawData

@@ -15,5 +15,14 @@ namespace Rendalio.SwfSource.Tags.Video
 			set { _packet = value; }
 			get { return _packet; }
 		}
+
+		/// <summary>
+		/// The packet is the video data; a screen video packet starts with its frame type and
+		/// codec, as in a VideoFrame.
+		/// </summary>
+		protected override void WriteContent(BitStreamWriter writer)
+		{
+			writer.Write(_packet);
+		}
 	}
 }

@@ -78,11 +78,15 @@ namespace Rendalio.SwfSource
 
 		public virtual void Write(BitStreamWriter writer)
 		{
-			// The flags record which terms are non-empty. The six values follow as multiply R, G,
-			// B, then add R, G, B, using the Int32 packing that gives each value a sign bit.
+			// The flags record which terms are non-empty. The values of those terms follow as
+			// multiply R, G, B, then add R, G, B, using the Int32 packing that gives each value a
+			// sign bit; the width header is written even when no term is.
 			writer.WriteBits((byte)(_add.IsEmpty ? 0 : 1), 1);
 			writer.WriteBits((byte)(_multiply.IsEmpty ? 0: 1), 1);
-			writer.WritePackedBits(new int[]{ _multiply.R,  _multiply.G,  _multiply.B, _add.R, _add.G, _add.B }, 4);
+			System.Collections.ArrayList values = new System.Collections.ArrayList();
+			if(!_multiply.IsEmpty) values.AddRange(new int[]{ _multiply.R,  _multiply.G,  _multiply.B });
+			if(!_add.IsEmpty) values.AddRange(new int[]{ _add.R, _add.G, _add.B });
+			writer.WritePackedBits((int[])values.ToArray(typeof(int)), 4);
 		}
 
 		#endregion
@@ -94,23 +98,16 @@ namespace Rendalio.SwfSource
 			bool hasAddTerms = reader.ReadBit();
 
 			bool hasMultTerms = reader.ReadBit();
-			if(!hasAddTerms && !hasMultTerms)
+			int[] ch = reader.ReadPackedSDWords(4, 0, (hasMultTerms ? 3 : 0) + (hasAddTerms ? 3 : 0));
+			if(hasMultTerms)
 			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 6);
 				this.Multiply = TransformColor.FromArgb(ch[0], ch[1], ch[2]);
-				this.Add = TransformColor.FromArgb(ch[3], ch[4], ch[5]);
 			}
-			else if(hasAddTerms && !hasMultTerms)
+			if(hasAddTerms)
 			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 3);
+				int n = hasMultTerms ? 3 : 0;
 
-				this.Add = TransformColor.FromArgb(ch[0], ch[1], ch[2]);
-			}
-			else if(!hasAddTerms && hasMultTerms)
-			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 3);
-
-				this.Multiply = TransformColor.FromArgb(ch[0], ch[1], ch[2]);
+				this.Add = TransformColor.FromArgb(ch[n], ch[n+1], ch[n+2]);
 			}
 		}
 

@@ -22,8 +22,12 @@ namespace Rendalio.SwfSource
 			writer.WriteBits((byte)(Add.IsEmpty ? 0 : 1), 1);
 			writer.WriteBits((byte)(Multiply.IsEmpty ? 0: 1), 1);
 			// When both terms are present, eight values share one packed width; when both are
-			// empty, only the two zero flags are written.
-			if(!Add.IsEmpty && !Multiply.IsEmpty)
+			// empty, only the two zero flags and the width header are written.
+			if(Add.IsEmpty && Multiply.IsEmpty)
+			{
+				writer.WritePackedBits(new int[0], 4);
+			}
+			else if(!Add.IsEmpty && !Multiply.IsEmpty)
 			{
 				writer.WritePackedBits(new int[]{Multiply.R, Multiply.G, Multiply.B, Multiply.A, Add.R, Add.G, Add.B, Add.A}, 4);
 			}
@@ -43,28 +47,21 @@ namespace Rendalio.SwfSource
 
 		public override void Read(BitStreamReader reader)
 		{
-			// The flag order matches the writer, add first and then multiply; a single present
-			// term is read as four unsigned fields behind a 4-bit header.
+			// The flag order matches the writer, add first and then multiply; the present terms
+			// are read as signed fields in R, G, B, A order behind a 4-bit header.
 			bool hasAddTerms = reader.ReadBit();
 
 			bool hasMultTerms = reader.ReadBit();
-			if(!hasAddTerms && !hasMultTerms)
+			int[] ch = reader.ReadPackedSDWords(4, 0, (hasMultTerms ? 4 : 0) + (hasAddTerms ? 4 : 0));
+			if(hasMultTerms)
 			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 8);
-				this.Multiply = TransformColor.FromArgb(ch[0],ch[1], ch[2], ch[3]);
-				this.Add = TransformColor.FromArgb(ch[4], ch[5], ch[6], ch[7]);
+				this.Multiply = TransformColor.FromArgb(ch[3], ch[0], ch[1], ch[2]);
 			}
-			else if(hasAddTerms && !hasMultTerms)
+			if(hasAddTerms)
 			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 4);
+				int n = hasMultTerms ? 4 : 0;
 
-				this.Add = TransformColor.FromArgb(ch[0], ch[1], ch[2], ch[3]);
-			}
-			else if(!hasAddTerms && hasMultTerms)
-			{
-				byte[] ch = reader.ReadPackedBytes(4, 0, 4);
-
-				this.Multiply = TransformColor.FromArgb(ch[0], ch[1], ch[2], ch[3]);
+				this.Add = TransformColor.FromArgb(ch[n+3], ch[n], ch[n+1], ch[n+2]);
 			}
 		}
 

@@ -44,7 +44,8 @@ namespace Rendalio.SwfSource
 
 		/// <summary>
 		/// Writes the MATRIX record: the scale pair when it is not the identity, the rotation pair
-		/// when it is not zero, both as 16.16 fixed values, then the translation in twips.
+		/// when it is not zero, both as 16.16 fixed values, then the translation in twips. The
+		/// record is byte aligned, so it ends on a whole byte.
 		/// </summary>
 		public void Write(BitStreamWriter writer)
 		{
@@ -59,6 +60,7 @@ namespace Rendalio.SwfSource
 				writer.WritePackedBits(new int[]{ BitOps.ToFixedBits32(_rotation.X), BitOps.ToFixedBits32(_rotation.Y) }, 5);
 
 			writer.WritePackedBits(new int[]{ _translation.X, _translation.Y }, 5);
+			writer.Align();
 		}
 
 		public void Read(BitStreamReader reader)
@@ -79,6 +81,7 @@ namespace Rendalio.SwfSource
 
 			int[] t = reader.ReadPackedSDWords(5, 0, 2);
 			_translation = new System.Drawing.Point(t[0], t[1]);
+			reader.Align();
 		}
 
 		public override string ToString()

@@ -435,7 +435,8 @@ namespace Rendalio.SwfSource.Tags.Video.H263
 		/// <summary>
 		/// Maps a motion vector component in the range 0 to 63 to its code. Values 32 and above are
 		/// read as negative numbers wrapped into six bits, and their magnitude 64 - mvint selects
-		/// the table row. Every non-zero value is given one bit more than its table length.
+		/// the table row. Every non-zero value is given one bit more than its table length: the
+		/// sign bit, last.
 		/// </summary>
 		public void GetMvCode(int mvint, out int code, out int len)
 		{
@@ -457,21 +458,19 @@ namespace Rendalio.SwfSource.Tags.Video.H263
 				index = mvint;
 			}
 
-			// The code is read unchanged from the row picked by magnitude, so a value and its
-			// wrapped negative counterpart start from the same pattern.
+			// The code is read from the row picked by magnitude, so a value and its wrapped
+			// negative counterpart start from the same pattern.
 			code = _motionVectorLookup[index].Code;
 			// Zero is the only value that does not get the extra bit.
 			if (mvint != 0)
 			{
-				// Example: mvint = 2 reads (0x01,3) and returns len 4. mvint = 62 reads the same
-				// entry and also returns len 4; the two differ only through the negative branch
-				// below.
+				// Example: mvint = 2 reads (0x01,3) and returns 0010 in len 4. mvint = 62 reads
+				// the same entry and returns 0011; the two differ only in the sign bit.
 				len = _motionVectorLookup[index].Length + 1;
+				code = code << 1;
 				if (negative)
 				{
-					// The shift uses the already increased len. With mvint = 62 and len 4, code
-					// becomes 0x01 | 0x10.
-					code = code | (1 << len);
+					code = code | 1;
 				}
 			}
 			else
@@ -483,16 +482,16 @@ namespace Rendalio.SwfSource.Tags.Video.H263
 		}
 
 		/// <summary>
-		/// Builds the index from bit 1 of mode, moved to bit 0, and the low two bits of cbpc, moved
-		/// to bits 2 and 3. All other bits of both inputs are dropped, so a cbpc above 3 wraps, for
-		/// example 5 acts as 1.
+		/// Builds the index from the mode, 2 for IntraQ and otherwise bit 1 of mode moved to bit 0,
+		/// and the low two bits of cbpc, moved to bits 2 and 3. All other bits of both inputs are
+		/// dropped, so a cbpc above 3 wraps, for example 5 acts as 1.
 		/// </summary>
 		public void GetCbpcModeIntra(int cbpc, BlockMode mode, out int code, out int len)
 		{
 			// Example: cbpc = 1 with a mode whose int value is 3 gives ((3 & 3) >> 1) | (1 << 2) =
 			// 1 | 4 = 5, which reads (0x01,3). The same cbpc with mode value 0 gives index 4, a
 			// (0x00,0) slot, so len is 0.
-			int index = (((int)mode & 3) >> 1) | ((cbpc & 3) << 2);
+			int index = (mode == BlockMode.IntraQ ? 2 : ((int)mode & 3) >> 1) | ((cbpc & 3) << 2);
 			code = _cbpcModeIntraLookup[index].Code;
 			len = _cbpcModeIntraLookup[index].Length;
 		}

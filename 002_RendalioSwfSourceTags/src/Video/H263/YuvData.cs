@@ -80,8 +80,9 @@ namespace Rendalio.SwfSource.Tags.Video.H263
 						int wdth = width/2;
 
 						int offset = (y*wdth)+x;
-						data.U[offset] = (byte)avgU;
-						data.V[offset] = (byte)avgV;
+						// By their formulas u holds Cr, which is V, and v holds Cb, which is U.
+						data.U[offset] = (byte)avgV;
+						data.V[offset] = (byte)avgU;
 					}
 				}
 			}

@@ -37,7 +37,7 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
             }
             else
             {
-                writer.WriteBits(0, 16);
+                writer.WriteBits((uint)0, 16);
             }
         }
 
@@ -45,6 +45,13 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
 		{
 			int blockSize = (ushort)reader.ReadBits(16);
 			int position = (int)reader.Stream.Position + blockSize;
+
+			// An unchanged block has no data.
+			if (blockSize == 0)
+			{
+				_data = new byte[0];
+				return;
+			}
 
             MemoryStream stream = new MemoryStream();
             InflaterInputStream iis = new InflaterInputStream(reader.Stream);

@@ -28,27 +28,30 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
 			packet._blockWidth = blockWidth;
 			packet._imageHeight = (ushort)current.Height;
 			packet._imageWidth = (ushort)current.Width;
+			packet._keyFrame = previous == null;
 			
-			for (int i=0; i < packet._imageWidth; i += (((int)blockWidth + 1) * 16))
+			// Blocks go in rows from the bottom left, and so do the pixels in a block; j and y
+			// count rows from the bottom of the image.
+			for(int j=0; j < packet._imageHeight; j += (((int)blockHeight +1) * 16))
 			{
-				int right = Math.Min(i + (((int)blockWidth + 1) * 16), current.Width);
+				int top = Math.Min(j + (((int)blockHeight + 1) * 16), current.Height);
 
-				for(int j=0; j < packet._imageHeight; j += (((int)blockHeight +1) * 16))
+				for (int i=0; i < packet._imageWidth; i += (((int)blockWidth + 1) * 16))
 				{
-					int bottom = Math.Min(j + (((int)blockHeight + 1) * 16), current.Height);
+					int right = Math.Min(i + (((int)blockWidth + 1) * 16), current.Width);
 
 					ImageBlock block = new ImageBlock();
-					block.Data = new byte[(bottom - j) * (right - i) * 3];
+					block.Data = new byte[(top - j) * (right - i) * 3];
 
 					int index = 0;
 					bool changed = false;
 
                     if (previous == null) changed = true;
 
-					for(int x = i; x < right; x++)
-						for(int y = j; y < bottom; y++)
+					for(int y = j; y < top; y++)
+						for(int x = i; x < right; x++)
 						{
-							Color c = current.GetPixel(x, y);
+							Color c = current.GetPixel(x, current.Height - 1 - y);
 
 							block.Data[index] = c.B;
 							block.Data[index+1] = c.G;
@@ -56,7 +59,7 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
 
 							if (previous != null)
 							{
-								Color c2 = previous.GetPixel(x, y);
+								Color c2 = previous.GetPixel(x, current.Height - 1 - y);
 
 								if (c2 != c) changed = true;
 							}
@@ -148,6 +151,7 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
 			{
 				ImageBlock block = new ImageBlock();
 				reader.Read(block);
+				_imageBlocks.Add(block);
 			}            
 		}
 	}

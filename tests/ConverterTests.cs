@@ -1,0 +1,142 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using BeldeTia.PowerConverter.PptXmlConverter;
+using Rendalio.SwfSource;
+using Rendalio.SwfSource.Tags;
+using Rendalio.SwfSource.Tags.Bitmaps;
+using Rendalio.SwfSource.Tags.Display;
+using Rendalio.SwfSource.Tags.Movie;
+using Rendalio.SwfSource.Tags.Shapes;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs PCXmlConverter.Main on a copy of an example folder and reads the movie back.
+	/// </summary>
+	public class Conversion
+	{
+		public static string Root
+		{
+			get
+			{
+				string dir = AppDomain.CurrentDomain.BaseDirectory;
+				while (!File.Exists(Path.Combine(dir, ".gitignore")))
+					dir = Path.GetDirectoryName(dir);
+				return dir;
+			}
+		}
+
+		/// <summary>
+		/// Copies examples/name into a new folder laid out like the repository, runs the program
+		/// there with the given ConversionOptions changes, and returns the example folder.
+		/// </summary>
+		public static string Run(string name, params string[] options)
+		{
+			string work = Path.Combine(Path.GetTempPath(), "conv" + Guid.NewGuid().ToString("N"));
+			string folder = Path.Combine(work, "examples", name);
+			Directory.CreateDirectory(folder);
+			foreach (string file in Directory.GetFiles(Path.Combine(Root, "examples", name)))
+				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(folder, "ppt.xml"));
+			XmlElement conversionOptions = (XmlElement)doc.SelectSingleNode("PresPro/ConversionOptions");
+			for (int i = 0; i < options.Length; i += 2)
+				conversionOptions.SetAttribute(options[i], options[i + 1]);
+			doc.Save(Path.Combine(folder, "ppt.xml"));
+
+			string previous = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = work;
+			try
+			{
+				typeof(PCXmlConverter).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[] { folder } });
+			}
+			finally
+			{
+				Environment.CurrentDirectory = previous;
+			}
+			return folder;
+		}
+
+		public static string Status(string folder)
+		{
+			return File.ReadAllText(Path.Combine(folder, "PCXmlConverterStatus.txt"));
+		}
+
+		/// <summary>
+		/// Every tag of the movie in order, the tags of sprites following their sprite.
+		/// </summary>
+		public static ArrayList ReadTags(string swf, out SwfHeader header)
+		{
+			ArrayList tags = new ArrayList();
+			SwfHeader read = null;
+			SwfReader reader = new SwfReader();
+			reader.HeaderRead += delegate(object sender, SwfHeaderReadEventArgs e) { read = e.Header; };
+			reader.TagRead += delegate(object sender, TagReadEventArgs e) { Add(tags, e.Tag); };
+			using (FileStream stream = File.OpenRead(swf))
+				reader.Read(new BitStreamReader(stream));
+			header = read;
+			return tags;
+		}
+
+		static void Add(ArrayList tags, TagBase tag)
+		{
+			tags.Add(tag);
+			if (tag is DefineSprite)
+				foreach (TagBase inner in ((DefineSprite)tag).Tags)
+					Add(tags, inner);
+		}
+
+		public static int Count(ArrayList tags, Type type)
+		{
+			int n = 0;
+			foreach (object tag in tags)
+				if (type.IsInstanceOfType(tag))
+					n++;
+			return n;
+		}
+	}
+
+	public class ConverterTests
+	{
+		[Fact]
+		public void BasicPresentationConvertsToAMovieThatReadsBack()
+		{
+			string folder = Conversion.Run("basic");
+			string status = Conversion.Status(folder);
+			Assert.Contains("Converting: ", status);
+			Assert.Contains("Writing Slide 1...", status);
+			Assert.Contains("Add File: SWFFilename", status);
+			Assert.DoesNotContain("ERROR", status);
+			Assert.DoesNotContain("Exception", status);
+
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(folder, "basic.swf"), out header);
+			Assert.Equal(720 * 20, header.FrameSize.Width);
+			Assert.Equal(540 * 20, header.FrameSize.Height);
+			// Two backgrounds, a rectangle, an oval, a line and the picture.
+			Assert.True(Conversion.Count(tags, typeof(DefineShape3)) >= 6);
+			Assert.Equal(1, Conversion.Count(tags, typeof(DefineBitsLossless2)));
+			Assert.True(Conversion.Count(tags, typeof(PlaceObject2)) >= 6);
+			Assert.True(Conversion.Count(tags, typeof(Rendalio.SwfSource.Tags.Control.LabelFrame)) >= 2);
+		}
+
+		[Fact]
+		public void ProgramReportsVersionAndMissingInput()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "conv" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			MethodInfo main = typeof(PCXmlConverter).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+
+			main.Invoke(null, new object[] { new string[] { folder, "getversion" } });
+			Assert.Equal(new PptXmlConverter().GetVersion(), Conversion.Status(folder).Trim());
+
+			main.Invoke(null, new object[] { new string[] { folder } });
+			Assert.Contains("ppt.xml does not exist", Conversion.Status(folder));
+		}
+	}
+}
