@@ -8,6 +8,7 @@ using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Bitmaps;
 using Rendalio.SwfSource.Tags.Display;
+using Rendalio.SwfSource.Tags.Fonts;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Shapes;
 using Xunit;
@@ -123,6 +124,35 @@ namespace Tests
 			Assert.Equal(1, Conversion.Count(tags, typeof(DefineBitsLossless2)));
 			Assert.True(Conversion.Count(tags, typeof(PlaceObject2)) >= 6);
 			Assert.True(Conversion.Count(tags, typeof(Rendalio.SwfSource.Tags.Control.LabelFrame)) >= 2);
+		}
+
+		[Fact]
+		public void LoadingScreenCaptionCarriesRealGlyphOutlines()
+		{
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(Conversion.Run("basic"), "basic.swf"), out header);
+			DefineFont font = null;
+			DefineText text = null;
+			foreach (object tag in tags)
+			{
+				if (tag is DefineFont) font = (DefineFont)tag;
+				if (tag is DefineText) text = (DefineText)tag;
+			}
+
+			// "Loading..." has eight distinct letters, each drawn with edges.
+			Assert.Equal(8, font.GlyphTable.Count);
+			foreach (Glyph glyph in font.GlyphTable.Values)
+				Assert.True(glyph.Shape.Records.Count > 2);
+
+			// Every glyph moves the pen on, so positions grow left to right.
+			int glyphs = 0;
+			foreach (TextRecord record in text.Records)
+				foreach (GlyphEntry entry in record.GlyphEntries)
+				{
+					Assert.True(entry.Advance > 0);
+					glyphs++;
+				}
+			Assert.Equal(10, glyphs);
 		}
 
 		[Fact]
