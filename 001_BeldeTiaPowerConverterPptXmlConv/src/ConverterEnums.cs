@@ -25,12 +25,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
 	/// <summary>
 	/// Show is the default, so the bare end-of-frame event, which sets no type, is not taken for a
-	/// Stop, Label or Action marker.
+	/// Stop, Label or Action marker. The engine's Place is the Show that AnimateSlide places.
 	/// </summary>
 	public enum AnimateType
 	{
 		Show = 0,
-		Place,
+		Place = Show,
 		Move,
 		Remove,
 		Stop,
