@@ -86,7 +86,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				// Cruise speed of the profile; with no acceleration or deceleration it reduces to
 				// dist / duration. For example, StartPosition 20, EndPosition 120 and Duration 10
 				// give pk 10, so four frames in the offset is 40 and the value 40 + 20 = 60.
-				double pk = (2.0 * dist) / ((-decelTime) + 2.0 * duration + accelTime);
+				double pk = (2.0 * dist) / ((-decelTime) + 2.0 * duration - accelTime);
 				if (!Curved)
 				{
 					if (Calculate != null)

@@ -180,6 +180,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                              && slideInfo.SpecialSlideType == SpecialSlideType.None)
                         ConversionContext.Current.SkippedSlides++;
 
+                    // A Viewer slide asks for the viewer mask over the movie.
+                    else if (slideInfo.SpecialSlideType == SpecialSlideType.Viewer)
+                        this.WriteViewerMask(swfWriter);
+
                     // The reported index counts every entry, including slides that were rejected.
                     this.PostStatusMessage(string.Format("Parsing Slide {0}",
                                                          i.ToString()));
@@ -881,9 +885,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                                     shapeInfo, pptXml, 0, out textMap, out objectMap, false, true);
                                 }
 
-                            swfWriter.Write(speakerNoteContainer);
-
                             speakerNoteContainer.Tags.Add(new ShowFrame());
+
+                            swfWriter.Write(speakerNoteContainer);
 
                             // Adds one frame per slide to the speaker-notes sprite. The notes
                             // sprite is placed at depth i and the frame is shown, and the removal

@@ -430,6 +430,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             end = start;
 
                         // Alpha
+                        anim = anim.Copy();
                         anim.Property = "Alpha";
                         anim.StartTime = time;
                         anim.Duration = len;
@@ -456,6 +457,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         animations.Insert(shape, anim);
 
                         // B
+                        anim = anim.Copy();
                         anim.Property = "ColorB";
                         anim.StartTime = time;
                         anim.Duration = len;
@@ -498,6 +500,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         animations.Insert(shape, anim);
 
                         // B
+                        anim = anim.Copy();
                         anim.Property = "ColorB";
                         anim.StartTime = time;
                         anim.Duration = len;

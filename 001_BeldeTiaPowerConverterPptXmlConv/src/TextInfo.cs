@@ -96,5 +96,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public ParagraphInfo[] Paragraphs;
 		public Rectangle Bounds;
 		public ShapeInfo Shape;
+
+		public override string ToString()
+		{
+			return Shape.AllText;
+		}
 	}
 }

@@ -293,7 +293,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
             // totalFrameLength is zero only for an empty MainSequence; then, on a slide that
             // advances on click, advanceOnClick is set to 0 on the parent clip.
-            if (totalFrameLength == 0 && ConversionContext.Current.Presentation.Slides[slideIndex].Transition.AdvanceOnClick == true)
+            if (totalFrameLength == 0 && Slide.Transition.AdvanceOnClick == true)
             {
                 byteCodeGen.Emit(ActionCode.Push, PushType.Str, "this");
                 byteCodeGen.Emit(ActionCode.GetVariable);
