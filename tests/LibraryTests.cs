@@ -99,7 +99,7 @@ namespace Tests
 			return b;
 		}
 
-		static string Run(string program, string arguments)
+		internal static string Run(string program, string arguments)
 		{
 			ProcessStartInfo psi = new ProcessStartInfo(program, arguments);
 			psi.UseShellExecute = false;

@@ -129,6 +129,8 @@ namespace Tests
 			string folder = Conversion.Run("media", "FlvBuffer", "5");
 			byte[] flv = File.ReadAllBytes(Path.Combine(folder, "clip.flv"));
 			Assert.Equal("FLV", System.Text.Encoding.ASCII.GetString(flv, 0, 3));
+			// The clip is encoded at its shape's width and height.
+			Assert.Equal("160,120", LibraryTests.Run("ffprobe", "-v error -show_entries stream=width,height -of csv=p=0 \"" + Path.Combine(folder, "clip.flv") + "\"").Trim());
 			ArrayList tags = Tags(folder, "media.swf");
 
 			// The viewer is loaded, then asked to play the FLV with the buffer and controls set.

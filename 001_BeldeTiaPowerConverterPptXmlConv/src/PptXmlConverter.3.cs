@@ -113,7 +113,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     // Encoding runs only when a converter is configured and the destination is
                     // missing, so an existing file is reused. It reads the original source path,
                     // not the asset-folder copy.
-                    FlvUtility.EncodeFlv(shape.MediaInfo.MediaSourceFilename, flvOrSwfDestinationFilename, shape.MediaInfo.MediaHeight, shape.MediaInfo.MediaWidth);
+                    FlvUtility.EncodeFlv(shape.MediaInfo.MediaSourceFilename, flvOrSwfDestinationFilename, shape.MediaInfo.MediaWidth, shape.MediaInfo.MediaHeight);
                     ConversionContext.Current.RegisterExternalFile(flvOrSwfDestinationFilename);
                 }
 
