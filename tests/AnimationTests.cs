@@ -36,32 +36,7 @@ namespace Tests
 
 		static ArrayList Movie(out string swf, params string[] settings)
 		{
-			string work = Path.Combine(Path.GetTempPath(), "anim" + Guid.NewGuid().ToString("N"));
-			string folder = Path.Combine(work, "examples", "animations");
-			Directory.CreateDirectory(folder);
-			foreach (string file in Directory.GetFiles(Path.Combine(Conversion.Root, "examples", "animations")))
-				File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-
-			XmlDocument doc = new XmlDocument();
-			doc.Load(Path.Combine(folder, "ppt.xml"));
-			for (int i = 0; i < settings.Length; i += 2)
-			{
-				string[] target = settings[i].Split('|');
-				XmlElement element = (XmlElement)doc.SelectSingleNode(target.Length == 1 ? "PresPro/ConversionOptions" : target[0]);
-				element.SetAttribute(target[target.Length - 1], settings[i + 1]);
-			}
-			doc.Save(Path.Combine(folder, "ppt.xml"));
-
-			string previous = Environment.CurrentDirectory;
-			Environment.CurrentDirectory = work;
-			try
-			{
-				typeof(PCXmlConverter).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[] { folder } });
-			}
-			finally
-			{
-				Environment.CurrentDirectory = previous;
-			}
+			string folder = Conversion.Run("animations", settings);
 			Assert.DoesNotContain("ERROR", Conversion.Status(folder));
 
 			swf = Path.Combine(folder, "animations.swf");
@@ -553,9 +528,7 @@ namespace Tests
 
 		static XmlNode Node(string xml)
 		{
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(xml);
-			return doc.DocumentElement;
+			return ConverterRuleTests.Node(xml);
 		}
 		#endregion
 

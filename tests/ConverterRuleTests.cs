@@ -16,7 +16,7 @@ namespace Tests
 	/// </summary>
 	public class ConverterRuleTests
 	{
-		static XmlNode Node(string xml)
+		internal static XmlNode Node(string xml)
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(xml);

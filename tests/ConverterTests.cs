@@ -33,7 +33,8 @@ namespace Tests
 
 		/// <summary>
 		/// Copies examples/name into a new folder laid out like the repository, runs the program
-		/// there with the given ConversionOptions changes, and returns the example folder.
+		/// there with the given changes, and returns the example folder. A change names an
+		/// attribute of ConversionOptions, or "XPath|Attribute", followed by its value.
 		/// </summary>
 		public static string Run(string name, params string[] options)
 		{
@@ -45,9 +46,12 @@ namespace Tests
 
 			XmlDocument doc = new XmlDocument();
 			doc.Load(Path.Combine(folder, "ppt.xml"));
-			XmlElement conversionOptions = (XmlElement)doc.SelectSingleNode("PresPro/ConversionOptions");
 			for (int i = 0; i < options.Length; i += 2)
-				conversionOptions.SetAttribute(options[i], options[i + 1]);
+			{
+				string[] target = options[i].Split('|');
+				XmlElement element = (XmlElement)doc.SelectSingleNode(target.Length == 1 ? "PresPro/ConversionOptions" : target[0]);
+				element.SetAttribute(target[target.Length - 1], options[i + 1]);
+			}
 			doc.Save(Path.Combine(folder, "ppt.xml"));
 
 			string previous = Environment.CurrentDirectory;
