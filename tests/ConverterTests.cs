@@ -160,6 +160,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TextIsDrawnInPiecesOfTheUnitItsEffectAnimates()
+		{
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(Conversion.Run("animations"), "animations.swf"), out header);
+			ArrayList glyphCounts = new ArrayList();
+			foreach (object tag in tags)
+				if (tag is DefineText && !(tag is DefineText2))
+				{
+					int glyphs = 0;
+					foreach (TextRecord record in ((DefineText)tag).Records)
+						glyphs += record.GlyphEntries.Count;
+					glyphCounts.Add(glyphs);
+				}
+
+			// "Say hello" is drawn whole, "Word by word" a piece a word, and "One two" and "Three"
+			// a piece a letter.
+			string all = ",";
+			foreach (object glyphs in glyphCounts)
+				all += glyphs + ",";
+			Assert.Contains(",9,4,2,4,", all);
+			int letters = 0;
+			foreach (object glyphs in glyphCounts)
+				if ((int)glyphs == 1)
+					letters++;
+			Assert.Equal(11, letters);
+			Assert.Equal(1, Conversion.Count(tags, typeof(DefineFont2)));
+		}
+
+		[Fact]
 		public void ProgramReportsVersionAndMissingInput()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "conv" + Guid.NewGuid().ToString("N"));

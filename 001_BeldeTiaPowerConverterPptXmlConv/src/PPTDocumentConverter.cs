@@ -65,8 +65,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
         /// <summary>
         /// Reads one Shape element: its name, kind, box, turn and flips, the PRESPRO tag's special
-        /// role, the grouping marks, then its fill, line, text, media and action settings through
-        /// their own readers. A missing node gives null.
+        /// role, the grouping marks, then its fill, line, text (TextFrame margins, paragraphs and
+        /// runs with their fonts), media and action settings through their own readers. A missing
+        /// node gives null.
         /// </summary>
         public static ShapeInfo GetShapeInfo(System.Xml.XmlNode shapeNode)
         {
@@ -106,6 +107,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 shape.TextInfo = new TextInfo();
                 shape.TextInfo.Shape = shape;
                 shape.TextInfo.Bounds = shape.Bounds;
+                shape.TextInfo.MarginLeft = (int)Convert.ToDouble(Attribute(shapeNode["TextFrame"], "MarginLeft", "0"));
+                shape.TextInfo.MarginTop = (int)Convert.ToDouble(Attribute(shapeNode["TextFrame"], "MarginTop", "0"));
                 System.Xml.XmlNodeList paragraphNodes = shapeNode.SelectNodes("TextFrame/Paragraph");
                 shape.TextInfo.Paragraphs = new ParagraphInfo[paragraphNodes.Count];
                 System.Text.StringBuilder allText = new System.Text.StringBuilder();
@@ -146,50 +149,162 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         }
 
         /// <summary>
-        /// Builds the shape's character: a DefineShape3 of its outline, fill and stroke (a picture
-        /// fill writes its bitmap first), with bounds in twips around the centre. A picture-filled
-        /// shape is recorded as prerotated and a hyperlink is recorded under the character's ID. A
-        /// shape with neither fill nor stroke gives no character.
+        /// Builds the shape's characters: a DefineShape3 of its outline, fill and stroke (a picture
+        /// fill writes its bitmap first), then the pieces of its text, with bounds in twips around
+        /// the centre. A picture-filled shape is recorded as prerotated and a hyperlink is recorded
+        /// under the outline's ID. A shape with neither fill nor stroke has no outline character.
         /// </summary>
         public void GetShapes(Rendalio.SwfSource.BitStreamWriter writer, out Rendalio.SwfSource.Tags.ICharacter[] shapes, out Rectangle[] shapeBounds)
         {
+            System.Collections.ArrayList characters = new System.Collections.ArrayList();
+            System.Collections.ArrayList bounds = new System.Collections.ArrayList();
             bool preRotated;
             Rendalio.SwfSource.Tags.Shapes.ShapeRecord[] edges = GetEdges(out preRotated);
             Rendalio.SwfSource.Tags.Shapes.FillStyle fill = GetFillStyle(writer);
             Rendalio.SwfSource.Tags.Shapes.LineStyle line = GetLineStyle(writer);
-            if (fill == null && line == null)
+            if (fill != null || line != null)
             {
-                shapes = new Rendalio.SwfSource.Tags.ICharacter[0];
-                shapeBounds = new Rectangle[0];
-                return;
-            }
+                Rendalio.SwfSource.Tags.Shapes.DefineShape3 define = new Rendalio.SwfSource.Tags.Shapes.DefineShape3();
+                define.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange start = (Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange)edges[0];
+                if (fill != null)
+                {
+                    define.Shape.FillStyles.Add(fill);
+                    start.FillStyle0 = fill;
+                    start.ChangeFillStyle0 = true;
+                }
+                if (line != null)
+                {
+                    define.Shape.LineStyles.Add(line);
+                    start.LineStyle = line;
+                    start.ChangeLineStyle = true;
+                }
+                foreach (Rendalio.SwfSource.Tags.Shapes.ShapeRecord record in edges)
+                    define.Shape.Records.Add(record);
 
-            Rendalio.SwfSource.Tags.Shapes.DefineShape3 define = new Rendalio.SwfSource.Tags.Shapes.DefineShape3();
-            define.CharacterID = (ushort)ConversionContext.Current.GetNextID();
-            Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange start = (Rendalio.SwfSource.Tags.Shapes.ShapeRecordChange)edges[0];
-            if (fill != null)
-            {
-                define.Shape.FillStyles.Add(fill);
-                start.FillStyle0 = fill;
-                start.ChangeFillStyle0 = true;
+                if (preRotated)
+                    ConversionContext.Current.PrerotatedShapes[define.CharacterID] = true;
+                if (ActionSettings != null && ActionSettings.MouseClick != null && ActionSettings.MouseClick.Hyperlink != null)
+                    ConversionContext.Current.Hyperlinks[define.CharacterID] = ActionSettings.MouseClick.Hyperlink;
+                characters.Add(define);
+                bounds.Add(new Rectangle(-Bounds.Width * 10, -Bounds.Height * 10, Bounds.Width * 20, Bounds.Height * 20));
             }
-            if (line != null)
-            {
-                define.Shape.LineStyles.Add(line);
-                start.LineStyle = line;
-                start.ChangeLineStyle = true;
-            }
-            foreach (Rendalio.SwfSource.Tags.Shapes.ShapeRecord record in edges)
-                define.Shape.Records.Add(record);
+            if (TextInfo != null)
+                AddTextPieces(characters, bounds);
 
-            if (preRotated)
-                ConversionContext.Current.PrerotatedShapes[define.CharacterID] = true;
-            if (ActionSettings != null && ActionSettings.MouseClick != null && ActionSettings.MouseClick.Hyperlink != null)
-                ConversionContext.Current.Hyperlinks[define.CharacterID] = ActionSettings.MouseClick.Hyperlink;
-
-            shapes = new Rendalio.SwfSource.Tags.ICharacter[] { define };
-            shapeBounds = new Rectangle[] { new Rectangle(-Bounds.Width * 10, -Bounds.Height * 10, Bounds.Width * 20, Bounds.Height * 20) };
+            shapes = (Rendalio.SwfSource.Tags.ICharacter[])characters.ToArray(typeof(Rendalio.SwfSource.Tags.ICharacter));
+            shapeBounds = (Rectangle[])bounds.ToArray(typeof(Rectangle));
         }
+
+        /// <summary>
+        /// Draws the text as DefineText pieces over the fonts kept in ConversionContext.Current's
+        /// FontCache, a line a paragraph from the shape's top left inside its margins. A piece is a
+        /// run, or a word or a letter when an effect of the slide's timeline animates this shape's
+        /// text by word or by letter. Each piece is recorded in TextGroupMappings with its paragraph
+        /// (from 1) and the index of its first word and letter, which the effects delay it by.
+        /// </summary>
+        private void AddTextPieces(System.Collections.ArrayList characters, System.Collections.ArrayList bounds)
+        {
+            TextUnitEffect unit = TextUnitEffect.None;
+            if (Slide != null && Slide.Timeline != null && Slide.Timeline.MainSequence != null)
+                foreach (TimelineEffect effect in Slide.Timeline.MainSequence)
+                    if (effect.AppliesTo(this) && effect.EffectInformation.TextUnitEffect != TextUnitEffect.None && unit != TextUnitEffect.ByLetter)
+                        unit = effect.EffectInformation.TextUnitEffect;
+
+            int letter = 0, word = -1;
+            int y = -Bounds.Height * 10 + TextInfo.MarginTop * 20;
+            for (int p = 0; p < TextInfo.Paragraphs.Length; p++)
+            {
+                int x = -Bounds.Width * 10 + TextInfo.MarginLeft * 20;
+                int lineHeight = 0;
+                bool inWord = false;
+                foreach (TextCollectionInfo collection in TextInfo.Paragraphs[p].TextCollections)
+                    foreach (RunInfo run in collection.TextRuns)
+                    {
+                        FontInfo info = run.FontInfo;
+                        int twipHeight = info.Size * 20;
+                        lineHeight = Math.Max(lineHeight, twipHeight * 6 / 5);
+                        Rendalio.SwfSource.Tags.Fonts.DefineFont2 font = ConversionContext.Current.FontCache[info] as Rendalio.SwfSource.Tags.Fonts.DefineFont2;
+                        if (font == null)
+                        {
+                            font = new Rendalio.SwfSource.Tags.Fonts.DefineFont2();
+                            font.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                            font.Name = info.Name;
+                            font.Bold = info.Bold;
+                            font.Italic = info.Italic;
+                            font.Encoding = Rendalio.SwfSource.Tags.Fonts.FontEncoding.Unicode;
+                            ConversionContext.Current.FontCache[info] = font;
+                        }
+                        using (Font nativeFont = new Font(info.Name, 1024, (info.Bold ? FontStyle.Bold : FontStyle.Regular) | (info.Italic ? FontStyle.Italic : FontStyle.Regular)))
+                        {
+                            double ascent, descent;
+                            Rendalio.SwfSource.Tags.Fonts.FontUtility.GetAscentDescent(nativeFont, out ascent, out descent);
+                            int baseline = y + (int)(ascent * twipHeight);
+                            string text = run.Text;
+                            int[] advances = Rendalio.SwfSource.Tags.Fonts.FontUtility.GetAdvanceInfo(nativeFont, text);
+                            // Where each character starts, and the word and letter it is in.
+                            int[] xs = new int[text.Length + 1];
+                            int[] words = new int[text.Length];
+                            int[] letters = new int[text.Length];
+                            xs[0] = x;
+                            for (int i = 0; i < text.Length; i++)
+                            {
+                                bool space = Char.IsWhiteSpace(text[i]);
+                                if (!space && !inWord)
+                                    word++;
+                                inWord = !space;
+                                words[i] = Math.Max(word, 0);
+                                letters[i] = letter;
+                                if (!space)
+                                    letter++;
+                                xs[i + 1] = xs[i] + advances[i] * twipHeight / 1024;
+                            }
+                            x = xs[text.Length];
+
+                            int first = 0;
+                            while (first < text.Length)
+                            {
+                                if (unit != TextUnitEffect.None && Char.IsWhiteSpace(text[first]))
+                                {
+                                    first++;
+                                    continue;
+                                }
+                                int last = unit == TextUnitEffect.None ? text.Length : first + 1;
+                                if (unit == TextUnitEffect.ByWord)
+                                    while (last < text.Length && !Char.IsWhiteSpace(text[last]))
+                                        last++;
+                                if (text.Substring(first, last - first).Trim().Length > 0)
+                                    AddTextPiece(characters, bounds, font, nativeFont, info, twipHeight, text.Substring(first, last - first), xs[first], baseline, p + 1, words[first], letters[first]);
+                                first = last;
+                            }
+                        }
+                    }
+                y += lineHeight;
+            }
+        }
+
+        private void AddTextPiece(System.Collections.ArrayList characters, System.Collections.ArrayList bounds, Rendalio.SwfSource.Tags.Fonts.DefineFont2 font, Font nativeFont, FontInfo info, int twipHeight, string text, int x, int baseline, int paragraph, int word, int letter)
+        {
+            Rendalio.SwfSource.Tags.Fonts.DefineText piece = new Rendalio.SwfSource.Tags.Fonts.DefineText();
+            piece.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+            Rendalio.SwfSource.Tags.Fonts.FontUtility.AddTextRecord(piece, font, twipHeight, text, info.Color, true, nativeFont);
+            int width = 0;
+            foreach (Rendalio.SwfSource.Tags.Fonts.GlyphEntry entry in piece.Records[0].GlyphEntries)
+                width += entry.Advance;
+            piece.Bounds = new Rectangle(0, -twipHeight, width, twipHeight * 6 / 5);
+            piece.Matrix = new Matrix();
+            piece.Matrix.Translation = new Point(x, baseline);
+
+            TextGroupMapping mapping = new TextGroupMapping();
+            mapping.Paragraph = paragraph;
+            mapping.Word = word;
+            mapping.Letter = letter;
+            mapping.Bounds = new Rectangle(x, baseline - twipHeight, width, twipHeight * 6 / 5);
+            ConversionContext.Current.TextGroupMappings[piece.CharacterID] = mapping;
+            characters.Add(piece);
+            bounds.Add(mapping.Bounds);
+        }
+
         /// <summary>
         /// Starts from a matrix translated to the centre of Bounds; with rotate false that is all
         /// the caller gets, with no scale, turn or flip.
