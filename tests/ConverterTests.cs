@@ -6,6 +6,7 @@ using System.Xml;
 using BeldeTia.PowerConverter.PptXmlConverter;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
+using Rendalio.SwfSource.Tags.Actions;
 using Rendalio.SwfSource.Tags.Bitmaps;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Fonts;
@@ -96,6 +97,36 @@ namespace Tests
 					Add(tags, inner);
 		}
 
+		/// <summary>
+		/// The actions of every DoAction and DoActionInit, function bodies inline, as "|"-joined
+		/// words: each pushed value, and the name of every other action.
+		/// </summary>
+		public static string Script(ArrayList tags)
+		{
+			string script = "|";
+			foreach (object tag in tags)
+				if (tag is DoAction)
+					script += Script(((DoAction)tag).Actions);
+			return script;
+		}
+
+		static string Script(IEnumerable actions)
+		{
+			string script = "";
+			foreach (ActionRecord action in actions)
+			{
+				if (action.Code != ActionCode.Push)
+					script += action.Code + "|";
+				else
+					foreach (object value in ((ComplexActionRecord)action).Parameters)
+						if (!(value is PushType))
+							script += value + "|";
+				if (action is DefineFunctionActionRecord)
+					script += Script(((DefineFunctionActionRecord)action).Actions);
+			}
+			return script;
+		}
+
 		public static int Count(ArrayList tags, Type type)
 		{
 			int n = 0;
@@ -128,6 +159,16 @@ namespace Tests
 			Assert.Equal(1, Conversion.Count(tags, typeof(DefineBitsLossless2)));
 			Assert.True(Conversion.Count(tags, typeof(PlaceObject2)) >= 6);
 			Assert.True(Conversion.Count(tags, typeof(Rendalio.SwfSource.Tags.Control.LabelFrame)) >= 2);
+
+			// The player's scripts need the slide count and list on _root, and both classes are
+			// MovieClips, whose methods call attachMovie and gotoAndPlay on themselves.
+			string script = Conversion.Script(tags);
+			Assert.Contains("|__SlideCount|2|SetVariable|", script);
+			Assert.Contains("|__SlideList|Hidden|0|1|InitObject|Hidden|0|1|InitObject|2|InitArray|SetVariable|", script);
+			Assert.Contains("|PresentationClass2|GetMember|MovieClip|GetVariable|Extends|", script);
+			Assert.Contains("|SlideClass|GetMember|MovieClip|GetVariable|Extends|", script);
+			// removeMovieClip is called with its argument count, 0.
+			Assert.DoesNotMatch(@"\|(?!0\|)[^|]*\|this\|GetVariable\|SlideMC(Next)?\|GetMember\|removeMovieClip\|", script);
 		}
 
 		[Fact]

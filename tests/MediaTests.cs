@@ -161,6 +161,8 @@ namespace Tests
 			Assert.True(Placed(tags, SpritePushing(tags, "slideToPreload").CharacterID));
 			// The sound goes with its slide.
 			Assert.Empty(OfType(tags, typeof(SoundStreamHead)));
+			// Slides are fetched while slideToPreload < __SlideCount, and no further.
+			Assert.Contains("|slideToPreload|GetMember|_root|GetVariable|__SlideCount|GetMember|Less2|Not|If|", Conversion.Script(tags));
 
 			for (int i = 0; i < 3; i++)
 			{

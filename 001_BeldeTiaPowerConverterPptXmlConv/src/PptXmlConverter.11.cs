@@ -245,19 +245,18 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
 				byteCodeGenerator.Emit(ActionCode.SetMember);
 
-				// This check pushes slideToPreload, ActualSlides fixed at conversion time and
-				// _root.__SlideCount read at run time, and applies Greater before the inner block.
-				byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, 0);
+				// The inner block runs while slideToPreload < _root.__SlideCount, so the last slide
+				// requested is __SlideCount - 1.
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
 				byteCodeGenerator.Emit(ActionCode.GetVariable);
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "slideToPreload");
 				byteCodeGenerator.Emit(ActionCode.GetMember);
-				byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, ConversionContext.Current.ActualSlides);
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
 				byteCodeGenerator.Emit(ActionCode.GetVariable);
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "__SlideCount");
 				byteCodeGenerator.Emit(ActionCode.GetMember);
-				byteCodeGenerator.Emit(ActionCode.Greater);
+				byteCodeGenerator.Emit(ActionCode.Less2);
+				byteCodeGenerator.Emit(ActionCode.Not);
 				byteCodeGenerator.BeginIfBlock();
 				// Create the clip for the next slide
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");

@@ -61,8 +61,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// the tag is written at the end.
 			ActionBuilder building = doInitClassApi.GetActionBuilder();
 			
-			// Declare the class
-			TypeBuilder slideClass = building.DefineType("SlideClass", null, null);
+			// Declare the class, a MovieClip
+			TypeBuilder slideClass = building.DefineType("SlideClass", "MovieClip", null);
 			
 			// Declare class methods
 			MethodBuilder pauseSlideFunction = slideClass.DefineMethod("PauseSlide", new string[] {}, true);

@@ -63,10 +63,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			writer.Write(assets);
 
 			ActionBuilder actionBuilder = actions.GetActionBuilder();
-			// The class has no base class and no interfaces. Each region below assigns a fresh
+			// The class extends MovieClip and has no interfaces. Each region below assigns a fresh
 			// method and actionGenerator, so the code a region emits goes only into that region's
 			// method.
-			typeBuilder = actionBuilder.DefineType("PresentationClass2", null, new string[0]);
+			typeBuilder = actionBuilder.DefineType("PresentationClass2", "MovieClip", new string[0]);
 
 			#region StopPrevSounds method
 			// StopPrevSounds walks the members of an audio holder. For each member whose name
@@ -536,6 +536,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "transitioning" );
 			actionGenerator.Emit( ActionCode.Push, PushType.Boolean, (byte)0 );
 			actionGenerator.Emit( ActionCode.SetMember );
+			actionGenerator.Emit( ActionCode.Push, PushType.Integer, 0 );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "this" );
 			actionGenerator.Emit( ActionCode.GetVariable );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "SlideMC" );
@@ -580,6 +581,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			actionGenerator.Emit( ActionCode.Pop );
 			// Removes SlideMCNext so that a transition target left by GotoSlideWithTransition does
 			// not stay on stage after the direct switch.
+			actionGenerator.Emit( ActionCode.Push, PushType.Integer, 0 );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "this" );
 			actionGenerator.Emit( ActionCode.GetVariable );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "SlideMCNext" );
@@ -789,6 +791,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// animation.
 			method = typeBuilder.DefineMethod("FinalizeTransition", new string[0], true);
 			actionGenerator = method.GetByteCodeGenerator();
+			actionGenerator.Emit( ActionCode.Push, PushType.Integer, 0 );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "this" );
 			actionGenerator.Emit( ActionCode.GetVariable );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "SlideMC" );

@@ -165,12 +165,32 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
         /// <summary>
         /// Declares the main timeline's globals ahead of the slides: HiddenSlides, the list that
-        /// each converted hidden slide's number is pushed on.
+        /// each converted hidden slide's number is pushed on; __SlideCount, the number of
+        /// converted slides; and __SlideList, an entry { Hidden } a converted slide.
         /// </summary>
         private void WriteGlobals(BitStreamWriter writer)
         {
             DoAction globals = new DoAction();
             ByteCodeGenerator generator = globals.GetActionBuilder().GetByteCodeGenerator();
+            generator.Emit(ActionCode.Push, PushType.String, "__SlideCount");
+            generator.Emit(ActionCode.Push, PushType.Int, ConversionContext.Current.ActualSlides);
+            generator.Emit(ActionCode.SetVariable);
+            // InitArray takes the first element from the top of the stack, so the entries are
+            // pushed from the last converted slide to the first.
+            generator.Emit(ActionCode.Push, PushType.String, "__SlideList");
+            SlideInfo[] slides = ConversionContext.Current.Presentation.Slides;
+            for (int i = slides.Length - 1; i >= 0; i--)
+            {
+                if (!this.ShouldProcessSlide(slides[i]))
+                    continue;
+                generator.Emit(ActionCode.Push, PushType.String, "Hidden");
+                generator.Emit(ActionCode.Push, PushType.Boolean, (byte)(slides[i].Hidden ? 1 : 0));
+                generator.Emit(ActionCode.Push, PushType.Int, 1);
+                generator.Emit(ActionCode.InitObject);
+            }
+            generator.Emit(ActionCode.Push, PushType.Int, ConversionContext.Current.ActualSlides);
+            generator.Emit(ActionCode.InitArray);
+            generator.Emit(ActionCode.SetVariable);
             generator.Emit(ActionCode.Push, PushType.String, "HiddenSlides");
             generator.Emit(ActionCode.Push, PushType.Int, 0);
             generator.Emit(ActionCode.Push, PushType.String, "Array");
