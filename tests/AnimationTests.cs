@@ -290,6 +290,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SlidesAreNumberedAmongTheConvertedSlidesWhenAHiddenOneIsSkipped()
+		{
+			// Intro, Timed and Closing are converted; Hidden is skipped. The link goes to Timed.
+			string swf;
+			ArrayList tags = Movie(out swf, "IncludeHiddenSlides", "False",
+				"//Shape[@Name='Link 6']/ActionSettings/MouseClick/Hyperlink|Address", "",
+				"//Shape[@Name='Link 6']/ActionSettings/MouseClick/Hyperlink|SubAddress", "258,3,Timed");
+			ArrayList slides = Slides(tags);
+			Assert.Equal(3, slides.Count);
+			SwfHeader header;
+			string script = Conversion.Script(Conversion.ReadTags(swf, out header));
+			Assert.Contains("|Timed|Thumbnail_1|", script);
+			Assert.Contains("|Timed|this|GetVariable|SlideTitle_1|", script);
+			// Closing is the last converted slide, so NextSlide loops from the one before it.
+			Assert.Matches(@"\|currentSlide\|GetMember\|_root\|GetVariable\|__SlideCount\|GetMember\|Decrement\|Decrement\|Equals?2\|", script);
+			// Timed, the last slide before Closing, loops back to slide 0 after its time.
+			string timed = Conversion.Script(Content(tags, (DefineSprite)slides[1]).Tags);
+			Assert.Contains("|0|1|this|GetVariable|_parent|GetMember|_parent|GetMember|_parent|GetMember|PresentationMC|GetMember|GotoSlideWithTransition|", timed);
+			Assert.DoesNotContain("NextSlide", timed);
+			Assert.Contains("|1|1|this|GetVariable|_parent|GetMember|_parent|GetMember|GotoSlide|", script);
+		}
+
+		[Fact]
 		public void PlayerScriptsRegisterThePresentationAndEverySlide()
 		{
 			ArrayList tags = Movie();

@@ -98,19 +98,19 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The actions of every DoAction and DoActionInit, function bodies inline, as "|"-joined
-		/// words: each pushed value, and the name of every other action.
+		/// The actions of every DoAction, DoActionInit and DefineButton, function bodies inline, as
+		/// "|"-joined words: each pushed value, and the name of every other action.
 		/// </summary>
-		public static string Script(ArrayList tags)
+		public static string Script(IEnumerable tags)
 		{
 			string script = "|";
 			foreach (object tag in tags)
-				if (tag is DoAction)
-					script += Script(((DoAction)tag).Actions);
+				if (tag is TagBase && tag is IActionContainer)
+					script += Script(((IActionContainer)tag).Actions);
 			return script;
 		}
 
-		static string Script(IEnumerable actions)
+		static string Script(ActionRecordCollection actions)
 		{
 			string script = "";
 			foreach (ActionRecord action in actions)

@@ -24,6 +24,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public SlideInfo CurrentSlide;
 		public string ProcessingStage = "";
 		public int ActualSlides;
+		public ArrayList ConvertedSlides;
 		public Rendalio.SwfSource.BitStreamWriter OutputBitStreamWriter;
 		public ColorScheme ColorScheme = new ColorScheme();
 		public StringCollection AudioFiles = new StringCollection();

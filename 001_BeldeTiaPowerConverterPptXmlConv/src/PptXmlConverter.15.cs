@@ -899,11 +899,11 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				actionGenerator.Emit( ActionCode.GetVariable );
 				actionGenerator.Emit( ActionCode.Push, PushType.String, "currentSlide" );
 				actionGenerator.Emit( ActionCode.GetMember );
-				// Chooses at conversion time which index is the loop point. Slides[ActualSlides -
-				// 1] is the last converted slide, so ActualSlides must be at least 1. A Closing
-				// last slide makes the loop point __SlideCount - 2, which leaves it out; otherwise
-				// the loop point is __SlideCount - 1.
-				if (ConversionContext.Current.Presentation.Slides[ConversionContext.Current.ActualSlides-1].SpecialSlideType!=SpecialSlideType.Closing)
+				// Chooses at conversion time which index is the loop point. ConvertedSlides
+				// [ActualSlides - 1] is the last converted slide, so ActualSlides must be at least
+				// 1. A Closing last slide makes the loop point __SlideCount - 2, which leaves it
+				// out; otherwise the loop point is __SlideCount - 1.
+				if (((SlideInfo)ConversionContext.Current.ConvertedSlides[ConversionContext.Current.ActualSlides-1]).SpecialSlideType!=SpecialSlideType.Closing)
 				{
 					actionGenerator.Emit( ActionCode.Push, PushType.String, "_root" );
 					actionGenerator.Emit( ActionCode.GetVariable );

@@ -189,9 +189,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                                          i.ToString()));
                 }
 
-                // The filtered count is stored before WriteGlobals runs. The thumbnail and title
-                // list loops further down also run up to this count.
+                // The filtered list and its count are stored before WriteGlobals runs. The
+                // thumbnail and title list loops further down also run up to this count.
                 ConversionContext.Current.ActualSlides = slides.Count;
+                ConversionContext.Current.ConvertedSlides = slides;
                 this.WriteGlobals(swfWriter);
 
                 // Next process the overall presentation
@@ -995,14 +996,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     // For each of the ActualSlides slides, builds new oThumbnail(i + 1,
                     // Thumbnail_i, name) and pushes it onto ThumbnailList. SlideIdx is one-based:
                     // the first thumbnail gets 1, while its clip action passes serverIncrement 0.
-                    // The name is read from Presentation.Slides at the same index i.
+                    // The name is that of converted slide i.
                     for (i = 0; i < ConversionContext.Current.ActualSlides; i++)
                     {
                         thumbGen.Emit(
                             ActionCode.Push,
                             new object[] {PushType.String, 
-                                          ConversionContext.Current.
-                                          Presentation.Slides[i].Name});
+                                          ((SlideInfo)slides[i]).Name});
 
                         thumbGen.Emit(
                             ActionCode.Push,
@@ -1129,8 +1129,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         titleGen.Emit(
                             ActionCode.Push,
                             new object[] {PushType.String, 
-                                          ConversionContext.Current.
-                                          Presentation.Slides[i].Name});
+                                          ((SlideInfo)slides[i]).Name});
 
                         titleGen.Emit(
                             ActionCode.Push,

@@ -534,18 +534,19 @@ else
 // button without actions, although the button is still drawn and placed.
 try
 {
-// The fallback target is the number in args[1]. A slide whose ID text equals args[0], or whose
-// Name equals args[2], overrides it with its 1-based position, and the last match wins. For
-// "257,3,Title", where the slide at index 4 has ID 257, slideId becomes 5 and GotoSlide(4) is
-// emitted.
+// The fallback target is the number in args[1]. A converted slide whose ID text equals args[0], or
+// whose Name equals args[2], overrides it with its 1-based position among the converted slides,
+// and the last match wins. For "257,3,Title", where converted slide 4 has ID 257, slideId becomes
+// 5 and GotoSlide(4) is emitted.
 int slideId = Convert.ToInt32(args[1]);
 
-for (int z = 0; z < ConversionContext.Current.Presentation.Slides.Length; z++)
+for (int z = 0; z < ConversionContext.Current.ActualSlides; z++)
 {
-if (ConversionContext.Current.Presentation.Slides[z].ID.ToString() == args[0])
+SlideInfo converted = (SlideInfo)ConversionContext.Current.ConvertedSlides[z];
+if (converted.ID.ToString() == args[0])
 slideId = z + 1;
 
-if (ConversionContext.Current.Presentation.Slides[z].Name == args[2])
+if (converted.Name == args[2])
 slideId = z + 1;
 }
 

@@ -178,13 +178,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // InitArray takes the first element from the top of the stack, so the entries are
             // pushed from the last converted slide to the first.
             generator.Emit(ActionCode.Push, PushType.String, "__SlideList");
-            SlideInfo[] slides = ConversionContext.Current.Presentation.Slides;
-            for (int i = slides.Length - 1; i >= 0; i--)
+            for (int i = ConversionContext.Current.ActualSlides - 1; i >= 0; i--)
             {
-                if (!this.ShouldProcessSlide(slides[i]))
-                    continue;
                 generator.Emit(ActionCode.Push, PushType.String, "Hidden");
-                generator.Emit(ActionCode.Push, PushType.Boolean, (byte)(slides[i].Hidden ? 1 : 0));
+                generator.Emit(ActionCode.Push, PushType.Boolean, (byte)(((SlideInfo)ConversionContext.Current.ConvertedSlides[i]).Hidden ? 1 : 0));
                 generator.Emit(ActionCode.Push, PushType.Int, 1);
                 generator.Emit(ActionCode.InitObject);
             }

@@ -606,13 +606,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
             if (Slide.Transition.AdvanceOnTime)
             {
-                // presentationEnd is the index of the first Closing slide, or the slide count when
-                // there is none; the slide just before it counts as the last. Example: five slides
-                // with a Closing slide at index 4 make slide 3 the last.
-                int presentationEnd = ConversionContext.Current.Presentation.Slides.Length;
-                for (int i = 0; i < ConversionContext.Current.Presentation.Slides.Length; i++)
+                // presentationEnd is the index of the first Closing slide among the converted
+                // slides, or their count when there is none; the slide just before it counts as
+                // the last. Example: five converted slides with a Closing slide at index 4 make
+                // slide 3 the last.
+                int presentationEnd = ConversionContext.Current.ActualSlides;
+                for (int i = 0; i < ConversionContext.Current.ActualSlides; i++)
                 {
-                    if (ConversionContext.Current.Presentation.Slides[i].SpecialSlideType == SpecialSlideType.Closing)
+                    if (((SlideInfo)ConversionContext.Current.ConvertedSlides[i]).SpecialSlideType == SpecialSlideType.Closing)
                     {
                         presentationEnd = i;
                         break;
