@@ -172,6 +172,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void GradientFillRunsFromForeToBackColourOverTheShape()
+		{
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(Conversion.Run("basic"), "basic.swf"), out header);
+			GradientFillStyle fill = null;
+			foreach (object tag in tags)
+				if (tag is DefineShape3 && ((DefineShape3)tag).Shape.FillStyles.Count > 0 && ((DefineShape3)tag).Shape.FillStyles[0] is GradientFillStyle)
+					fill = (GradientFillStyle)((DefineShape3)tag).Shape.FillStyles[0];
+
+			// The oval goes from its blue fore colour to its green back colour.
+			Assert.Equal(GradientType.Linear, fill.GradientType);
+			Assert.Equal(2, fill.GradientRecords.Count);
+			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), fill.GradientRecords[0].Color.ToArgb());
+			Assert.Equal(System.Drawing.Color.Lime.ToArgb(), fill.GradientRecords[1].Color.ToArgb());
+			// The 32768-twip gradient square is sized to the oval's 200 x 160 pixels in twips.
+			Assert.Equal(4000, Math.Round(32768 * Math.Sqrt(fill.Matrix.Scale.X * fill.Matrix.Scale.X + fill.Matrix.Rotation.Y * fill.Matrix.Rotation.Y)));
+			Assert.Equal(3200, Math.Round(32768 * Math.Sqrt(fill.Matrix.Scale.Y * fill.Matrix.Scale.Y + fill.Matrix.Rotation.X * fill.Matrix.Rotation.X)));
+		}
+
+		[Fact]
 		public void LoadingScreenCaptionCarriesRealGlyphOutlines()
 		{
 			SwfHeader header;

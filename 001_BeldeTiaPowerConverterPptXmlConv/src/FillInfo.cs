@@ -156,7 +156,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public int GradientVariant;
 
 		/// <summary>
-		/// Divides each bound by 32768 to form the scale step, then chains the style rotation after
+		/// Divides each bound in twips by 32768 to form the scale step, then chains the style rotation after
 		/// it, so scaling comes before rotation.
 		/// </summary>
 		public Matrix GetMatrix(ShapeInfo shape)
@@ -164,7 +164,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// the idea is to have the gradient appear as if the fill were the same size as the shape
 			Matrix m = new Matrix();
 			Matrix r = ShapeUtility.GetShapeMatrix(0, 0, 1 , 1, Rotation, false, false);
-			Matrix s = ShapeUtility.GetShapeMatrix(0, 0, shape.Bounds.Width / 32768F, shape.Bounds.Height / 32768F, 0, false, false);
+			Matrix s = ShapeUtility.GetShapeMatrix(0, 0, shape.Bounds.Width * 20 / 32768F, shape.Bounds.Height * 20 / 32768F, 0, false, false);
 			m = ShapeUtility.MultiplyMatricies(m, s);
 			m = ShapeUtility.MultiplyMatricies(m, r);
 			return m;

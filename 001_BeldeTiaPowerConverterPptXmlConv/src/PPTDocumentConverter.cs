@@ -540,8 +540,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
         /// <summary>
         /// Returns null when there is no fill. A picture fill becomes a bitmap fill and may write a
-        /// bitmap tag to writer. Any other shape except a line gets a solid fore colour, and a line
-        /// gets null even when HasFill is set.
+        /// bitmap tag to writer. Any other shape except a line gets a linear gradient from fore to
+        /// back colour for a gradient fill, else a solid fore colour, and a line gets null even when
+        /// HasFill is set.
         /// </summary>
         private Rendalio.SwfSource.Tags.Shapes.FillStyle GetFillStyle(Rendalio.SwfSource.BitStreamWriter writer)
         {
@@ -733,6 +734,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             else if (this.ShapeType != MsoShapeType.Line)
             {
                 // The fore colour is resolved against the current colour scheme.
+                if (FillInfo is GradientFillInfo)
+                {
+                    Rendalio.SwfSource.Tags.Shapes.GradientFillStyle gs = new Rendalio.SwfSource.Tags.Shapes.GradientFillStyle(Rendalio.SwfSource.Tags.Shapes.GradientType.Linear);
+                    gs.GradientRecords.Add(new Rendalio.SwfSource.Tags.Shapes.GradientRecord(0, FillInfo.ForeColor.GetActualColor(ConversionContext.Current.ColorScheme)));
+                    gs.GradientRecords.Add(new Rendalio.SwfSource.Tags.Shapes.GradientRecord(255, FillInfo.BackColor.GetActualColor(ConversionContext.Current.ColorScheme)));
+                    gs.Matrix = ((GradientFillInfo)FillInfo).GetMatrix(this);
+                    return gs;
+                }
                 Color color = FillInfo.ForeColor.GetActualColor(ConversionContext.Current.ColorScheme);
                 return new Rendalio.SwfSource.Tags.Shapes.SolidFillStyle(color);
             }
