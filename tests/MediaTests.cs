@@ -153,6 +153,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AClipOnAFilledShapeIsMaskedFromJustBelowIt()
+		{
+			// The filled sound shape on slide 1 becomes a second video clip.
+			string folder = Conversion.Run("media", "//Shape[@Name='Media 1']/MediaFormat|MediaSourceFileName", "examples/media/clip.mp4", "//Shape[@Name='Media 1']/MediaFormat|MediaDestinationFileName", "examples/media/clip.flv");
+			ArrayList tags = Tags(folder, "media.swf");
+			ArrayList videos = new ArrayList();
+			foreach (DefineSprite sprite in OfType(tags, typeof(DefineSprite)))
+				if (Pushed(tags, sprite).Contains("flvviewer.swf"))
+					videos.Add(sprite.CharacterID);
+			// Each clip's mask clips up to the clip's depth from the depth just below it.
+			int masks = 0;
+			foreach (DefineSprite slide in OfType(tags, typeof(DefineSprite)))
+				foreach (PlaceObject2 clip in OfType(new ArrayList(slide.Tags), typeof(PlaceObject2)))
+					if (clip.HasCharacterID && videos.Contains(clip.CharacterID))
+						foreach (PlaceObject2 mask in OfType(new ArrayList(slide.Tags), typeof(PlaceObject2)))
+							if (mask.HasClipDepth && mask.ClipDepth == clip.Depth)
+							{
+								Assert.Equal(clip.Depth - 1, mask.Depth);
+								masks++;
+							}
+			Assert.Equal(2, masks);
+		}
+
+		[Fact]
 		public void ExternalSlidesAreMoviesOfTheirOwnThatThePreloaderFetches()
 		{
 			string folder = Conversion.Run("media", "ExternalSlides", "True");

@@ -54,7 +54,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			maskShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, -shape.Bounds.Height * 20)));
 			writer.Write(maskShape);
 			PlaceObject2 maskPlacer = new PlaceObject2();
-			maskPlacer.Depth = (ushort) (currentDepth + defShapes.Length * 4 - 1);
+			maskPlacer.Depth = (ushort) (currentDepth + defShapes.Length * 2 - 1);
 			maskPlacer.HasCharacterID = true;
 			maskPlacer.HasClipDepth = true;
 			maskPlacer.CharacterID = maskShape.CharacterID;
