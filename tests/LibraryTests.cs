@@ -208,6 +208,30 @@ namespace Tests
 			Assert.Equal((short)-7, ((ComplexActionRecord)read[6]).Parameters[0]);
 			Assert.Equal(new object[] { PushType.Boolean, (byte)1 }, ((ComplexActionRecord)read[0]).Parameters);
 		}
+
+		[Fact]
+		public void ConstantPoolReadsBackWithItsCountAndWritesTheSameBytes()
+		{
+			MemoryStream ms = new MemoryStream();
+			BitStreamWriter writer = new BitStreamWriter(ms);
+			writer.Write(new ComplexActionRecord(ActionCode.ConstantPool, (ushort)2, "a", "bc"));
+			writer.Write((byte)0);
+			writer.Flush();
+			byte[] written = ms.ToArray();
+			ms.Position = 0;
+			ComplexActionRecord read = null;
+			ActionReader reader = new ActionReader();
+			reader.ActionRead += (s, e) => read = (ComplexActionRecord)e.Action;
+			reader.Read(new BitStreamReader(ms));
+
+			Assert.Equal(new object[] { (ushort)2, "a", "bc" }, read.Parameters);
+			MemoryStream again = new MemoryStream();
+			writer = new BitStreamWriter(again);
+			writer.Write(read);
+			writer.Write((byte)0);
+			writer.Flush();
+			Assert.Equal(written, again.ToArray());
+		}
 		#endregion
 
 		#region Tag families read back

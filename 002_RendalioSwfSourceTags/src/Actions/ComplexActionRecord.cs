@@ -234,9 +234,10 @@ namespace Rendalio.SwfSource.Tags.Actions
 			}
 			else if(this.Code == ActionCode.ConstantPool)
 			{
-				// A 16-bit count followed by that many strings.
+				// A 16-bit count followed by that many strings, all kept as written.
 				ushort count = reader.ReadWord();
 				System.Collections.ArrayList	list = new System.Collections.ArrayList();
+				list.Add(count);
 				for(int n = 0; n < count; n++)
 				{
 					list.Add(reader.ReadString());
