@@ -156,8 +156,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public int GradientVariant;
 
 		/// <summary>
-		/// Divides each bound in twips by 32768 to form the scale step, then chains the style rotation after
-		/// it, so scaling comes before rotation.
+		/// Divides each bound in twips by 32768 to form the scale step, then chains the style
+		/// rotation after it, so scaling comes before rotation.
 		/// </summary>
 		public Matrix GetMatrix(ShapeInfo shape)
 		{
