@@ -543,6 +543,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MorphEndEdgesCarryNoStyleIndices()
+		{
+			DefineMorphShape morph = new DefineMorphShape();
+			MorphSolidFillStyle solid = new MorphSolidFillStyle(Color.Red, Color.Blue);
+			morph.FillStyles.Add(solid);
+			morph.StartShape = new Shape();
+			morph.StartShape.Records.Add(new ShapeRecordChange(new Point(0, 0), solid));
+			morph.StartShape.Records.Add(new ShapeRecordStraight(100, 0));
+			morph.EndShape = new Shape();
+			morph.EndShape.Records.Add(new ShapeRecordChange(new Point(0, 50), solid));
+			morph.EndShape.Records.Add(new ShapeRecordStraight(0, 200));
+
+			// Skip to EndEdges as a player does: short tag header, ID, both bounds, the offset.
+			BitStreamReader reader = new BitStreamReader(new MemoryStream(WriteTags(morph)));
+			reader.ReadDWord();
+			SwfUtility.ReadRect(reader);
+			reader.Align();
+			SwfUtility.ReadRect(reader);
+			reader.Align();
+			for (uint skip = reader.ReadDWord(); skip > 0; skip--)
+				reader.ReadByte();
+			// NumFillBits = NumLineBits = 0, and the records read with no style indices.
+			Assert.Equal(0ul, reader.ReadBits(8));
+			reader.Context["fillBits"] = 0;
+			reader.Context["lineBits"] = 0;
+			ShapeRecordCollection end = new ShapeRecordCollection();
+			reader.Read(end);
+			Assert.Equal(new Point(0, 50), ((ShapeRecordChange)end[0]).MoveTo);
+			Assert.Equal(new Size(0, 200), ((ShapeRecordStraight)end[1]).Offset);
+			Assert.IsType<ShapeRecordEnd>(end[2]);
+		}
+
+		[Fact]
 		public void ControlDisplayAndActionTagsReadBack()
 		{
 			ExportAssets export = new ExportAssets();

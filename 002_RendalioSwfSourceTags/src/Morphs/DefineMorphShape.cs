@@ -1,7 +1,8 @@
 /*
  * Writes and reads a morph definition that pairs a start shape with an end shape, both sharing one
  * set of morph fill and line styles. WriteContent writes the character ID, the union of both
- * shapes' bounds twice, a byte length, the styles with the start shape, and finally the end shape.
+ * shapes' bounds twice, a byte length, the styles with the start shape, and finally the end shape
+ * without style information.
  * The start block is first written into a memory buffer so its length is known before it is
  * output. ReadContent reads the same fields in the same order.
  */
@@ -90,11 +91,14 @@ namespace Rendalio.SwfSource.Tags.Morphs
 			stream.Align();
 			stream.Stream.Write(data, 0, data.Length);
 
-			// The main writer's context gets the same style collections before the end shape is
-			// written, so both shapes see the same styles.
+			// EndEdges carry no style information: their header gives both index widths as 0, so
+			// their style-change records write no style indices.
 			stream.Context["fillStyles"] = _fillStyles;
 			stream.Context["lineStyles"] = _lineStyles;
-			stream.Write(_shapeEnd);
+			stream.WriteBits(0u, 8);
+			stream.Context["fillBits"] = 0;
+			stream.Context["lineBits"] = 0;
+			stream.Write(_shapeEnd.Records);
 		}
 
 		protected override void ReadContent(BitStreamReader stream) {
