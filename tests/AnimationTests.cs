@@ -455,6 +455,20 @@ namespace Tests
 			Assert.Equal(32001, mask.Depth);
 			Assert.Null(Named(Movie("PresPro/ActivePresentation/Slides/Slide[@Name='Viewer']/Tags/Tag|Value", "SpecialSlide=Load"), "MaskMC"));
 		}
+
+		[Fact]
+		public void AnExitShowsItsShapeUntilItsSetHidesIt()
+		{
+			// The box's wipe as an exit whose set hides the box a second after the click step.
+			string box = "//Effect[@Shape='Box 2']";
+			ArrayList tags = Movie(box + "|Exit", "-1", box + "/Behavior/SetEffect|To", "hidden", box + "/Behavior/Timing|Duration", "1", box + "/Behavior/FilterEffect|Reveal", "0");
+			ArrayList placements = AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 5);
+			// At its centre from frame 0, off the stage once the set lands at 7 + 12.
+			foreach (object[] placement in placements)
+				if (placement[1] is PlaceObject2 && ((PlaceObject2)placement[1]).Matrix != null)
+					Assert.Equal((int)placement[0] < 7 + 12 ? (60 + 100) * 20 : 30000, X(placement));
+			Assert.Equal(30000, X(placements[placements.Count - 1]));
+		}
 		#endregion
 	}
 
@@ -844,7 +858,7 @@ namespace Tests
 			AnimatedObject piece = Piece(100, 50, 40, 20);
 			AnimationTable table = new AnimationTable();
 
-			// A set lands when its behavior ends; hiding also hides from frame 0.
+			// A set lands when its behavior ends; a hiding set leaves its shape shown until then.
 			SetEffect opacity = new SetEffect();
 			opacity.PropertyInt = (int)MsoAnimProperty.Opacity;
 			opacity._To = "0.5";
@@ -854,8 +868,7 @@ namespace Tests
 			hide.PropertyInt = (int)MsoAnimProperty.Visibility;
 			hide._to = "hidden";
 			hide.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(0.5), table, piece, 10);
-			Assert.Equal(0, Nth(table, piece, 1).StartTime);
-			Assert.Equal(16, Nth(table, piece, 2).StartTime);
+			Assert.Equal(16, Only(table, piece, "Visibility").StartTime);
 
 			// Colour 73 darkens; other colour effects tween each channel from the fill.
 			ColorEffect darken = new ColorEffect();

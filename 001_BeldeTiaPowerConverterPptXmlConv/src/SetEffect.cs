@@ -236,10 +236,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				case MsoAnimProperty.Visibility:
 					// to may be something like hidden, inherit, visible
 					dValue=PropertyEvaluator.GetValue(shape,To);
-					// An entry at frame 0 sets the shape's visibility to 0 from the start, before
-					// the step at startFrame.
-					a=new Animation("Visibility",0,0,0,1,false);
-					t.Insert(shape,a);
+					// A set that shows the shape (an entrance) hides it from frame 0, before the step
+					// at startFrame; a shape that a set hides stays visible until then.
+					if(dValue!=0)
+						t.Insert(shape,new Animation("Visibility",0,0,0,1,false));
 					a=new Animation("Visibility",(int)dValue,(int)dValue,startFrame,1,false);
 					// For a flash-once exit the shown state is placed after the offset, and a hide
 					// entry then takes its place, so it is shifted by the code below.
