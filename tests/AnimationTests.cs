@@ -13,6 +13,7 @@ using Rendalio.SwfSource.Tags.Control;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Morphs;
 using Rendalio.SwfSource.Tags.Movie;
+using Rendalio.SwfSource.Tags.Shapes;
 using Xunit;
 
 namespace Tests
@@ -454,6 +455,28 @@ namespace Tests
 			PlaceObject2 mask = Named(Movie(), "MaskMC");
 			Assert.Equal(32001, mask.Depth);
 			Assert.Null(Named(Movie("PresPro/ActivePresentation/Slides/Slide[@Name='Viewer']/Tags/Tag|Value", "SpecialSlide=Load"), "MaskMC"));
+		}
+
+		[Theory]
+		[InlineData(MsoFilterType.Circle, MsoFilterSubType.In)]
+		[InlineData(MsoFilterType.Circle, MsoFilterSubType.Out)]
+		[InlineData(MsoFilterType.Diamond, MsoFilterSubType.In)]
+		[InlineData(MsoFilterType.Diamond, MsoFilterSubType.Out)]
+		public void CircleAndDiamondEntrancesRevealTheirShape(MsoFilterType type, MsoFilterSubType subtype)
+		{
+			string filter = "//Effect[@Shape='Box 2']/Behavior/FilterEffect|";
+			ArrayList tags = Movie(filter + "Type", ((int)type).ToString(), filter + "Subtype", ((int)subtype).ToString());
+			ArrayList mask = AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4);
+			PlaceObject2 first = (PlaceObject2)((object[])mask[1])[1];
+			DefineMorphShape morph = (DefineMorphShape)Character(tags, first.CharacterID);
+
+			// In: the box with a hole over it (ratio 0) that closes to a dot (65535). Out: a dot
+			// (65535) that grows past the box (0), no box path in the start outline.
+			bool hole = subtype == MsoFilterSubType.In;
+			Point corner = new Point(-200 * 20 / 2, -100 * 20 / 2);
+			Assert.Equal(hole ? 0 : 65535, first.Ratio);
+			Assert.Equal(hole, ((ShapeRecordChange)morph.StartShape.Records[0]).MoveTo == corner);
+			Assert.Equal(hole, ((ShapeRecordChange)morph.EndShape.Records[0]).MoveTo == corner);
 		}
 
 		[Fact]

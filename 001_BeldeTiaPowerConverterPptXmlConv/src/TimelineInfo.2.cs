@@ -543,12 +543,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 											circleMorph.FillStyles.Add(fillMorph);
 											circleMorph.CharacterID = (ushort)ConversionContext.Current.GetNextID();
 
-											// This branch is taken for an Out subtype with reveal,
-											// or for any other subtype when hiding. The start is
-											// the bound rectangle plus a large ellipse, and the
-											// end is the same rectangle plus a tiny ellipse,
-											// giving 14 records on each side.
-											if (behavior.FilterEffect.SubType == MsoFilterSubType.Out && reveal == true || behavior.FilterEffect.SubType != MsoFilterSubType.Out && reveal == false) { // BoxIn, BoxOut
+											// This branch is taken for any subtype but Out with
+											// reveal, or for Out when hiding. The start is the
+											// bound rectangle plus a large ellipse, and the end is
+											// the same rectangle plus a tiny ellipse, giving 14
+											// records on each side.
+											if (behavior.FilterEffect.SubType != MsoFilterSubType.Out && reveal == true || behavior.FilterEffect.SubType == MsoFilterSubType.Out && reveal == false) { // BoxIn, BoxOut
 												// Traced through the eight curves, the x and y steps
 												// each sum to zero. The outline reaches .8535 of
 												// outerX left of its first point and .1465 of it
@@ -603,21 +603,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 												circleMorph.EndShape.Records.Add(new ShapeRecordCurved(new Size(0, (int)(oneSixthDown * outerY)), new Size((int)(-oneSixth * outerX), (int)(oneSixth * outerY))));
 											}
 											else {
-												// In the other case the start is the same rectangle
-												// and large ellipse. The end drops the rectangle and
-												// keeps only an ellipse with fixed size 20 by 20,
-												// whose left and top edges sit on the box centre.
+												// In the other case the start is the large ellipse
+												// alone, and the end an ellipse with fixed size 20
+												// by 20, whose left and top edges sit on the box
+												// centre.
 												int outerX = bound.Width * 2, outerY = bound.Height * 2;
 
 												// Define start shape (just an oval)
 												circleMorph.StartShape = new Shape();
-												circleMorph.StartShape.Records.Add(new ShapeRecordChange(new Point(bound.Left, bound.Top), fillMorph));
-												circleMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, bound.Height)));
-												circleMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(bound.Width, 0)));
-												circleMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -bound.Height)));
-												circleMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width, 0)));
-
-												// Start shape 2
 												circleMorph.StartShape.Records.Add(new ShapeRecordChange(new Point((int)(bound.Left - bound.Width / 2 + fiveSixths * outerX), (int)(bound.Top - bound.Height / 2 + fiveSixths * outerY)), fillMorph));
 												circleMorph.StartShape.Records.Add(new ShapeRecordCurved(new Size((int)(-oneSixth * outerX), (int)(oneSixth * outerY)), new Size((int)(-oneSixthDown * outerX), 0)));
 												circleMorph.StartShape.Records.Add(new ShapeRecordCurved(new Size((int)(-oneSixthDown * outerX), 0), new Size((int)(-oneSixth * outerX), (int)(-oneSixth * outerY))));
@@ -653,10 +646,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 											diamondMorph.CharacterID = (ushort)ConversionContext.Current.GetNextID();
 											diamondMorph.FillStyles.Add(fillMorph);
 
-											// Both halves of this test check SubType == Out, so
-											// the Out layout is used whatever reveal is. Every
-											// other subtype takes the else branch.
-											if (behavior.FilterEffect.SubType == MsoFilterSubType.Out && reveal == true || behavior.FilterEffect.SubType == MsoFilterSubType.Out && reveal == false) { // Diamond Out
+											// As for the Circle: any subtype but Out with reveal,
+											// or Out when hiding, takes the box with a diamond
+											// hole; every other case the diamond alone.
+											if (behavior.FilterEffect.SubType != MsoFilterSubType.Out && reveal == true || behavior.FilterEffect.SubType == MsoFilterSubType.Out && reveal == false) {
 												// Define start shape (just the box)
 												diamondMorph.StartShape = new Shape();
 												diamondMorph.StartShape.Records.Add(new ShapeRecordChange(new Point(bound.Left, bound.Top), fillMorph));
