@@ -480,6 +480,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WordsShowOnlyAtTheirFade()
+		{
+			ArrayList tags = Movie();
+			DefineSprite slide = Content(tags, (DefineSprite)Slides(tags)[0]);
+
+			// Each word of "Word by word" (depths 19, 21, 23) is off the stage from frame 0 until
+			// its fade: 0.5 s after the second click step, then a word every 3 frames.
+			Assert.Equal(29, FrameOf(slide, "sequence_1"));
+			for (int word = 0; word < 3; word++)
+			{
+				ArrayList placements = AtDepth(slide, 19 + 2 * word);
+				Assert.Equal(new int[] { 0, 30000 }, new int[] { (int)((object[])placements[1])[0], X(placements[1]) });
+				int shown = -1;
+				foreach (object[] placement in placements)
+					if (shown < 0 && (int)placement[0] > 0 && ((PlaceObject2)placement[1]).Matrix != null)
+						shown = (int)placement[0];
+				Assert.Equal(29 + 6 + 3 * word, shown);
+			}
+		}
+
+		[Fact]
 		public void AnExitShowsItsShapeUntilItsSetHidesIt()
 		{
 			// The box's wipe as an exit whose set hides the box a second after the click step.
