@@ -13,6 +13,7 @@ using Rendalio.SwfSource.Tags.Control;
 using Rendalio.SwfSource.Tags.Display;
 using Rendalio.SwfSource.Tags.Morphs;
 using Rendalio.SwfSource.Tags.Movie;
+using Rendalio.SwfSource.Tags.Shapes;
 using Xunit;
 
 namespace Tests
@@ -478,6 +479,63 @@ namespace Tests
 			Assert.Equal(32001, mask.Depth);
 			Assert.Null(Named(Movie("PresPro/ActivePresentation/Slides/Slide[@Name='Viewer']/Tags/Tag|Value", "SpecialSlide=Load"), "MaskMC"));
 		}
+
+		[Theory]
+		[InlineData(MsoFilterType.Circle, MsoFilterSubType.In)]
+		[InlineData(MsoFilterType.Circle, MsoFilterSubType.Out)]
+		[InlineData(MsoFilterType.Diamond, MsoFilterSubType.In)]
+		[InlineData(MsoFilterType.Diamond, MsoFilterSubType.Out)]
+		public void CircleAndDiamondEntrancesRevealTheirShape(MsoFilterType type, MsoFilterSubType subtype)
+		{
+			string filter = "//Effect[@Shape='Box 2']/Behavior/FilterEffect|";
+			ArrayList tags = Movie(filter + "Type", ((int)type).ToString(), filter + "Subtype", ((int)subtype).ToString());
+			ArrayList mask = AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4);
+			PlaceObject2 first = (PlaceObject2)((object[])mask[1])[1];
+			DefineMorphShape morph = (DefineMorphShape)Character(tags, first.CharacterID);
+
+			// In: the box with a hole over it (ratio 0) that closes to a dot (65535). Out: a dot
+			// (65535) that grows past the box (0), no box path in the start outline.
+			bool hole = subtype == MsoFilterSubType.In;
+			Point corner = new Point(-200 * 20 / 2, -100 * 20 / 2);
+			Assert.Equal(hole ? 0 : 65535, first.Ratio);
+			Assert.Equal(hole, ((ShapeRecordChange)morph.StartShape.Records[0]).MoveTo == corner);
+			Assert.Equal(hole, ((ShapeRecordChange)morph.EndShape.Records[0]).MoveTo == corner);
+		}
+
+		[Fact]
+		public void WordsShowOnlyAtTheirFade()
+		{
+			ArrayList tags = Movie();
+			DefineSprite slide = Content(tags, (DefineSprite)Slides(tags)[0]);
+
+			// Each word of "Word by word" (depths 19, 21, 23) is off the stage from frame 0 until
+			// its fade: 0.5 s after the second click step, then a word every 3 frames.
+			Assert.Equal(29, FrameOf(slide, "sequence_1"));
+			for (int word = 0; word < 3; word++)
+			{
+				ArrayList placements = AtDepth(slide, 19 + 2 * word);
+				Assert.Equal(new int[] { 0, 30000 }, new int[] { (int)((object[])placements[1])[0], X(placements[1]) });
+				int shown = -1;
+				foreach (object[] placement in placements)
+					if (shown < 0 && (int)placement[0] > 0 && ((PlaceObject2)placement[1]).Matrix != null)
+						shown = (int)placement[0];
+				Assert.Equal(29 + 6 + 3 * word, shown);
+			}
+		}
+
+		[Fact]
+		public void AnExitShowsItsShapeUntilItsSetHidesIt()
+		{
+			// The box's wipe as an exit whose set hides the box a second after the click step.
+			string box = "//Effect[@Shape='Box 2']";
+			ArrayList tags = Movie(box + "|Exit", "-1", box + "/Behavior/SetEffect|To", "hidden", box + "/Behavior/Timing|Duration", "1", box + "/Behavior/FilterEffect|Reveal", "0");
+			ArrayList placements = AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 5);
+			// At its centre from frame 0, off the stage once the set lands at 7 + 12.
+			foreach (object[] placement in placements)
+				if (placement[1] is PlaceObject2 && ((PlaceObject2)placement[1]).Matrix != null)
+					Assert.Equal((int)placement[0] < 7 + 12 ? (60 + 100) * 20 : 30000, X(placement));
+			Assert.Equal(30000, X(placements[placements.Count - 1]));
+		}
 		#endregion
 	}
 
@@ -867,7 +925,7 @@ namespace Tests
 			AnimatedObject piece = Piece(100, 50, 40, 20);
 			AnimationTable table = new AnimationTable();
 
-			// A set lands when its behavior ends; hiding also hides from frame 0.
+			// A set lands when its behavior ends; a hiding set leaves its shape shown until then.
 			SetEffect opacity = new SetEffect();
 			opacity.PropertyInt = (int)MsoAnimProperty.Opacity;
 			opacity._To = "0.5";
@@ -877,8 +935,7 @@ namespace Tests
 			hide.PropertyInt = (int)MsoAnimProperty.Visibility;
 			hide._to = "hidden";
 			hide.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(0.5), table, piece, 10);
-			Assert.Equal(0, Nth(table, piece, 1).StartTime);
-			Assert.Equal(16, Nth(table, piece, 2).StartTime);
+			Assert.Equal(16, Only(table, piece, "Visibility").StartTime);
 
 			// Colour 73 darkens; other colour effects tween each channel from the fill.
 			ColorEffect darken = new ColorEffect();
