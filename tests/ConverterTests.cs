@@ -35,7 +35,8 @@ namespace Tests
 		/// <summary>
 		/// Copies examples/name into a new folder laid out like the repository, runs the program
 		/// there with the given changes, and returns the example folder. A change names an
-		/// attribute of ConversionOptions, or "XPath|Attribute", followed by its value.
+		/// attribute of ConversionOptions, or "XPath|Attribute", followed by its value; "XPath|"
+		/// appends the value to that element as XML.
 		/// </summary>
 		public static string Run(string name, params string[] options)
 		{
@@ -51,7 +52,10 @@ namespace Tests
 			{
 				string[] target = options[i].Split('|');
 				XmlElement element = (XmlElement)doc.SelectSingleNode(target.Length == 1 ? "PresPro/ConversionOptions" : target[0]);
-				element.SetAttribute(target[target.Length - 1], options[i + 1]);
+				if (target[target.Length - 1] == "")
+					element.InnerXml += options[i + 1];
+				else
+					element.SetAttribute(target[target.Length - 1], options[i + 1]);
 			}
 			doc.Save(Path.Combine(folder, "ppt.xml"));
 
@@ -169,6 +173,24 @@ namespace Tests
 			Assert.Contains("|SlideClass|GetMember|MovieClip|GetVariable|Extends|", script);
 			// removeMovieClip is called with its argument count, 0.
 			Assert.DoesNotMatch(@"\|(?!0\|)[^|]*\|this\|GetVariable\|SlideMC(Next)?\|GetMember\|removeMovieClip\|", script);
+		}
+
+		[Fact]
+		public void GroupRestsVisibleAtItsCentre()
+		{
+			// A group head with no fill and two rectangles, 60,300 to 260,400 together.
+			string rectangle = "<Shape Name='{0}' Type='1' AutoShapeType='1' Left='{1}' Top='300' Width='100' Height='100'{2}><Fill Type='1' Visible='-1' Transparency='0'><ForeColor Type='1' RGB='{3}' /></Fill></Shape>";
+			string folder = Conversion.Run("basic", "PresPro/ActivePresentation/Slides/Slide[1]/Shapes|",
+				"<Shape Name='Group 4' Type='6' Left='60' Top='300' Width='200' Height='100' WasGrouped='-1'><Tags><Tag Name='PRESPRO' Value='SpecialShape=Group' /></Tags></Shape>"
+				+ string.Format(rectangle, "Rectangle 5", 60, "", 65280) + string.Format(rectangle, "Rectangle 6", 160, " EndOfGroup='-1'", 16711680));
+
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(folder, "basic.swf"), out header);
+			PlaceObject2 group = null;
+			foreach (object tag in tags)
+				if (tag is PlaceObject2 && ((PlaceObject2)tag).Matrix != null && ((PlaceObject2)tag).Matrix.Translation == new System.Drawing.Point(160 * 20, 350 * 20))
+					group = (PlaceObject2)tag;
+			Assert.Equal(255, group.ColorTransform.Multiply.A);
 		}
 
 		[Fact]

@@ -27,8 +27,8 @@ public partial class PptXmlConverter : IPptXmlConverter
 {
 /// <summary>
 /// Returns the depth after the last one used. skipSpecialShapes drops non-group special shapes, and
-/// posTopLeft shifts placements by half the shape's size. initiallyVisible false zeroes a group's
-/// alpha and is otherwise passed to GetRestingPlacement. grouping marks a call made for a group's
+/// posTopLeft shifts placements by half the shape's size. initiallyVisible is passed to
+/// GetRestingPlacement. grouping marks a call made for a group's
 /// child, and parentSprite, when set, receives that child's hyperlink buttons instead of sprite.
 /// </summary>
 private ushort WriteShape(BitStreamWriter writer, DefineSprite sprite, ShapeInfo shape, XmlDocument data, ushort currentDepth, out ushort[] idsOut, out ushort[] depthsOut, bool skipSpecialShapes, bool posTopLeft, bool initiallyVisible, bool grouping, DefineSprite parentSprite)
@@ -122,18 +122,10 @@ groupPlacement.Matrix.Translation = new Point(
 shape.Bounds.Left * 20 + shape.Bounds.Width * 10,
 shape.Bounds.Top * 20 + shape.Bounds.Height * 10);
 
-// Hidden groups start with an alpha multiplier of 0. Visible groups take the fill transparency as
-// alpha, and RGB stays at 255 so colours are unchanged.
-if (!initiallyVisible)
-{
-groupPlacement.ColorTransform = new ColorTransformWithAlpha();
-(groupPlacement.ColorTransform as ColorTransformWithAlpha).Multiply = TransformColor.FromArgb(0, 255, 255, 255);
-}
-else
-{
+// A group takes the fill transparency as alpha, as a single shape does, and RGB stays at 255 so
+// colours are unchanged. Hiding a group until its entrance is left to the timeline.
 groupPlacement.ColorTransform = new ColorTransformWithAlpha();
 (groupPlacement.ColorTransform as ColorTransformWithAlpha).Multiply = TransformColor.FromArgb(shape.FillInfo.Transparency, 255, 255, 255);
-}
 
 sprite.Tags.Add(groupPlacement);
 
