@@ -116,8 +116,13 @@ namespace Tests
 			Assert.Single(OfType(sound, typeof(SoundStreamHead)));
 			Assert.NotEmpty(OfType(sound, typeof(SoundStreamBlock)));
 
-			// The preloader fetches it as _root.audioMC_0, and the slide's sprite plays it.
+			// The preloader fetches it as _root.audioMC_0 from MediaRoot, kept in register 3 also
+			// without external slides, and stops at the last audio.
 			Has(Pushed(tags, null), "tone.swf");
+			string preloader = Conversion.Script(SpritePushing(tags, "audioToPreload").Tags);
+			Assert.Contains("|_root|GetVariable|MediaRoot|GetMember|StoreRegister|PopStack|", preloader);
+			Assert.Contains("|_root|GetVariable|audioToPreload|GetMember|1|Less2|Not|If|", preloader);
+			// The slide's sprite plays it.
 			DefineSprite start = SpritePushing(tags, "audioMC_0");
 			Has(Pushed(tags, start), "gotoAndPlay");
 			Assert.True(Placed(tags, start.CharacterID));
@@ -196,6 +201,14 @@ namespace Tests
 				Assert.IsType<DoAction>(slide[0]);
 				Assert.Equal(i == 0 ? 1 : 0, OfType(slide, typeof(SoundStreamHead)).Count);
 			}
+
+			// The stream sprite sits on slide 0's own root, its control clip's parent.
+			ArrayList slide0 = Tags(folder, "slide0.swf");
+			DefineSprite stream = SpritePushing(slide0, "startSlide");
+			foreach (DefineSprite sprite in OfType(slide0, typeof(DefineSprite)))
+				Assert.False(Placed(new ArrayList(sprite.Tags), stream.CharacterID));
+			Assert.True(Placed(slide0, stream.CharacterID));
+			Assert.Contains("|2|1|this|GetVariable|_parent|GetMember|audioMC_" + stream.CharacterID + "|GetMember|gotoAndPlay|", Conversion.Script(slide0));
 		}
 
 		[Theory]

@@ -123,20 +123,20 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			DoAction doAction = new DoAction();
 			byteCodeGenerator = doAction.GetActionBuilder().GetByteCodeGenerator();
 
+			// Keep the media root in register 3
+			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
+			byteCodeGenerator.Emit(ActionCode.GetVariable);
+			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "MediaRoot");
+			byteCodeGenerator.Emit(ActionCode.GetMember);
+			// StoreRegister leaves the value on the stack, hence the Pop. Register 3 is read
+			// back below when building both the slide and the audio URLs.
+			byteCodeGenerator.Emit(ActionCode.StoreRegister, (byte)3);
+			byteCodeGenerator.Emit(ActionCode.Pop);
+
 			// With ExternalSlides off, no slide request code is emitted and only the audio part
 			// below follows.
 			if (ConversionContext.Current.ConversionOptions.ExternalSlides)
 			{
-				// Keep the media root in register 3
-				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
-				byteCodeGenerator.Emit(ActionCode.GetVariable);
-				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "MediaRoot");
-				byteCodeGenerator.Emit(ActionCode.GetMember);
-				// StoreRegister leaves the value on the stack, hence the Pop. Register 3 is read
-				// back below when building both the slide and the audio URLs.
-				byteCodeGenerator.Emit(ActionCode.StoreRegister, (byte)3);
-				byteCodeGenerator.Emit(ActionCode.Pop);
-
 				// Restart preloading when the media root has changed
 				byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
 				// On the first pass oldMediaRoot is undefined, so if MediaRoot is set the two
@@ -375,15 +375,15 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
 			byteCodeGenerator.Emit(ActionCode.SetMember);
 
-			// The inner check compares audioToPreload with AudioFiles.Count, written in as a
+			// The inner block runs while audioToPreload < AudioFiles.Count, written in as a
 			// constant. This is the same count as the _root.audios array built by the init script.
-			byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, 0);
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
 			byteCodeGenerator.Emit(ActionCode.GetVariable);
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "audioToPreload");
 			byteCodeGenerator.Emit(ActionCode.GetMember);
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, ConversionContext.Current.AudioFiles.Count);
-			byteCodeGenerator.Emit(ActionCode.Greater);
+			byteCodeGenerator.Emit(ActionCode.Less2);
+			byteCodeGenerator.Emit(ActionCode.Not);
 			byteCodeGenerator.BeginIfBlock();
 			// Create the clip for the next audio
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");

@@ -159,26 +159,21 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
             // The control sprite's single frame calls gotoAndPlay(2) on audioMC_<id>. The argument
             // is pushed first, then the argument count 1, then the target object and the method
-            // name. The target is reached four _parent steps up from the control clip, so the
-            // control clip must sit exactly that deep below the timeline where the stream sprite
-            // was placed.
+            // name. The control clip sits on the slide's content clip. The stream sprite sits on
+            // the main timeline, four _parent steps up, or with external slides on the slide
+            // movie's own root, which is that content clip, one step up.
+            int parentSteps = ConversionContext.Current.ConversionOptions.ExternalSlides ? 1 : 4;
             DoAction asBuilder = new DoAction();
             dag = asBuilder.GetActionBuilder().GetByteCodeGenerator();
             dag.Emit(ActionCode.Push, PushType.Integer, 2);
             dag.Emit(ActionCode.Push, PushType.Integer, 1);
             dag.Emit(ActionCode.Push, PushType.String, "this");
             dag.Emit(ActionCode.GetVariable);
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
+            for (int step = 0; step < parentSteps; step++)
+            {
+                dag.Emit(ActionCode.Push, PushType.String, "_parent");
+                dag.Emit(ActionCode.GetMember);
+            }
 
             dag.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
             dag.Emit(ActionCode.GetMember);
@@ -195,17 +190,11 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // flag to false.
             dag.Emit(ActionCode.Push, PushType.String, "this");
             dag.Emit(ActionCode.GetVariable);
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
-
-            dag.Emit(ActionCode.Push, PushType.String, "_parent");
-            dag.Emit(ActionCode.GetMember);
+            for (int step = 0; step < parentSteps; step++)
+            {
+                dag.Emit(ActionCode.Push, PushType.String, "_parent");
+                dag.Emit(ActionCode.GetMember);
+            }
 
             dag.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
             dag.Emit(ActionCode.GetMember);
