@@ -18,7 +18,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public bool Placed
 		{
 			get { return _placed; }
-			set { _placed=true; }
+			set { _placed=value; }
 		}
 		bool _placed = false;
 
