@@ -134,7 +134,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 								// First is true only on the frame where the animation's window
 								// opens, which is its StartTime.
 								ee.First = !animation.AppliesToTime(i - 1);
-								ee.Last = !animation.AppliesToTime(i - 2);
+								ee.Last = !animation.AppliesToTime(i + 1);
 								ee.Parameters = parameters;
 								ee.ClipActions = animation.ClipActions;
 
