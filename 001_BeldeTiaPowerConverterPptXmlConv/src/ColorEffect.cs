@@ -71,7 +71,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 if (unitEffect == TextUnitEffect.ByLetter)
                 {
                     if (effect.EffectInformation.AnimateBackground)
-                        delayFrames += (int)(textFrames + behavior.Timing.TriggerDelayTime * ConversionContext.Current.ConversionOptions.FrameRate);
+                        delayFrames += (int)textFrames;
 
                     delayFrames += (int)Math.Ceiling(textFrames * ((TextGroupMapping)ConversionContext.Current.TextGroupMappings[ConversionContext.Current.Masks[shape.ID]]).Letter * effect.IterateInterval);
                 }
