@@ -1090,7 +1090,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     // totalDuration 60 with a 300-unit segment out of 400 gives 45, and the
                     // remaining 100-unit segment gets 15. Truncation can leave the sum a few
                     // frames short of totalDuration.
-                    duration = totalDuration * dist / length;
+                    duration = length > 0 ? totalDuration * dist / length : 0;
 
                     // A segment whose share rounds to 0 inserts nothing, but lastX and lastY still
                     // advance, so the next segment starts from its end.
@@ -1147,7 +1147,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     dist += (int)Math.Sqrt(xDiff3 * xDiff3 + yDiff3 * yDiff3);
                     // Curve timing uses the same control-polygon length as the first pass, so its
                     // share is measured against the same total.
-                    duration = totalDuration * dist / length;
+                    duration = length > 0 ? totalDuration * dist / length : 0;
                     if (duration > 0)
                     {
                         animAlpha = new Animation();
