@@ -33,7 +33,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 			processStartInfo.UseShellExecute = false;	
 			
-			Process process = Process.Start(processStartInfo);
+			using (Process process = Process.Start(processStartInfo))
+			{
 			// Blocks without a timeout; a nonzero exit code throws with the command line in the
 			// message, separated by <br> tags.
 			process.WaitForExit();
@@ -41,6 +42,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				throw new Exception("Error encoding Flv: "+ process.ExitCode.ToString() 
 					+"<br>Process FileName: "+processStartInfo.FileName
 					+"<br>Process Arguments: "+processStartInfo.Arguments);
+			}
 		}
 	}
 }
