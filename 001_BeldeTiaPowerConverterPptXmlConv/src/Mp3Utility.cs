@@ -13,10 +13,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			startInfo.CreateNoWindow = true;
 			startInfo.WindowStyle = ProcessWindowStyle.Hidden;
 			startInfo.UseShellExecute = false;
-			Process process = Process.Start(startInfo);
-			process.WaitForExit();
-			if (process.ExitCode != 0)
-				throw new Exception(string.Format("Error encoding MP3: {0}", process.ExitCode.ToString()));
+			using (Process process = Process.Start(startInfo))
+			{
+				process.WaitForExit();
+				if (process.ExitCode != 0)
+					throw new Exception(string.Format("Error encoding MP3: {0}", process.ExitCode.ToString()));
+			}
 		}
 	}
 }
