@@ -759,7 +759,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
         /// <summary>
         /// Builds the placement from GetMatrix and then negates the scale axes for the flip flags,
-        /// whatever rotate is and whatever the shape type.
+        /// unless GetMatrix already applied them (rotate true for a shape that is not a line). There
+        /// the turn's term of the mirrored axis is negated too, so the shape is mirrored, then turned.
         /// </summary>
         public Rendalio.SwfSource.Tags.Display.PlaceObject2 GetRestingPlacement(bool rotate, bool initiallyVisible)
         {
@@ -774,10 +775,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 po.ColorTransform.Multiply = Rendalio.SwfSource.TransformColor.FromArgb(0, 256, 256, 256);
             }
             po.Matrix = GetMatrix(rotate);
-            if (HorizontalFlip)
+            if (HorizontalFlip && (!rotate || ShapeType == MsoShapeType.Line))
                 po.Matrix.Scale = new PointF(-po.Matrix.Scale.X, po.Matrix.Scale.Y);
-            if (VerticalFlip)
+            else if (HorizontalFlip)
+                po.Matrix.Rotation = new PointF(-po.Matrix.Rotation.X, po.Matrix.Rotation.Y);
+            if (VerticalFlip && (!rotate || ShapeType == MsoShapeType.Line))
                 po.Matrix.Scale = new PointF(po.Matrix.Scale.X, -po.Matrix.Scale.Y);
+            else if (VerticalFlip)
+                po.Matrix.Rotation = new PointF(po.Matrix.Rotation.X, -po.Matrix.Rotation.Y);
             return po;
         }
     }
