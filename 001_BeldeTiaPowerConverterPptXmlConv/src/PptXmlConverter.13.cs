@@ -149,8 +149,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     true, f);
             }
                               
-            writer.Write(dt);
             writer.Write(df);
+            writer.Write(dt);
 
             // Depth 3 is the highest depth in the sprite, so the caption is drawn over the bar.
             PlaceObject po5 = new PlaceObject(dt.CharacterID, 3);
@@ -294,6 +294,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 bpreloader.Emit(ActionCode.Push, PushType.String, "PresentationMC");
                 bpreloader.Emit(ActionCode.GetMember);
                 bpreloader.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+                bpreloader.Emit(ActionCode.CallMethod);
 
                 bpreloader.Emit(ActionCode.Push, PushType.Integer, 0);
                 bpreloader.Emit(ActionCode.Push, PushType.Integer, 1);
@@ -306,6 +307,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 bpreloader.Emit(ActionCode.Push, PushType.String, "SlideMC");
                 bpreloader.Emit(ActionCode.GetMember);
                 bpreloader.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+                bpreloader.Emit(ActionCode.CallMethod);
                 bpreloader.EndIfBlock();
 
                 // The guard is register 3 itself, while the first block was guarded by its
@@ -463,7 +465,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     bpreloader.Emit(ActionCode.GetVariable);
                     bpreloader.Emit(ActionCode.Push, PushType.String, "preloaderCache");
                     bpreloader.Emit(ActionCode.GetMember);
-                    bpreloader.Emit(ActionCode.Push, PushType.String, "Slide"+iSlide.ToString());
+                    bpreloader.Emit(ActionCode.Push, PushType.String, "slide"+iSlide.ToString());
                     bpreloader.Emit(ActionCode.GetMember);
                     bpreloader.Emit(ActionCode.Push, PushType.String, "getBytesTotal");
                     bpreloader.Emit(ActionCode.CallMethod);
@@ -631,7 +633,6 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 bpreloader.Emit(ActionCode.Decrement);
                 bpreloader.Emit(ActionCode.Decrement);
                 bpreloader.Emit(ActionCode.Greater);
-                bpreloader.Emit(ActionCode.Not);
                 bpreloader.Emit(ActionCode.And);
                 bpreloader.Emit(ActionCode.Not);
 
