@@ -451,6 +451,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			records.Add(new ComplexActionRecord(ActionCode.Push, PushType.String, "PreviousSlide"));
 			records.Add(new SimpleActionRecord(ActionCode.CallMethod));
 			records.Add(new SimpleActionRecord(ActionCode.Pop));
+			records.Add(new ComplexActionRecord(ActionCode.Push, PushType.Null));
+			records.Add(new SimpleActionRecord(ActionCode.Return));
 			codeSize = 0;
 			foreach (ActionRecord record in records) {
 				codeSize += ActionRecord.GetHeaderLength(record.Code);
