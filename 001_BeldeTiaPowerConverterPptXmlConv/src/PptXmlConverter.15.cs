@@ -219,7 +219,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// Builds !((indexOf != -1) && (playing != 0)) from the name in register 0, so the
 			// block below runs only for audioMC names whose playing value is not 0.
 			actionGenerator.Emit( ActionCode.Not );
+			actionGenerator.Emit( ActionCode.Push, PushType.String, "_root" );
+			actionGenerator.Emit( ActionCode.GetVariable );
 			actionGenerator.Emit( ActionCode.Push, PushType.Register, (byte)0 );
+			actionGenerator.Emit( ActionCode.GetMember );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "playing" );
 			actionGenerator.Emit( ActionCode.GetMember );
 			actionGenerator.Emit( ActionCode.Push, PushType.Integer, 0 );
@@ -713,13 +716,15 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "PlayExitTransition" );
 			actionGenerator.Emit( ActionCode.CallMethod );
 			actionGenerator.Emit( ActionCode.Pop );
-			// lastViewedSlide is taken before currentSlide changes. It is read with GetVariable on
-			// the name currentSlide, not as a member of this.
+			// lastViewedSlide is taken before currentSlide changes. It is read as the member
+			// currentSlide of this.
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "this" );
 			actionGenerator.Emit( ActionCode.GetVariable );
 			actionGenerator.Emit( ActionCode.Push, PushType.String, "lastViewedSlide" );
-			actionGenerator.Emit( ActionCode.Push, PushType.String, "currentSlide" );
+			actionGenerator.Emit( ActionCode.Push, PushType.String, "this" );
 			actionGenerator.Emit( ActionCode.GetVariable );
+			actionGenerator.Emit( ActionCode.Push, PushType.String, "currentSlide" );
+			actionGenerator.Emit( ActionCode.GetMember );
 			actionGenerator.Emit( ActionCode.SetMember );
 			// attachMovie("Slide_" + slideNum, "SlideMCNext", slideNum) puts the target at the
 			// depth of its index, while the old SlideMC stays on stage for its exit transition.
