@@ -284,13 +284,16 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					ushort depth = depths[i];
 
                     AnimatedObject o = new AnimatedObject();
-                    o.Bounds = bgShape.Bounds;
+                    o.Bounds = ((Rectangle[])ConversionContext.Current.Bounds[bgShape])[i];
                     o.ID = id;
                     o.Depth = depth;
                     o.Source = bgShape;
                     o.Rotation = 0;
                     o.X = (bgShape.Bounds.Left + bgShape.Bounds.Width / 2) * 20;
                     o.Y = (bgShape.Bounds.Top + bgShape.Bounds.Height / 2) * 20;
+                    o.Alpha = 0xFF;
+
+                    slide.Timeline.GetAnimations(animations, o, writer);
 				}
 			}
 			catch (Exception ex)
@@ -359,10 +362,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                 ushort depth = maskdepths[k];
 
                                 AnimatedObject o = new AnimatedObject();
-                                // Masks are shared out evenly over the bounds rectangles. With 4
-                                // masks and 2 rectangles the divisor is 2, so masks 0 and 1 take
-                                // rectangle 0 and masks 2 and 3 take rectangle 1.
-                                o.Bounds = boundsRange[k / (maskids.Length / boundsRange.Length)];
+                                // Each mask takes the bounds of the character it masks, found
+                                // through the context's Masks table, as for the slide's shapes.
+                                o.Bounds = boundsRange[Array.IndexOf(ids, (ushort)ConversionContext.Current.Masks[id])];
                                 o.ID = id;
                                 o.Depth = depth;
                                 // A ClipDepth one above the mask's own depth makes it clip only
@@ -475,7 +477,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				// The navigation overlay is skipped on a closing slide.
 				if (navSlide != null && slide.SpecialSlideType != SpecialSlideType.Closing)
 				{
-					RunInfo run = null;
+					ArrayList runs = new ArrayList();
                     foreach (ShapeInfo shape in navSlide.Shapes)
                     {
 						if (shape.TextInfo != null && shape.TextInfo.Paragraphs != null)
@@ -507,7 +509,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 											else
                                                 r.Text = " " + (slideIndex + 1) + "/" + (ConversionContext.Current.ActualSlides - (emptySlides ? 1 : 0));
 
-											run = r;
+											runs.Add(r);
 										}
 									}
 								}
@@ -526,9 +528,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                         _shapeIDLookup[shape] = ids;
                         
-                        // Puts the placeholder back on the last run found, so the next slide can
+                        // Puts the placeholder back on every run found, so the next slide can
                         // find and replace it again.
-                        if (run != null) run.Text = "-/-";
+                        foreach (RunInfo run in runs) run.Text = "-/-";
                     }
 
                     // Second pass for the overlay: the navigation characters' animations are
