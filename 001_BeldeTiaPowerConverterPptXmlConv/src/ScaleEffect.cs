@@ -79,7 +79,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     anim.StartPosition = 1;
                     anim.EndPosition = 1 / (ByY / 100.0);
                     anim.Relative = false;
-                    anim.StartTime = startFrame;
+                    anim.StartTime = startFrame + duration;
                     anim.Duration = duration;
                     anim.By = true;
                     t.Insert(shape, anim);
@@ -89,7 +89,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     anim.StartPosition = 1;
                     anim.EndPosition = 1 / (ByX / 100.0);
                     anim.Relative = false;
-                    anim.StartTime = startFrame;
+                    anim.StartTime = startFrame + duration;
                     anim.Duration = duration;
                     anim.By = true;
                     t.Insert(shape, anim);
@@ -126,7 +126,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     anim.StartPosition = (ToY / 100.0);
                     anim.EndPosition = (1);
                     anim.Relative = false;
-                    anim.StartTime = startFrame;
+                    anim.StartTime = startFrame + duration;
                     anim.Duration = duration;
                     t.Insert(shape, anim);
 
@@ -135,7 +135,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     anim.StartPosition = (ToX / 100.0);
                     anim.EndPosition = (1);
                     anim.Relative = false;
-                    anim.StartTime = startFrame;
+                    anim.StartTime = startFrame + duration;
                     anim.Duration = duration;
                     t.Insert(shape, anim);
                 }
