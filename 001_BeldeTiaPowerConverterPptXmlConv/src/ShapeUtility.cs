@@ -21,7 +21,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		/// Multiplies the rotation argument of GetShapeMatrix to give the angle passed to Math.Cos
 		/// and Math.Sin.
 		/// </summary>
-		private const double _radianFactor = 0.01746031;
+		private const double _radianFactor = Math.PI / 180.0;
 
 		public ShapeUtility()
 		{
@@ -54,8 +54,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 		public static Matrix MultiplyMatricies(Matrix m1, Matrix m2, bool translate)
 		{
 			Matrix m3 = new Matrix();
-			m3.Scale = new PointF(m1.Scale.X * m2.Scale.X + m1.Rotation.X * m2.Rotation.X, 
-				m1.Scale.Y * m2.Scale.Y + m1.Rotation.Y * m2.Rotation.Y);
+			m3.Scale = new PointF(m1.Scale.X * m2.Scale.X + m1.Rotation.Y * m2.Rotation.X, 
+				m1.Scale.Y * m2.Scale.Y + m1.Rotation.X * m2.Rotation.Y);
 			m3.Rotation = new PointF(m1.Rotation.X * m2.Scale.X + m1.Scale.Y * m2.Rotation.X,
 				m1.Scale.X * m2.Rotation.Y + m1.Rotation.Y * m2.Scale.Y);
 			if(translate)
