@@ -1046,16 +1046,16 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					// which cells appear differs between exports.
 					Random	dissolveRandom = new Random();
 
-					// One sprite frame per step of FrameDuration. Each frame adds 625 /
-					// FrameDuration squares, e.g. 25 per frame for FrameDuration = 25, which
-					// places all 625 cells in 25 frames.
+					// One sprite frame per step of FrameDuration. Each frame adds about 625 /
+					// FrameDuration squares, e.g. 25 per frame for FrameDuration = 25, with any
+					// remainder spread over the frames so that all 625 cells are placed.
 					for(int j = 0; j < FrameDuration; j++)
 					{
-						for(int i = 0; i < numSquares * numSquares / FrameDuration; i++)
+						for(int i = 0; i < (j + 1) * numSquares * numSquares / FrameDuration - j * numSquares * numSquares / FrameDuration; i++)
 						{
 							// Picks a random index into the cells still in the list; the list
 							// shrinks by one with every placement.
-							int index = dissolveRandom.Next(squares.Count - 1);
+							int index = dissolveRandom.Next(squares.Count);
 							Point square = (Point)squares[index];
 							Matrix matrix = new Matrix();
 							// Moves the square from its drawn origin (0, 0) to the cell's top-left
@@ -2601,7 +2601,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
 					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
 					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -stageRect.Height / 2 + 20)));
-					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-stageRect.Width / 2 - 20, 0)));
+					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-stageRect.Width / 2 + 20, 0)));
 					maskMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -20)));
 					// The end outline walks the stage border clockwise from the middle of the left
 					// edge: up to the top-left corner, across the top, down the right side, back

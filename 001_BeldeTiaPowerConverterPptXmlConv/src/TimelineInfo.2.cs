@@ -738,17 +738,17 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 											// new Random() takes a time-based seed, so the order
 											// of blocks differs from one conversion to the next.
 											Random rand = new Random();
-											// Each of the duration frames places n * n / duration
-											// blocks, using integer division. Duration 24 places
-											// 26 per frame, 624 in all, and the leftover block is
-											// never placed. A duration of 0 or less skips the loop
+											// Each of the duration frames places about n * n /
+											// duration blocks, the remainder spread over the
+											// frames: duration 24 places 26 or 27 per frame,
+											// 625 in all. A duration of 0 or less skips the loop
 											// entirely, which also avoids the division, and a
 											// duration above 625 gives empty batches.
 											for (int k=0; k < duration; k++) {
 												// Add a random order selection of the blocks to the keyframe
-												for (int j=0; j < n * n / duration; j++) {
+												for (int j=0; j < (k + 1) * n * n / duration - k * n * n / duration; j++) {
 													// Pick a random block
-													int randIndex = rand.Next(blocks.Count - 1); Point pt = (Point)blocks[randIndex];
+													int randIndex = rand.Next(blocks.Count); Point pt = (Point)blocks[randIndex];
 
 													// Place it
 													Matrix m = new Matrix();
@@ -774,15 +774,15 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 											if (!reveal) {
 												// When hiding, the first loop placed every block
 												// without ending a frame, so they all appear in the
-												// first frame. This loop then removes n * n /
-												// duration depths per frame, counting depth numbers
+												// first frame. This loop then removes the same batches
+												// of depths per frame, counting depth numbers
 												// up from 0, and ends a frame after each batch.
 												int tempd = 0;
 
 												// For every cycle
 												for (int k=0; k < duration; k++) {
 													// Place an object of each depth
-													for (int j=0; j < n * n / duration; j++) {
+													for (int j=0; j < (k + 1) * n * n / duration - k * n * n / duration; j++) {
 														// RemoveObject2 clears whatever sits at the given
 														// depth in the sprite. tempd runs across all frames,
 														// so with batch size b the k-th batch targets depths
@@ -856,7 +856,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 												plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
                                                 plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
 												plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -bound.Height / 2 + 20)));
-												plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width / 2 - 20, 0)));
+												plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width / 2 + 20, 0)));
 												plusMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -20)));
 
 												// Define end shape (plus)
@@ -940,7 +940,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                                 plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
                                                 plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(-20, 0)));
                                                 plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(0, -bound.Height / 2 + 20)));
-                                                plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width / 2 - 20, 0)));
+                                                plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width / 2 + 20, 0)));
                                                 plusMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(0, -20)));
                                             }
 											writer.Write(plusMorph);
