@@ -622,7 +622,7 @@ namespace Tests
 		[InlineData("1+#ppt_h/2", 540 * 20 + 400)]
 		[InlineData("0-#ppt_w/2", -800)]
 		[InlineData("#ppt_x+0.1", 2400 + 1440)]
-		[InlineData("#ppt_y-0.5-0.25", 1200 - 2700)]
+		[InlineData("#ppt_y-0.5-0.25", 1200 - 8100)]
 		[InlineData("1/2*#ppt_w", 400)]
 		[InlineData("visible", 255)]
 		[InlineData("hidden", 0)]

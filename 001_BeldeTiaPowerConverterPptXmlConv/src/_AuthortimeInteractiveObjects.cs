@@ -91,21 +91,21 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             else if (value == "(6*min(max(#ppt_w*#ppt_h,.3),1)-7.4)/-.7*#ppt_w")
                 return shape.Bounds.Width * 20 * 2;
             else if (value == "1+(6*min(max(#ppt_w*#ppt_h,.3),1)-7.4)/-.7*#ppt_h/2")
-                return ConversionContext.Current.Presentation.Height * 20 + (int)(6 * Math.Min(Math.Max(shape.Bounds.Width * 20 * shape.Bounds.Height * 20, ConversionContext.Current.Presentation.Width * 20 * .3), ConversionContext.Current.Presentation.Width * 20) - ConversionContext.Current.Presentation.Width * 20 * 7.4) / (- .7 * ConversionContext.Current.Presentation.Width * 20d * shape.Bounds.Height * 20d/2); 
+                return ConversionContext.Current.Presentation.Height * 20 + (int)(6 * Math.Min(Math.Max(shape.Bounds.Width * 20 * shape.Bounds.Height * 20, ConversionContext.Current.Presentation.Width * 20 * .3), ConversionContext.Current.Presentation.Width * 20) - ConversionContext.Current.Presentation.Width * 20 * 7.4) / (- .7 * ConversionContext.Current.Presentation.Width * 20d) * shape.Bounds.Height * 20d/2; 
             else if (value == "(6*min(max(#ppt_w*#ppt_h,.3),1)-7.4)/-.7*#ppt_h")
                 return shape.Bounds.Height * 20 * 2; 
             else if (value == "#ppt_y-(0.354*#ppt_w-0.172*#ppt_h)")
                 return (shape.Bounds.Top + shape.Bounds.Height - (0.354 * shape.Bounds.Width - 0.172 * shape.Bounds.Height)) * 20;
             else if (value == "#ppt_y-(0.354*#ppt_w-0.172*#ppt_h)-#ppt_h/2")
-                return (shape.Bounds.Top + shape.Bounds.Height - (0.354 * shape.Bounds.Width - 0.172 * shape.Bounds.Height - shape.Bounds.Height/2)) * 20;
+                return (shape.Bounds.Top + shape.Bounds.Height - (0.354 * shape.Bounds.Width - 0.172 * shape.Bounds.Height) - shape.Bounds.Height/2) * 20;
             else if (value.StartsWith("#ppt_w+"))
-                return (int)(shape.Bounds.Width + shape.Bounds.Width * Convert.ToDouble(value.Replace("#ppt_w+", "")) * 20);
+                return (int)(shape.Bounds.Width * 20 + shape.Bounds.Width * Convert.ToDouble(value.Replace("#ppt_w+", "")) * 20);
             else if (value.StartsWith("#ppt_w-"))
-                return (int)(shape.Bounds.Width - shape.Bounds.Width * Convert.ToDouble(value.Replace("#ppt_w-", "")) * 20);
+                return (int)(shape.Bounds.Width * 20 - shape.Bounds.Width * Convert.ToDouble(value.Replace("#ppt_w-", "")) * 20);
             else if (value.StartsWith("#ppt_h+"))
-                return (int)(shape.Bounds.Height + shape.Bounds.Height * Convert.ToDouble(value.Replace("#ppt_h+", "")) * 20);
+                return (int)(shape.Bounds.Height * 20 + shape.Bounds.Height * Convert.ToDouble(value.Replace("#ppt_h+", "")) * 20);
             else if (value.StartsWith("#ppt_h-"))
-                return (int)(shape.Bounds.Height - shape.Bounds.Height * Convert.ToDouble(value.Replace("#ppt_h-", "")) * 20);
+                return (int)(shape.Bounds.Height * 20 - shape.Bounds.Height * Convert.ToDouble(value.Replace("#ppt_h-", "")) * 20);
             else if (value.StartsWith("#ppt_x+"))
             {
                 // The part after "#ppt_x+" is a fraction of ActualWidth added to the centre x.
@@ -153,7 +153,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 if (pars.IndexOf("-") != -1)
                 {
                     string[] parg1 = pars.Split('-');
-                    return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - (Convert.ToDouble(parg1[0]) - Convert.ToDouble(parg1[1])) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
+                    return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - (Convert.ToDouble(parg1[0]) + Convert.ToDouble(parg1[1])) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
                 }
                 else
                     return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - Convert.ToDouble(pars) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
@@ -162,13 +162,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 + Convert.ToDouble(value.Replace("ppt_y+", "")) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
             else if (value.StartsWith("ppt_y-"))
             {
-                // Same split rule as the '#' form. The remainder "a-b" subtracts (a - b) of
+                // Same split rule as the '#' form. The remainder "a-b" subtracts (a + b) of
                 // ActualHeight from the vertical centre.
                 string pars = value.Replace("ppt_y-", "");
                 if (pars.IndexOf("-") != -1)
                 {
                     string[] parg1 = pars.Split('-');
-                    return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - (Convert.ToDouble(parg1[0]) - Convert.ToDouble(parg1[1])) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
+                    return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - (Convert.ToDouble(parg1[0]) + Convert.ToDouble(parg1[1])) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
                 }
                 else
                     return (int)((shape.Bounds.Top + shape.Bounds.Height / 2) * 20 - Convert.ToDouble(pars) * ConversionContext.Current.ConversionOptions.ActualHeight * 20);
@@ -182,15 +182,15 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             else if (value.StartsWith("#ppt_w/"))
                 return (int)(shape.Bounds.Width * 20/ convertToDouble(value.Replace("#ppt_w/", ""))) * neg;
             else if (value.StartsWith("#ppt_h*"))
-                return (int)(shape.Bounds.Height /2* 20 * convertToDouble(value.Replace("#ppt_h*", ""))) * neg;
+                return (int)(shape.Bounds.Height * 20 * convertToDouble(value.Replace("#ppt_h*", ""))) * neg;
             else if (value.StartsWith("#ppt_h/"))
-                return (int)(shape.Bounds.Height / 2* 20/ convertToDouble(value.Replace("#ppt_h/", ""))) * neg;
+                return (int)(shape.Bounds.Height * 20/ convertToDouble(value.Replace("#ppt_h/", ""))) * neg;
             else if (value.StartsWith("ppt_w*"))
                 return (int)(shape.Bounds.Width * 20 * convertToDouble(value.Replace("ppt_w*", ""))) * neg;
             else if (value.StartsWith("ppt_w/"))
                 return (int)(shape.Bounds.Width * 20 / convertToDouble(value.Replace("ppt_w/", ""))) * neg;
             else if (value.StartsWith("ppt_w+"))
-                return (int)(shape.Bounds.Width * 20 + ConversionContext.Current.Presentation.Width * convertToDouble(value.Replace("ppt_w+", ""))) * neg;
+                return (int)(shape.Bounds.Width * 20 + ConversionContext.Current.Presentation.Width * 20 * convertToDouble(value.Replace("ppt_w+", ""))) * neg;
             else if (value.StartsWith("ppt_h*"))
                 return (int)(shape.Bounds.Height * 20 * convertToDouble(value.Replace("ppt_h*", ""))) * neg;
             else if (value.StartsWith("ppt_h/"))
