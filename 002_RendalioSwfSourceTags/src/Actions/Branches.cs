@@ -114,21 +114,46 @@ namespace Rendalio.SwfSource.Tags.Actions
 		}
 
 
+		/// <summary>
+		/// The declared length covers the flags, the three block sizes and the catch name or
+		/// register; the blocks follow the record, as a function body follows DefineFunction.
+		/// </summary>
+		public override void Write(BitStreamWriter writer)
+		{
+			writer.Write((byte)Code);
+			writer.Write((ushort)(Length - _tryBlock.Length - _catchBlock.Length - _finallyBlock.Length));
+			WriteContent(writer);
+		}
+
 		protected override void WriteContent(BitStreamWriter writer)
 		{
-			// Five zero padding bits come before three flags: catch into a register, catch block
-			// present and finally block present. The base of 7 in Length counts these and the
+			// Five zero padding bits come before three flags: catch into a register, finally block
+			// present and catch block present. The base of 7 in Length counts these and the
 			// three 16-bit block sizes.
 			writer.WriteBits(0, 5);
 
 			writer.Write(this.CatchType == CatchType.Register);
 
-			writer.Write(_catchBlock.Actions.Count > 0);
 			writer.Write(_finallyBlock.Actions.Count > 0);
+			writer.Write(_catchBlock.Actions.Count > 0);
 			
 			writer.Write(_tryBlock.Length);
 			writer.Write(_catchBlock.Length);
 			writer.Write(_finallyBlock.Length);
+
+			if(_catchBlock.Actions.Count > 0)
+			{
+				if(_catchType == CatchType.Register)
+				{
+					writer.Write(_register);
+				}
+				else if(_variable != null)
+				{
+					foreach(char c in _variable)
+						writer.Write((byte)c);
+					writer.Write((byte)0);
+				}
+			}
 
 			writer.Write(_tryBlock);
 			if(_catchBlock.Actions.Count > 0)
@@ -144,6 +169,11 @@ namespace Rendalio.SwfSource.Tags.Actions
 			{
 				ushort len = 7;
 
+				foreach(ActionRecord ar in _tryBlock.Actions)
+				{
+					len += ar.Length;
+					len += ActionRecord.GetHeaderLength(ar.Code);
+				}
 				foreach(ActionRecord ar in _catchBlock.Actions)
 				{
 					len += ar.Length;
