@@ -91,9 +91,10 @@ namespace Rendalio.SwfSource.Tags.Display
             _characterID = characterID;
             _depth = depth;
             _hasCharacterID = true;
-            // Only the ratio value is stored; HasRatio stays false, and WriteContent emits the
+            // The ratio value is stored and HasRatio is raised, since WriteContent emits the
             // ratio only when HasRatio is true.
             _ratio = ratio;
+            _hasRatio = true;
         }
 
         /// <summary>
@@ -110,9 +111,10 @@ namespace Rendalio.SwfSource.Tags.Display
             _depth = depth;
             _hasCharacterID = true;
             _move = move;
-            // As with the three-argument ratio constructor, the ratio is written only if HasRatio
-            // is set afterwards.
+            // As with the three-argument ratio constructor, HasRatio is raised so the ratio
+            // is written.
             _ratio = ratio;
+            _hasRatio = true;
         }
 
         #region Properties
