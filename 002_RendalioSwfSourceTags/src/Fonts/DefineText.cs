@@ -75,7 +75,8 @@ namespace Rendalio.SwfSource.Tags.Fonts
         {
             // Figure out the maximum bits we need for
             // characters and advance values.
-            ushort maxGlyphIndex = 0, maxAdvance = 0;
+            ushort maxGlyphIndex = 0;
+            short maxAdvance = 0, minAdvance = 0;
             foreach( TextRecord rec in _records )
             {
                 foreach( GlyphEntry entry in rec.GlyphEntries )
@@ -86,12 +87,13 @@ namespace Rendalio.SwfSource.Tags.Fonts
                         (ushort)rec.Font.GlyphTable.IndexOf( entry.Code ),
                         maxGlyphIndex );
                     maxAdvance = Math.Max( 
-                        (ushort)entry.Advance,
+                        (short)entry.Advance,
                         maxAdvance );
+                    minAdvance = Math.Min( (short)entry.Advance, minAdvance );
                 }
             }
             uint glyphBits = BitOps.GetUsedBits( maxGlyphIndex );
-            uint advanceBits = BitOps.GetUsedBits( (short)maxAdvance );
+            uint advanceBits = Math.Max( BitOps.GetUsedBits( maxAdvance ), BitOps.GetUsedBits( minAdvance ) );
 
             // The widths are stored in the writer's context before the records are written, under
             // the keys "glyphBits" and "advanceBits".
