@@ -46,7 +46,7 @@ namespace Rendalio.SwfSource
 		{
 			
 			// When unaligned, nothing is read and the partly consumed byte is returned.
-			if(this.bitOffset == 8) // only peek on an aligned offset
+			if(this.bitOffset == 8 && !_peaked) // only peek on an aligned offset
 			{
 				pendingChar = (byte)stream.ReadByte();
 				lastPosition = stream.Position;
@@ -91,7 +91,7 @@ namespace Rendalio.SwfSource
 				char c;
 				// Each byte maps to the char of the same value; the terminating zero is consumed
 				// but not added.
-				while((c = (char)this.ReadByte()) != 0)
+				while(!(this.bitOffset == 8 && !_peaked && stream.Position >= stream.Length) && (c = (char)this.ReadByte()) != 0)
 				{
 					sb.Append(c);
 				}
