@@ -135,6 +135,8 @@ namespace Rendalio.SwfSource.Tags.Shapes
 				else if(sr is ShapeRecordCurved)
 				{
 					curPos += ((ShapeRecordCurved)sr).OffsetControl;
+					rc = Rectangle.Union(rc, new Rectangle(curPos - new Size(curWidth / 2, curWidth / 2), new
+						Size(curWidth, curWidth)));
 					curPos += ((ShapeRecordCurved)sr).OffsetAnchor;
 					rc = Rectangle.Union(rc, new Rectangle(curPos - new Size(curWidth / 2, curWidth / 2), new
 						Size(curWidth, curWidth)));
