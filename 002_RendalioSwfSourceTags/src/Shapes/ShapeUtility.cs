@@ -30,8 +30,8 @@ namespace Rendalio.SwfSource.Tags.Shapes
 			shape.Records.Add(new ShapeRecordChange(new Point(x + rx, y)));
 
 			// Current loc
-			int lastX = x + rx;
-			int lastY = y;
+			int lastX = rx;
+			int lastY = 0;
 
 			double tan = Math.Tan(22.5 * Math.PI / 180);
 
