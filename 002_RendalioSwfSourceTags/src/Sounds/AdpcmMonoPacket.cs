@@ -37,19 +37,23 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			_initialSample = reader.ReadWord();
 			_initialIndex = (byte)reader.ReadBits(6);
 
-			int size = 4096 * ((int)this.Parent.CodeSize + 2);
+			// 4095 codes follow bit to bit; the last byte holds the remaining bits at its top.
+			int bits = 4095 * ((int)this.Parent.CodeSize + 2);
+			int size = (bits + 7) / 8;
 
 			_data = new byte[size];
 
 			for(int i = 0; i < size; i++)
 			{
-				_data[i] = reader.ReadByte();
+				int n = Math.Min(8, bits - i * 8);
+				_data[i] = (byte)(reader.ReadBits((uint)n) << (8 - n));
 			}
 		}
 
 		public override void Write(BitStreamWriter writer)
 		{
-			int size = 4096 * ((int)this.Parent.CodeSize + 2);
+			int bits = 4095 * ((int)this.Parent.CodeSize + 2);
+			int size = (bits + 7) / 8;
 
 
 			if(size != _data.Length)
@@ -60,9 +64,10 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			writer.Write(_initialSample);
 			writer.WriteBits(_initialIndex, 6);
 
-			foreach(byte b in _data)
+			for(int i = 0; i < size; i++)
 			{
-				writer.Write(b);
+				int n = Math.Min(8, bits - i * 8);
+				writer.WriteBits((uint)(_data[i] >> (8 - n)), (uint)n);
 			}
 		}
 
