@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading.Tasks;
 using Rendalio.SwfSource;
 using Rendalio.SwfSource.Tags;
 using Rendalio.SwfSource.Tags.Actions;
@@ -80,6 +81,16 @@ namespace Tests
 			read.RemoveAt(read.Count - 1);
 			Assert.Equal(tags.Length, read.Count);
 			return read;
+		}
+
+		/// <summary>The bounds a shape tag is written with: after its record header and ID.</summary>
+		static Rectangle WrittenBounds(TagBase shape)
+		{
+			BitStreamReader reader = new BitStreamReader(new MemoryStream(WriteTags(shape)));
+			if ((reader.ReadWord() & 0x3F) == 0x3F)
+				reader.ReadDWord();
+			reader.ReadWord();
+			return SwfUtility.ReadRect(reader);
 		}
 
 		static Type[] TypesOf(IEnumerable items)
@@ -207,6 +218,35 @@ namespace Tests
 			Assert.Equal((short)8, ((ComplexActionRecord)read[1]).Parameters[0]);
 			Assert.Equal((short)-7, ((ComplexActionRecord)read[6]).Parameters[0]);
 			Assert.Equal(new object[] { PushType.Boolean, (byte)1 }, ((ComplexActionRecord)read[0]).Parameters);
+		}
+
+		[Fact]
+		public void TryRecordDeclaresItsHeaderAndCatchNameWithTheBlocksAfter()
+		{
+			TryActionRecord record = new TryActionRecord();
+			record.TryBlock.Actions.Add(new SimpleActionRecord(ActionCode.Play));
+			record.CatchBlock = new ActionBlock();
+			record.CatchBlock.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
+			record.FinallyBlock = new ActionBlock();
+			record.Variable = "e";
+
+			MemoryStream ms = new MemoryStream();
+			BitStreamWriter writer = new BitStreamWriter(ms);
+			writer.Write(record);
+			writer.Write((byte)0);
+			writer.Flush();
+			// Header length 9: flags (reserved 5, CatchInRegister, FinallyBlock, CatchBlock), the
+			// try, catch and finally sizes, and "e"; the Play and Stop blocks follow the record.
+			Assert.Equal(new byte[] { 0x8F, 9, 0, 0x01, 1, 0, 1, 0, 0, 0, (byte)'e', 0, 0x06, 0x07, 0 }, ms.ToArray());
+
+			ms.Position = 0;
+			List<ActionRecord> read = new List<ActionRecord>();
+			ActionReader reader = new ActionReader();
+			reader.ActionRead += (s, e) => read.Add(e.Action);
+			reader.Read(new BitStreamReader(ms));
+			Assert.Equal(3, read.Count);
+			Assert.Equal(new[] { ActionCode.Try, ActionCode.Play, ActionCode.Stop }, new[] { read[0].Code, read[1].Code, read[2].Code });
+			Assert.Equal(9, ((ComplexActionRecord)read[0]).Parameters.Length);
 		}
 
 		[Fact]
@@ -431,6 +471,71 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ShapeBoundsHoldCurveControlPointsAndCirclesClose()
+		{
+			// An arch from (0, 0) to (200, 0) pulled up towards its control point at (100, -300).
+			DefineShape arch = new DefineShape();
+			arch.CharacterID = 1;
+			SolidFillStyle fill = new SolidFillStyle(Color.Red);
+			arch.Shape.FillStyles.Add(fill);
+			arch.Shape.Records.Add(new ShapeRecordChange(new Point(0, 0), fill));
+			arch.Shape.Records.Add(new ShapeRecordCurved(new Size(100, -300), new Size(100, 300)));
+			arch.Shape.Records.Add(new ShapeRecordStraight(-200, 0));
+			Assert.Equal(new Rectangle(0, -300, 200, 300), WrittenBounds(arch));
+
+			DefineShape circle = new DefineShape();
+			circle.CharacterID = 2;
+			ShapeUtility.AddCircle(circle.Shape, 1000, 1000, 100);
+			Assert.Equal(new Rectangle(900, 900, 200, 200), WrittenBounds(circle));
+			ShapeRecordCollection records = ((DefineShape)ReadBack(circle)[0]).Shape.Records;
+			Assert.Equal(new Point(1100, 1000), ((ShapeRecordChange)records[0]).MoveTo);
+			// The curves' offsets, control and anchor, come back to the start.
+			int dx = 0, dy = 0, curves = 0;
+			foreach (ShapeRecord record in records) {
+				ShapeRecordCurved curve = record as ShapeRecordCurved;
+				if (curve == null)
+					continue;
+				dx += curve.OffsetControl.Width + curve.OffsetAnchor.Width;
+				dy += curve.OffsetControl.Height + curve.OffsetAnchor.Height;
+				curves++;
+			}
+			Assert.Equal(new[] { 8, 0, 0 }, new[] { curves, dx, dy });
+		}
+
+		[Fact]
+		public void TextAdvancesKeepTheirSignAndSize()
+		{
+			DefineFont2 font = new DefineFont2();
+			font.CharacterID = 1;
+			font.Name = "Sans";
+			foreach (char c in "AB") {
+				Glyph glyph = new Glyph();
+				glyph.Shape = new Shape();
+				glyph.Shape.Records.Add(new ShapeRecordChange(new Point(0, 0), DefineFont.FontFace));
+				glyph.Shape.Records.Add(new ShapeRecordStraight(100, 300));
+				font.GlyphTable.Add(c, glyph);
+			}
+			DefineText text = new DefineText();
+			text.CharacterID = 2;
+			text.Bounds = new Rectangle(0, -200, 600, 300);
+			TextRecord record = new TextRecord();
+			record.Font = font;
+			record.Color = Color.Black;
+			record.FontHeight = 240;
+			foreach (short advance in new short[] { 500, -20 }) {
+				GlyphEntry entry = new GlyphEntry();
+				entry.Code = advance > 0 ? 'A' : 'B';
+				entry.Advance = advance;
+				record.GlyphEntries.Add(entry);
+			}
+			text.Records.Add(record);
+
+			TextRecord read = ((DefineText)ReadBack(font, text)[1]).Records[0];
+			Assert.Equal(new short[] { 500, -20 }, new[] { read.GlyphEntries[0].Advance, read.GlyphEntries[1].Advance });
+			Assert.Equal("AB", new string(new[] { read.GlyphEntries[0].Code, read.GlyphEntries[1].Code }));
+		}
+
+		[Fact]
 		public void ButtonsReadBackWithTheirActions()
 		{
 			ButtonRecord up = new ButtonRecord();
@@ -564,6 +669,56 @@ namespace Tests
 			Assert.Equal(new Size(100, 0), ((ShapeRecordStraight)readMorph.StartShape.Records[1]).Offset);
 			Assert.Equal(new Point(0, 50), ((ShapeRecordChange)readMorph.EndShape.Records[0]).MoveTo);
 			Assert.Equal(new Size(0, 200), ((ShapeRecordStraight)readMorph.EndShape.Records[1]).Offset);
+		}
+
+		[Fact]
+		public void AdpcmMonoPacketsArePackedBitToBit()
+		{
+			// Two mono packets with 4-bit codes after the 2-bit code size: each an InitialSample,
+			// a 6-bit InitialIndex and 4095 codes, 16402 bits, with no padding between them. The
+			// InitialSample goes through the library's own 16-bit writer.
+			MemoryStream raw = new MemoryStream();
+			BitStreamWriter bits = new BitStreamWriter(raw);
+			bits.WriteBits((uint)AdpcmCodeSize.Bits4, 2);
+			foreach (ushort initialSample in new ushort[] { 0x0100, 0x1234 }) {
+				bits.Write(initialSample);
+				bits.WriteBits(initialSample == 0x1234 ? 9u : 5u, 6);
+				for (int i = 0; i < 4095; i++)
+					bits.WriteBits((uint)((i * 7 + initialSample) & 0xF), 4);
+			}
+			bits.Flush();
+			Assert.Equal((2 + 2 * 16402 + 7) / 8, (int)raw.Length);
+			UnknownSoundData data = new UnknownSoundData();
+			data.RawData = raw.ToArray();
+			DefineSound sound = new DefineSound();
+			sound.CharacterID = 1;
+			sound.Format = SoundFormat.Adpcm;
+			sound.Rate = SoundRate.Rate22050;
+			sound.Bits = SoundBits.Bits16;
+			sound.SampleCount = 2 * 4096;
+			sound.Data = data;
+
+			DefineSound read = (DefineSound)ReadBack(sound)[0];
+			AdpcmSoundData adpcm = (AdpcmSoundData)read.Data;
+			Assert.Equal(AdpcmCodeSize.Bits4, adpcm.CodeSize);
+			Assert.Equal(2, adpcm.Packets.Count);
+			AdpcmMonoPacket first = (AdpcmMonoPacket)adpcm.Packets[0];
+			AdpcmMonoPacket second = (AdpcmMonoPacket)adpcm.Packets[1];
+			Assert.Equal(new object[] { (ushort)0x0100, (byte)5, (ushort)0x1234, (byte)9 }, new object[] { first.InitialSample, first.InitialIndex, second.InitialSample, second.InitialIndex });
+			// 16380 bits of codes: 2048 bytes, the last holding one code in its top four bits.
+			Assert.Equal(2048, second.Data.Length);
+			Assert.Equal(new byte[] { 0x4B, 0x20 }, new[] { second.Data[0], first.Data[2047] });
+			Assert.Equal(WriteTags(sound), WriteTags(read));
+		}
+
+		[Fact]
+		public void RatioPlacementsWriteTheirRatio()
+		{
+			List<TagBase> tags = ReadBack(new PlaceObject2(1, 2, (ushort)300), new PlaceObject2(1, 3, (ushort)65535, true));
+			PlaceObject2 place = (PlaceObject2)tags[0];
+			PlaceObject2 move = (PlaceObject2)tags[1];
+			Assert.Equal(new object[] { true, (ushort)300, false }, new object[] { place.HasRatio, place.Ratio, place.Move });
+			Assert.Equal(new object[] { true, (ushort)65535, true, (ushort)3 }, new object[] { move.HasRatio, move.Ratio, move.Move, move.Depth });
 		}
 
 		[Fact]
@@ -907,6 +1062,19 @@ namespace Tests
 			ms.Position = 0;
 			BitStreamReader reader = new BitStreamReader(ms);
 			Assert.Equal(new object[] { (ushort)0x1234, 0x89ABCDEFu }, new object[] { reader.ReadWord(), reader.ReadDWord() });
+		}
+
+		[Fact]
+		public async Task PeekKeepsItsByteAndAnUnterminatedStringEnds()
+		{
+			BitStreamReader reader = new BitStreamReader(new MemoryStream(new byte[] { 1, 2 }));
+			Assert.Equal(new byte[] { 1, 1, 1, 2 }, new[] { reader.Peek(), reader.Peek(), reader.ReadByte(), reader.ReadByte() });
+
+			// Run aside, so a reader that never ends fails here rather than holding up the run.
+			reader = new BitStreamReader(new MemoryStream(new byte[] { 0x61, 0x62 }));
+			Task<string> read = Task.Run(() => reader.ReadString());
+			Assert.True(read == await Task.WhenAny(read, Task.Delay(2000)), "ReadString did not return at the end of the stream");
+			Assert.Equal("ab", await read);
 		}
 
 		[Fact]
