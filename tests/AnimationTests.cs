@@ -11,6 +11,7 @@ using Rendalio.SwfSource.Tags.Actions;
 using Rendalio.SwfSource.Tags.Buttons;
 using Rendalio.SwfSource.Tags.Control;
 using Rendalio.SwfSource.Tags.Display;
+using Rendalio.SwfSource.Tags.Fonts;
 using Rendalio.SwfSource.Tags.Morphs;
 using Rendalio.SwfSource.Tags.Movie;
 using Rendalio.SwfSource.Tags.Shapes;
@@ -166,6 +167,18 @@ namespace Tests
 		{
 			return new ArrayList(sprite.Tags);
 		}
+
+		/// <summary>
+		/// The sum of an outline's straight edges: empty when it comes back to where it started.
+		/// </summary>
+		static Size Edges(Shape shape)
+		{
+			Size sum = Size.Empty;
+			foreach (object record in shape.Records)
+				if (record is ShapeRecordStraight)
+					sum += ((ShapeRecordStraight)record).Offset;
+			return sum;
+		}
 		#endregion
 
 		#region Through the converter
@@ -202,6 +215,34 @@ namespace Tests
 			foreach (object[] placement in AtDepth((DefineSprite)slides[1], 1))
 				fadesOut |= (int)placement[0] > exit && ((PlaceObject2)placement[1]).ColorTransform != null;
 			Assert.True(fadesOut);
+		}
+
+		[Fact]
+		public void DissolvePlacesEveryCellAndPlusStartsClosed()
+		{
+			// Dissolve over the 6 frames of Speed 2, which do not divide its 625 cells: all are
+			// placed. Plus out starts from a thin plus whose edges come back to their start.
+			string transition = "PresPro/ActivePresentation/Slides/Slide[1]/SlideShowTransition|EntryEffect";
+			ArrayList tags = Movie(transition, "1537");
+			PlaceObject2 mask = (PlaceObject2)((object[])AtDepth((DefineSprite)Slides(tags)[0], 0)[0])[1];
+			Assert.Equal(625, Conversion.Count(new ArrayList(Sprite(tags, mask.CharacterID).Tags), typeof(PlaceObject2)));
+			tags = Movie(transition, "3851");
+			mask = (PlaceObject2)((object[])AtDepth((DefineSprite)Slides(tags)[0], 0)[0])[1];
+			Assert.Equal(Size.Empty, Edges(((DefineMorphShape)Character(tags, mask.CharacterID)).StartShape));
+
+			// The box's Dissolve and Plus filters, whose frames do not divide 625 either, do the same.
+			string filter = "//Effect[@Shape='Box 2']/Behavior/FilterEffect|";
+			tags = Movie(filter + "Type", ((int)MsoFilterType.Dissolve).ToString());
+			mask = (PlaceObject2)((object[])AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4)[1])[1];
+			Assert.Equal(625, Conversion.Count(new ArrayList(Sprite(tags, mask.CharacterID).Tags), typeof(PlaceObject2)));
+			foreach (MsoFilterSubType subtype in new MsoFilterSubType[] { MsoFilterSubType.In, MsoFilterSubType.Out })
+			{
+				tags = Movie(filter + "Type", ((int)MsoFilterType.Plus).ToString(), filter + "Subtype", ((int)subtype).ToString());
+				mask = (PlaceObject2)((object[])AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4)[1])[1];
+				DefineMorphShape morph = (DefineMorphShape)Character(tags, mask.CharacterID);
+				Assert.Equal(Size.Empty, Edges(morph.StartShape));
+				Assert.Equal(Size.Empty, Edges(morph.EndShape));
+			}
 		}
 
 		[Fact]
@@ -320,6 +361,12 @@ namespace Tests
 			string[] api = Strings(tags, typeof(DoActionInit));
 			foreach (string name in new string[] { "PresentationClass2", "NextSlide", "PreviousSlide", "GotoSlideWithTransition", "FinalizeTransition", "SlideClass", "NextSequence", "PreviousSequence", "PlayExitTransition" })
 				Assert.Contains(name, api);
+			// PreviousSequence returns once it has gone back a slide; GotoSlideWithTransition keeps
+			// this.currentSlide as the last viewed; StopSounds reads playing on the clip _root[name].
+			string script = Conversion.Script(tags);
+			Assert.Contains("|PreviousSlide|CallMethod|PopStack|Return|", script);
+			Assert.Contains("|lastViewedSlide|this|GetVariable|currentSlide|GetMember|SetMember|", script);
+			Assert.Contains("|Not|_root|GetVariable|0|GetMember|playing|GetMember|", script);
 
 			Hashtable exported = new Hashtable();
 			foreach (object tag in tags)
@@ -378,6 +425,25 @@ namespace Tests
 			tags = Movie("EmbedNavigation", "False");
 			intro = Content(tags, (DefineSprite)Slides(tags)[0]);
 			Assert.Empty(AtDepth(intro, 9998));
+		}
+
+		[Fact]
+		public void EveryPageCounterRunShowsItsOwnSlide()
+		{
+			// A second "-/-" run in the navigation slide's counter: each slide draws both runs
+			// with its own number.
+			ArrayList tags = Movie("//Shape[@Name='Counter']/TextFrame/Paragraph|", "<Run Text='-/-' IndentLevel='1' Count='3'><Font NameAscii='Arial' Size='24' Bold='0' Italic='0' Underline='0' Superscript='0' Subscript='0' Shadow='0' BaselineOffset='0'><Color RGB='0' /></Font></Run>");
+			string texts = ",";
+			foreach (object tag in tags)
+				if (tag is DefineText)
+				{
+					foreach (TextRecord record in ((DefineText)tag).Records)
+						foreach (GlyphEntry entry in record.GlyphEntries)
+							texts += entry.Code;
+					texts += ",";
+				}
+			for (int slide = 1; slide <= 3; slide++)
+				Assert.Contains(string.Format(", {0}/3, {0}/3,", slide), texts);
 		}
 
 		[Fact]
@@ -624,6 +690,11 @@ namespace Tests
 		[InlineData("#ppt_x+0.1", 2400 + 1440)]
 		[InlineData("#ppt_y-0.5-0.25", 1200 - 8100)]
 		[InlineData("1/2*#ppt_w", 400)]
+		[InlineData("#ppt_w+0.5", 800 + 400)]
+		[InlineData("#ppt_h*1", 400)]
+		[InlineData("ppt_w+0.1", 800 + 1440)]
+		[InlineData("#ppt_y-(0.354*#ppt_w-0.172*#ppt_h)-#ppt_h/2", (70 - 10.72 - 10) * 20)]
+		[InlineData("1+(6*min(max(#ppt_w*#ppt_h,.3),1)-7.4)/-.7*#ppt_h/2", 540 * 20 + 400)]
 		[InlineData("visible", 255)]
 		[InlineData("hidden", 0)]
 		[InlineData("-0.5", -0.5)]
@@ -821,6 +892,17 @@ namespace Tests
 			fade.GetAnimation(Effect(1, TextUnitEffect.ByLetter), Behavior(1), table, mask, 20);
 			Assert.Equal(4, Only(table, mask, "Alpha").StartDelay);
 
+			// Behind the background a masked letter's colour waits a whole effect and its letter,
+			// not its behavior's trigger delay as well.
+			TimelineEffect darken = Effect(1, TextUnitEffect.ByLetter);
+			darken.EffectType = 73;
+			darken.EffectInformation.AnimateBackgroundInt = -1;
+			TimelineEffectBehavior later = Behavior(1);
+			later.Timing.TriggerDelayTime = 0.5;
+			table = new AnimationTable();
+			new ColorEffect().GetAnimation(darken, later, table, mask, 20);
+			Assert.Equal(20 + 12 + 4, Only(table, mask, "Brightness").StartTime);
+
 			// Rotations start later by the same delay; a half-way interval halves the letters'.
 			RotationEffect turn = new RotationEffect();
 			turn.By = 90;
@@ -984,6 +1066,15 @@ namespace Tests
 			Assert.Equal(new double[] { 0, 0, 90 }, new double[] { Nth(table, piece, 0).StartTime, Nth(table, piece, 0).StartPosition, Nth(table, piece, 0).EndPosition });
 			Assert.Equal(new double[] { 12, 90, 0 }, new double[] { Nth(table, piece, 1).StartTime, Nth(table, piece, 1).StartPosition, Nth(table, piece, 1).EndPosition });
 			Assert.Equal(0, piece.Rotation);
+
+			// A reversed 150% scale shrinks back once it has grown.
+			table = new AnimationTable();
+			grow.GetAnimation(Effect(1, TextUnitEffect.None), reversed, table, piece, 0);
+			piece.ScaleX = 1;
+			AnimationEngine engine = new AnimationEngine();
+			engine.Animations = table;
+			engine.Animate(0, engine.GetEndTime(), delegate { }, null);
+			Assert.Equal(1, piece.ScaleX, 6);
 		}
 
 		[Fact]
@@ -1001,6 +1092,13 @@ namespace Tests
 					xs.Add(new double[] { animation.StartTime, animation.Duration, animation.StartPosition, animation.EndPosition });
 			Assert.Equal(new double[] { 10, 1, 2400, 2400 }, xs[0]);
 			Assert.Equal(new double[] { 11, 12, 2400, 2400 + 3600 }, xs[1]);
+
+			// A path that goes nowhere leaves the shape at its centre.
+			motion.Path = "M 0 0 L 0 0";
+			table = new AnimationTable();
+			motion.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(1), table, piece, 10);
+			Assert.Equal(new double[] { 2400, 2400 }, new double[] { Only(table, piece, "X").StartPosition, Only(table, piece, "X").EndPosition });
+			Assert.Equal(new double[] { 1200, 1200 }, new double[] { Only(table, piece, "Y").StartPosition, Only(table, piece, "Y").EndPosition });
 
 			// A letter that waits must start its path with a move.
 			TextGroupMapping mapping = new TextGroupMapping();

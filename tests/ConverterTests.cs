@@ -194,6 +194,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MirroredShapeKeepsItsTextReadable()
+		{
+			// A box flipped left to right and turned 30 degrees, with a word on it, centred at (400, 430) px.
+			string folder = Conversion.Run("basic", "PresPro/ActivePresentation/Slides/Slide[1]/Shapes|",
+				"<Shape Name='Text 4' Type='1' AutoShapeType='1' Left='300' Top='400' Width='200' Height='60' Rotation='30' HorizontalFlip='-1'><Fill Type='1' Visible='-1' Transparency='0'><ForeColor Type='1' RGB='255' /></Fill>"
+				+ "<TextFrame><Paragraph><Run Text='Hi' IndentLevel='1' Count='2'><Font NameAscii='Arial' Size='24' Bold='0' Italic='0' Underline='0' Superscript='0' Subscript='0' Shadow='0' BaselineOffset='0'><Color RGB='0' /></Font></Run></Paragraph></TextFrame></Shape>");
+
+			SwfHeader header;
+			ArrayList tags = Conversion.ReadTags(Path.Combine(folder, "basic.swf"), out header);
+			Hashtable defined = new Hashtable();
+			foreach (object tag in tags)
+				if (tag is ICharacter)
+					defined[((ICharacter)tag).CharacterID] = tag;
+			// The box is mirrored once and turned without a skew (determinant -1); its text is only turned.
+			string placed = "";
+			foreach (object tag in tags)
+			{
+				Matrix m = tag is PlaceObject2 ? ((PlaceObject2)tag).Matrix : null;
+				if (m != null && m.Translation == new System.Drawing.Point(400 * 20, 430 * 20))
+					placed += defined[((PlaceObject2)tag).CharacterID].GetType().Name + " " + Math.Round(m.Scale.X * m.Scale.Y - m.Rotation.X * m.Rotation.Y, 2) + ",";
+			}
+			Assert.Equal("DefineShape3 -1,DefineText 1,", placed);
+		}
+
+		[Fact]
 		public void GradientFillRunsFromForeToBackColourOverTheShape()
 		{
 			SwfHeader header;
@@ -225,6 +250,10 @@ namespace Tests
 				if (tag is DefineFont) font = (DefineFont)tag;
 				if (tag is DefineText) text = (DefineText)tag;
 			}
+
+			// The font is defined before the caption, whose records then find it.
+			Assert.True(tags.IndexOf(font) < tags.IndexOf(text));
+			Assert.Same(font, text.Records[0].Font);
 
 			// "Loading..." has eight distinct letters, each drawn with edges.
 			Assert.Equal(8, font.GlyphTable.Count);
