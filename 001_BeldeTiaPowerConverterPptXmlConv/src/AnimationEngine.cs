@@ -107,14 +107,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			return max;
 		}
 
-		public void Animate(int startTime, int endTime, AnimateEventHandler e, object parameters)
+		public void Animate(int startTime, int endTime, AnimateEventHandler handler, object parameters)
 		{
 			ICollection keys = Animations.Keys;
 
 			// endTime is inclusive, so Animate(0, 10, ...) processes eleven frames.
 			for (int i = startTime; i < endTime + 1; i++)
 			{
-				Hashtable animationTages = new Hashtable();
+				Hashtable eventsByTarget = new Hashtable();
 				foreach (object o in keys)
 				{
 					// Clearing first makes Dirty reflect only the changes made by this frame's
@@ -147,14 +147,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 								// For each target, a Place or Remove already stored this frame
 								// wins over later animations, while a stored Move is replaced by
 								// the latest one.
-								if (animationTages[o] != null)
+								if (eventsByTarget[o] != null)
 								{
 									// do not overwrite a place, current property may have already changed from the end of the previous 'move' animation, in a sequence of move animations
-									if (((AnimateEventArgs) animationTages[o]).Type == AnimateType.Move)
-										animationTages[o] = ee;
+									if (((AnimateEventArgs) eventsByTarget[o]).Type == AnimateType.Move)
+										eventsByTarget[o] = ee;
 								}
 								else
-									animationTages[o] = ee;
+									eventsByTarget[o] = ee;
 							}
 							else if (animation.RemoveAtEnd && animation.AppliesToTime(i - 1))
 							{
@@ -168,7 +168,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 								ee.Type = AnimateType.Remove;
 								ee.Last = !animation.AppliesToTime(i - 2);
 								ee.ExtraData = animation.ExtraData;
-								animationTages[o] = ee;
+								eventsByTarget[o] = ee;
 							}
 						}
 						else
@@ -189,17 +189,17 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 								else if (o == VirtualObject.Label)
 									ee.Type = AnimateType.Label;
 
-								e(this, ee);
+								handler(this, ee);
 							}
 				}
 				// Hashtable order is unspecified, so the order of events between targets within a
 				// frame is not defined.
-				foreach(object o in animationTages.Keys)
-					e(this, animationTages[o] as AnimateEventArgs);
+				foreach(object o in eventsByTarget.Keys)
+					handler(this, eventsByTarget[o] as AnimateEventArgs);
 				AnimateEventArgs eend = new AnimateEventArgs();
 				eend.Parameters = parameters;
 				eend.Time = i;
-				e(this, eend);
+				handler(this, eend);
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						gen.Emit(ActionCode.Push, (PushType)PushType.String, actionVarName);
 						gen.Emit(ActionCode.GetMember);
 						gen.Emit(ActionCode.Push, (PushType)PushType.String, "looped");
-						gen.Emit(ActionCode.Push, (PushType)PushType.Byte, (byte)0);
+						gen.Emit(ActionCode.Push, (PushType)PushType.Boolean, (byte)0);
 						gen.Emit(ActionCode.SetMember);
 
 						b.ExtraData = action;
@@ -123,7 +123,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						gen.Emit(ActionCode.Push, (PushType)PushType.String, "container");
 						gen.Emit(ActionCode.GetMember);
 						gen.Emit(ActionCode.Push, (PushType)PushType.String, "looped");
-						gen.Emit(ActionCode.Push, (PushType)PushType.Byte, (byte)1);
+						gen.Emit(ActionCode.Push, (PushType)PushType.Boolean, (byte)1);
 						gen.Emit(ActionCode.SetMember);
 
 						b.ExtraData = action;

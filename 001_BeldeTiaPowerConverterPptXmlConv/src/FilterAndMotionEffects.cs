@@ -927,7 +927,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             int totalDuration = duration;
 
 
-            int num2 = Math.Max(1, path.Length - 1);
+            int segmentCount = Math.Max(1, path.Length - 1);
             int length = 0;		// first do to calculate the location coordinates.
 
             for (int i = 0; i < path.Length; i++)
@@ -1082,7 +1082,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     double xDiff = x - lastX;
                     double yDiff = y - lastY;
 
-                    duration = (totalDuration * i) / num2 - time;
+                    duration = (totalDuration * i) / segmentCount - time;
 
                     int dist = (int)Math.Sqrt(xDiff * xDiff + yDiff * yDiff);
 
@@ -1120,7 +1120,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 }
                 else if (path[i].PathType == MotionPathType.Curve) // Type 2
                 {
-                    duration = (totalDuration * i) / num2 - time;
+                    duration = (totalDuration * i) / segmentCount - time;
                     x = shape.Bounds.Left * 20 + shape.Bounds.Width * 10 + path[i].V1 * ConversionContext.Current.Presentation.Width * 20;
                     y = shape.Bounds.Top * 20 + shape.Bounds.Height * 10 + path[i].V2 * ConversionContext.Current.Presentation.Height * 20;
 

@@ -1,7 +1,7 @@
 /*
  * Builds SWF shape data for one converted slide shape. GetMatrix and GetRestingPlacement turn
  * Bounds, Rotation and the flip flags into a placement matrix that moves to the shape's centre.
- * GetEdges picks an outline from GetOvalEdges, GetLineEdges or GetRectangleEdges2, and each
+ * GetEdges picks an outline from GetOvalEdges, GetLineEdges or GetRectangleEdges, and each
  * outline is measured in twips from that same centre. GetLineStyle and GetFillStyle derive the
  * stroke and the fill. A picture fill loads the image, sizes it with a fill matrix, writes its
  * bitmap tag to the writer and stores the fill in ConversionContext.Current.MediaCache, so a later
@@ -468,7 +468,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         /// up, back to the start. The translation cancels out of every delta, so only the start
         /// point depends on it.
         /// </summary>
-        private Rendalio.SwfSource.Tags.Shapes.ShapeRecord[] GetRectangleEdges2()
+        private Rendalio.SwfSource.Tags.Shapes.ShapeRecord[] GetRectangleEdges()
         {
             Rendalio.SwfSource.Tags.Shapes.ShapeRecord[] EdgeVector = new Rendalio.SwfSource.Tags.Shapes.ShapeRecord[5];
             Matrix M = new Matrix();
@@ -515,13 +515,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 if ((AutoShapeType == MsoAutoShapeType.Oval) && (FillInfo.ImageInfo == null)) 
                     return GetOvalEdges();
                 if (AutoShapeType == MsoAutoShapeType.Mixed) 
-                    GetRectangleEdges2();
+                    GetRectangleEdges();
             }
             else if (ShapeType == MsoShapeType.Line && LineInfo.EndArrowheadStyle == MsoArrowheadStyle.None && LineInfo.BeginArrowheadStyle == MsoArrowheadStyle.None && FillInfo.ImageInfo == null)
                 return GetLineEdges();
             // Reached by every other case, including arrowed lines and picture-filled lines or
             // ovals.
-            return GetRectangleEdges2();
+            return GetRectangleEdges();
         }
 
         /// <summary>

@@ -311,9 +311,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     // marks the end.
                     thumbGen.Emit(ActionCode.Enumerate2);
 
-                    // endLoop1 is opened at the top of the loop body, so the Jump emitted later
+                    // loopStart is opened at the top of the loop body, so the Jump emitted later
                     // can target this point.
-                    OffsetMarker endLoop1 = thumbGen.BeginOffset();
+                    OffsetMarker loopStart = thumbGen.BeginOffset();
                     // StoreRegister copies the name into register 0 and leaves it on the stack for
                     // the comparison with null.
                     thumbGen.Emit(ActionCode.StoreRegister, (byte) 0);
@@ -324,10 +324,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     thumbGen.Emit(ActionCode.Equals2);
                     
-                    // defineLabel1 opens an offset marker whose distance is filled in by the
+                    // loopExit opens an offset marker whose distance is filled in by the
                     // EndOffset call further down, giving the If its branch target.
-                    OffsetMarker defineLabel1 = thumbGen.BeginOffset();
-                    thumbGen.Emit(ActionCode.If, defineLabel1);
+                    OffsetMarker loopExit = thumbGen.BeginOffset();
+                    thumbGen.Emit(ActionCode.If, loopExit);
 
                     // Call arguments go on the stack in reverse order, then their count, then the
                     // object and the method name. This sequence therefore calls
@@ -359,14 +359,14 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     thumbGen.Emit(ActionCode.CallMethod);
                     thumbGen.Emit(ActionCode.Pop);
 
-					// Marks endLoop1 as a backward offset before the Jump that uses it.
-					endLoop1.Reverse = true;
+					// Marks loopStart as a backward offset before the Jump that uses it.
+					loopStart.Reverse = true;
 
-                    thumbGen.EndOffset(defineLabel1);
+                    thumbGen.EndOffset(loopExit);
                     thumbGen.Emit(
                         ActionCode.Jump,
-                        endLoop1);
-                    thumbGen.EndOffset(endLoop1);
+                        loopStart);
+                    thumbGen.EndOffset(loopStart);
 
                     // Ends DisplaySlideTitles.
                     thumbGen.Emit(ActionCode.Return);
@@ -386,7 +386,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     thumbGen.Emit(ActionCode.Enumerate2);
 
-                    endLoop1 = thumbGen.BeginOffset();
+                    loopStart = thumbGen.BeginOffset();
                     thumbGen.Emit(ActionCode.StoreRegister, (byte) 0);
 
                     thumbGen.Emit(
@@ -395,8 +395,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     thumbGen.Emit(ActionCode.Equals2);
 
-                    defineLabel1 = thumbGen.BeginOffset();
-                    thumbGen.Emit(ActionCode.If, defineLabel1);
+                    loopExit = thumbGen.BeginOffset();
+                    thumbGen.Emit(ActionCode.If, loopExit);
 
                     // "park" is the empty first frame of each title sprite, so sending every
                     // member there hides all titles.
@@ -427,13 +427,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     thumbGen.Emit(ActionCode.CallMethod);
                     thumbGen.Emit(ActionCode.Pop);
 
-					endLoop1.Reverse = true;
+					loopStart.Reverse = true;
 
-                    thumbGen.EndOffset(defineLabel1);
+                    thumbGen.EndOffset(loopExit);
                     thumbGen.Emit(
                         ActionCode.Jump,
-                        endLoop1);
-                    thumbGen.EndOffset(endLoop1);
+                        loopStart);
+                    thumbGen.EndOffset(loopStart);
                     thumbGen.Emit(ActionCode.Return);
 
                     // The DoAction holding both functions is added before any title placement, so

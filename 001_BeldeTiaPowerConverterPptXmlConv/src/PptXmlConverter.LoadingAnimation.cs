@@ -31,77 +31,77 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         {
             // The container sprite for the whole loader; its own tags are only placements, actions
             // and frame ends, while the definitions it references go straight to the writer.
-            DefineSprite spri = new DefineSprite();
+            DefineSprite loaderSprite = new DefineSprite();
             // MovieClip for Loading Animation
-            spri.CharacterID = (UInt16)ConversionContext.Current.GetNextID(); 
+            loaderSprite.CharacterID = (UInt16)ConversionContext.Current.GetNextID(); 
 
             // White filled rectangle
-            SolidFillStyle solf = new SolidFillStyle(Color.White);		
+            SolidFillStyle whiteFill = new SolidFillStyle(Color.White);		
             // Stage-sized white backdrop; pixel sizes are multiplied by 20 to get twips, so an
             // 800×600 presentation gives a 16000×12000 twip rectangle drawn as four edges that
             // return to the origin.
-            DefineShape3 dshpWR = new DefineShape3();
-            dshpWR.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
-            dshpWR.Shape.FillStyles.Add(solf);
-            dshpWR.Shape.Records.Add( new ShapeRecordChange( new Point(0,0), solf));
-            dshpWR.Shape.Records.Add( new ShapeRecordStraight( new Size(ConversionContext.Current.Presentation.Width * 20, 0) ));
-            dshpWR.Shape.Records.Add( new ShapeRecordStraight( new Size(0, ConversionContext.Current.Presentation.Height * 20) ) );
-            dshpWR.Shape.Records.Add( new ShapeRecordStraight( new Size(-ConversionContext.Current.Presentation.Width * 20, 0) ) );
-            dshpWR.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -ConversionContext.Current.Presentation.Height * 20) ) );
+            DefineShape3 backdropShape = new DefineShape3();
+            backdropShape.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
+            backdropShape.Shape.FillStyles.Add(whiteFill);
+            backdropShape.Shape.Records.Add( new ShapeRecordChange( new Point(0,0), whiteFill));
+            backdropShape.Shape.Records.Add( new ShapeRecordStraight( new Size(ConversionContext.Current.Presentation.Width * 20, 0) ));
+            backdropShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, ConversionContext.Current.Presentation.Height * 20) ) );
+            backdropShape.Shape.Records.Add( new ShapeRecordStraight( new Size(-ConversionContext.Current.Presentation.Width * 20, 0) ) );
+            backdropShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -ConversionContext.Current.Presentation.Height * 20) ) );
             // Shape definitions go to the movie stream itself, because a sprite's tag list can
             // hold only control tags such as placements, actions and frame ends.
-            writer.Write(dshpWR);
+            writer.Write(backdropShape);
 
             // place instance of rect
-            PlaceObject poR = new PlaceObject(dshpWR.CharacterID, (UInt16)0x0000);
+            PlaceObject poR = new PlaceObject(backdropShape.CharacterID, (UInt16)0x0000);
             // Depth 0 is the lowest depth in the sprite, so the backdrop stays behind the bar and
             // the caption.
-            spri.Tags.Add(poR);
+            loaderSprite.Tags.Add(poR);
 
             // 1 * 20 twips gives a one-pixel border drawn in the configured border color.
             LineStyle lines = new LineStyle((UInt16)(1 * 20),
                 ConversionContext.Current.ConversionOptions.LoadingPercBorderColor);
-            DefineShape3 dshp1 = new DefineShape3();
-            dshp1.CharacterID = (UInt16) ConversionContext.Current.GetNextID();
-            dshp1.Shape.LineStyles.Add( lines);
+            DefineShape3 barOutlineShape = new DefineShape3();
+            barOutlineShape.CharacterID = (UInt16) ConversionContext.Current.GetNextID();
+            barOutlineShape.Shape.LineStyles.Add( lines);
             // The change record sets a line style and no fill, so this shape is an outline only;
             // starting at y = -250 centers the 500-twip height on the placement point.
-            dshp1.Shape.Records.Add( new ShapeRecordChange( new Point(0, -250), null, lines));
+            barOutlineShape.Shape.Records.Add( new ShapeRecordChange( new Point(0, -250), null, lines));
             // 6 * 20 * 20 = 2400 twips, which makes the bar 120 pixels wide and 25 pixels tall.
-            dshp1.Shape.Records.Add( new ShapeRecordStraight( new Size(6 * 20 * 20, 0) )); // horizontal
-            dshp1.Shape.Records.Add( new ShapeRecordStraight( new Size(0, 500) )); //vertical
-            dshp1.Shape.Records.Add( new ShapeRecordStraight( new Size(-6 * 20 * 20, 0) ) ); //hor.
-            dshp1.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -500) ) ); //vert.
-            writer.Write(dshp1);
+            barOutlineShape.Shape.Records.Add( new ShapeRecordStraight( new Size(6 * 20 * 20, 0) )); // horizontal
+            barOutlineShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, 500) )); //vertical
+            barOutlineShape.Shape.Records.Add( new ShapeRecordStraight( new Size(-6 * 20 * 20, 0) ) ); //hor.
+            barOutlineShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -500) ) ); //vert.
+            writer.Write(barOutlineShape);
 
             // The fill uses exactly the outline's geometry, so at full scale it lines up with the
             // border.
-            SolidFillStyle solf2 = new SolidFillStyle(ConversionContext.Current.ConversionOptions.LoadingPercFillColor );
-            DefineShape3 dshp2 = new DefineShape3();
-            dshp2.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
-            dshp2.Shape.FillStyles.Add(solf2);
-            dshp2.Shape.Records.Add( new ShapeRecordChange( new Point(0, -250), solf2));
-            dshp2.Shape.Records.Add( new ShapeRecordStraight( new Size(6 * 20 * 20, 0) ));
-            dshp2.Shape.Records.Add( new ShapeRecordStraight( new Size(0, 500) ) );
-            dshp2.Shape.Records.Add( new ShapeRecordStraight( new Size(-6 * 20 * 20, 0) ) );
-            dshp2.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -500) ) );
-            writer.Write(dshp2); 
+            SolidFillStyle barFill = new SolidFillStyle(ConversionContext.Current.ConversionOptions.LoadingPercFillColor );
+            DefineShape3 barFillShape = new DefineShape3();
+            barFillShape.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
+            barFillShape.Shape.FillStyles.Add(barFill);
+            barFillShape.Shape.Records.Add( new ShapeRecordChange( new Point(0, -250), barFill));
+            barFillShape.Shape.Records.Add( new ShapeRecordStraight( new Size(6 * 20 * 20, 0) ));
+            barFillShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, 500) ) );
+            barFillShape.Shape.Records.Add( new ShapeRecordStraight( new Size(-6 * 20 * 20, 0) ) );
+            barFillShape.Shape.Records.Add( new ShapeRecordStraight( new Size(0, -500) ) );
+            writer.Write(barFillShape); 
 
             // The fill is wrapped in its own sprite because only a movie clip instance can be
             // named and have its _xscale set from script.
-            DefineSprite spri2 = new DefineSprite();
-            spri2.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
+            DefineSprite barFillSprite = new DefineSprite();
+            barFillSprite.CharacterID = (UInt16)ConversionContext.Current.GetNextID();
 
             // Inside the clip the fill's left edge sits at local x = 0, so changing _xscale grows
             // or shrinks the bar from its left edge.
-            PlaceObject2 po2 = new PlaceObject2(dshp2.CharacterID, 0);
-            spri2.Tags.Add(po2);
-            writer.Write(spri2);
+            PlaceObject2 po2 = new PlaceObject2(barFillShape.CharacterID, 0);
+            barFillSprite.Tags.Add(po2);
+            writer.Write(barFillSprite);
 
             // The bar is centered horizontally by shifting left half its width (1200 twips) from
             // the stage center; for 800×600 the point is (6800, 6000). Both outline and fill use
             // this point so they overlap.
-            Point scale100 = new Point(ConversionContext.Current.Presentation.Width * 20 / 2 - 1200,
+            Point barOrigin = new Point(ConversionContext.Current.Presentation.Width * 20 / 2 - 1200,
                 ConversionContext.Current.Presentation.Height * 20 /2);
             // The caption's origin is 100 twips right of the bar's left edge and 100 below the
             // stage center, which is (6900, 6100) for an 800×600 stage.
@@ -110,17 +110,17 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
             // The outline sits at depth 2, above the fill at depth 1, so the border stays visible
             // over the fill as it grows.
-            PlaceObject2 po3 = new PlaceObject2(dshp1.CharacterID, 2);
+            PlaceObject2 po3 = new PlaceObject2(barOutlineShape.CharacterID, 2);
             po3.Matrix = new Matrix();
-            po3.Matrix.Translation = scale100;
-            spri.Tags.Add(po3);
+            po3.Matrix.Translation = barOrigin;
+            loaderSprite.Tags.Add(po3);
 
-            PlaceObject2 po4 = new PlaceObject2(spri2.CharacterID, 1);
+            PlaceObject2 po4 = new PlaceObject2(barFillSprite.CharacterID, 1);
             // This instance name is what both scripts address as this.PercentLoaded.
             po4.Name="PercentLoaded";
             po4.Matrix = new Matrix();
-            po4.Matrix.Translation = scale100;
-            spri.Tags.Add(po4);
+            po4.Matrix.Translation = barOrigin;
+            loaderSprite.Tags.Add(po4);
 
             // Font and text get separate IDs; AddTextRecord fills the font definition as well as
             // the text records.
@@ -154,13 +154,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
             // Depth 3 is the highest depth in the sprite, so the caption is drawn over the bar.
             PlaceObject po5 = new PlaceObject(dt.CharacterID, 3);
-            spri.Tags.Add(po5);
+            loaderSprite.Tags.Add(po5);
 
 
             // This ends frame 1, which holds only the static graphics. The script below lands in
             // frame 2, and since nothing stops the clip, its timeline repeats and the script is
             // evaluated again on every pass.
-            spri.Tags.Add(new ShowFrame());
+            loaderSprite.Tags.Add(new ShowFrame());
 
             #region Preloader
             // Actions to control sliding process            
@@ -542,7 +542,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 bpreloader.EndIfBlock();                
                 // The DoAction comes after the first ShowFrame, so it belongs to frame 2 of the
                 // sprite.
-                spri.Tags.Add(aciPreloader);
+                loaderSprite.Tags.Add(aciPreloader);
             }
             else // All presentation in one .swf file
             {
@@ -676,22 +676,22 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 bpreloader.Emit(ActionCode.SetMember);
                 // Like the external-slides script, this DoAction is added after the first
                 // ShowFrame, in frame 2.
-                spri.Tags.Add(aciPreloader);
+                loaderSprite.Tags.Add(aciPreloader);
             }
             #endregion
         
             // The second ShowFrame closes frame 2, so the sprite has two frames: the graphics,
             // then the script.
-            spri.Tags.Add(new ShowFrame());
+            loaderSprite.Tags.Add(new ShowFrame());
            
             //Writing SpriteDefinition into file and place it on this spot  
-            writer.Write(spri);
+            writer.Write(loaderSprite);
             // HasCharacterID makes this tag place a new instance of the loader sprite rather than
             // change whatever sits at that depth. Depth 32000 puts it above content placed at
             // lower depths, under the name LoadingMC.
             PlaceObject2 po = new PlaceObject2();
             po.HasCharacterID = true;
-            po.CharacterID = spri.CharacterID;
+            po.CharacterID = loaderSprite.CharacterID;
             po.Name = "LoadingMC";
             po.Depth = 32000;
             writer.Write(po);

@@ -58,7 +58,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 paramNum++;
                 gen.Emit(ActionCode.Push, PushType.Str, cmd);
                 paramNum++;
-                gen.Emit(ActionCode.Push, PushType.Byte, ((byte)0));
+                gen.Emit(ActionCode.Push, PushType.Boolean, ((byte)0));
                 // CallMethod pops the method name, the target object, the count and then that many
                 // arguments, so this order must hold.
                 gen.Emit(ActionCode.Push, PushType.Int, paramNum);

@@ -34,111 +34,111 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
         /// </summary>
         private static void ProcessMediaOther(BitStreamWriter writer, ShapeInfo shape, ushort currentDepth, ArrayList rects, ArrayList ids, ArrayList depths, ICharacter[] defShapes, string mediaFilename)
         {
-            DefineSprite sprite6 = new DefineSprite();
-            sprite6.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+            DefineSprite mediaSprite = new DefineSprite();
+            mediaSprite.CharacterID = (ushort)ConversionContext.Current.GetNextID();
             // The directory is dropped, and the bare file name is stored against the outer
             // sprite's ID in ExternalContent. At playback the same name is appended to
             // _root.MediaRoot, so the file must be reachable under that root.
             string name = Path.GetFileName(mediaFilename);
-            ConversionContext.Current.ExternalContent[sprite6.CharacterID] = name;
+            ConversionContext.Current.ExternalContent[mediaSprite.CharacterID] = name;
             // doAction will hold frame one's load script; its bytecode is emitted further down and
             // it is added to the sprite after the display tags for that frame.
             DoAction doAction = new DoAction();
-            DefineShape3 shape2 = new DefineShape3();
-            shape2.CharacterID = (ushort)ConversionContext.Current.GetNextID();
-            shape2.Shape = new ShapeWithStyle();
-            shape2.Shape.FillStyles.Add(new SolidFillStyle(Color.Red));
+            DefineShape3 maskShape = new DefineShape3();
+            maskShape.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+            maskShape.Shape = new ShapeWithStyle();
+            maskShape.Shape.FillStyles.Add(new SolidFillStyle(Color.Red));
             // Red filled rectangle centred on the origin: it starts at minus half the size and
             // traces four full-length edges back to the start. Example: 400 by 300 pixels starts
             // at (-4000, -3000) and draws 8000 across, 6000 down, 8000 back and 6000 up.
-            shape2.Shape.Records.Add(new ShapeRecordChange(new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10)), shape2.Shape.FillStyles[0]));
-            shape2.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
-            shape2.Shape.Records.Add(new ShapeRecordStraight(new Size(0, (shape.Bounds.Height * 20))));
-            shape2.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
-            shape2.Shape.Records.Add(new ShapeRecordStraight(new Size(0, (-shape.Bounds.Height * 20))));
-            writer.Write(shape2);
+            maskShape.Shape.Records.Add(new ShapeRecordChange(new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10)), maskShape.Shape.FillStyles[0]));
+            maskShape.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
+            maskShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, (shape.Bounds.Height * 20))));
+            maskShape.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
+            maskShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, (-shape.Bounds.Height * 20))));
+            writer.Write(maskShape);
             // The mask sits at depth 0 with ClipDepth 1, so under SWF clipping it masks only depth
             // 1. That is the depth at which frame one's script creates the container clip, while
             // the loading bar at depth 3 stays unmasked.
-            PlaceObject2 obj2 = new PlaceObject2();
-            obj2.Depth = 0;
-            obj2.HasCharacterID = true;
-            obj2.HasClipDepth = true;
-            obj2.CharacterID = shape2.CharacterID;
-            obj2.ClipDepth = 1;
+            PlaceObject2 maskPlacement = new PlaceObject2();
+            maskPlacement.Depth = 0;
+            maskPlacement.HasCharacterID = true;
+            maskPlacement.HasClipDepth = true;
+            maskPlacement.CharacterID = maskShape.CharacterID;
+            maskPlacement.ClipDepth = 1;
             // These stay null for .swf media, for which no progress bar is built.
-            DefineSprite sprite = null;
+            DefineSprite loadingBarSprite = null;
             LineStyle style = null;
-            DefineShape3 shape3 = null;
+            DefineShape3 barOutlineShape = null;
             SolidFillStyle fillStyle = null;
-            DefineShape3 shape4 = null;
-            DefineSprite sprite2 = null;
-            PlaceObject2 obj3 = null;
-            PlaceObject2 obj4 = null;
-            PlaceObject2 obj5 = null;
-            PlaceObject2 obj6 = null;
+            DefineShape3 barFillShape = null;
+            DefineSprite barFillSprite = null;
+            PlaceObject2 barFillPlacement = null;
+            PlaceObject2 barOutlinePlacement = null;
+            PlaceObject2 percentLoadedPlacement = null;
+            PlaceObject2 loadingAnimPlacement = null;
             // EndsWith is case sensitive, so only a lowercase ".swf" skips the progress bar.
             if (!shape.MediaInfo.MediaSourceFilename.EndsWith(".swf"))
             {
-                sprite = new DefineSprite();
-                sprite.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                loadingBarSprite = new DefineSprite();
+                loadingBarSprite.CharacterID = (ushort)ConversionContext.Current.GetNextID();
                 // Progress bar outline: a 20 twip (one pixel) black line around a strip 300 twips
                 // (15 pixels) high along the bottom edge of the shape, with no fill. Example: a
                 // height of 300 pixels puts the strip from y 5700 to 6000 twips.
                 style = new LineStyle(20, Color.Black);
-                shape3 = new DefineShape3();
-                shape3.CharacterID = (ushort)ConversionContext.Current.GetNextID();
-                shape3.Shape.LineStyles.Add(style);
-                shape3.Shape.Records.Add(new ShapeRecordChange(new Point(0, ((shape.Bounds.Height * 20) - 300)), null, style));
-                shape3.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
-                shape3.Shape.Records.Add(new ShapeRecordStraight(new Size(0, 300)));
-                shape3.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
-                shape3.Shape.Records.Add(new ShapeRecordStraight(new Size(0, -300)));
-                writer.Write(shape3);
+                barOutlineShape = new DefineShape3();
+                barOutlineShape.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                barOutlineShape.Shape.LineStyles.Add(style);
+                barOutlineShape.Shape.Records.Add(new ShapeRecordChange(new Point(0, ((shape.Bounds.Height * 20) - 300)), null, style));
+                barOutlineShape.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
+                barOutlineShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, 300)));
+                barOutlineShape.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
+                barOutlineShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, -300)));
+                writer.Write(barOutlineShape);
                 // The same strip filled SteelBlue with no outline becomes the bar whose horizontal
                 // scale shows progress. The strip starts at x 0, so scaling on x grows it from its
                 // left edge.
                 fillStyle = new SolidFillStyle(Color.SteelBlue);
-                shape4 = new DefineShape3();
-                shape4.CharacterID = (ushort)ConversionContext.Current.GetNextID();
-                shape4.Shape.FillStyles.Add(fillStyle);
-                shape4.Shape.Records.Add(new ShapeRecordChange(new Point(0, ((shape.Bounds.Height * 20) - 300)), fillStyle));
-                shape4.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
-                shape4.Shape.Records.Add(new ShapeRecordStraight(new Size(0, 300)));
-                shape4.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
-                shape4.Shape.Records.Add(new ShapeRecordStraight(new Size(0, -300)));
-                writer.Write(shape4);
+                barFillShape = new DefineShape3();
+                barFillShape.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                barFillShape.Shape.FillStyles.Add(fillStyle);
+                barFillShape.Shape.Records.Add(new ShapeRecordChange(new Point(0, ((shape.Bounds.Height * 20) - 300)), fillStyle));
+                barFillShape.Shape.Records.Add(new ShapeRecordStraight(new Size((shape.Bounds.Width * 20), 0)));
+                barFillShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, 300)));
+                barFillShape.Shape.Records.Add(new ShapeRecordStraight(new Size((-shape.Bounds.Width * 20), 0)));
+                barFillShape.Shape.Records.Add(new ShapeRecordStraight(new Size(0, -300)));
+                writer.Write(barFillShape);
                 // The fill is wrapped in its own sprite so the script can reach it by instance
                 // name and change its _xscale.
-                sprite2 = new DefineSprite();
-                sprite2.CharacterID = (ushort)ConversionContext.Current.GetNextID();
-                obj3 = new PlaceObject2(shape4.CharacterID, 0);
-                sprite2.Tags.Add(obj3);
-                writer.Write(sprite2);
+                barFillSprite = new DefineSprite();
+                barFillSprite.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+                barFillPlacement = new PlaceObject2(barFillShape.CharacterID, 0);
+                barFillSprite.Tags.Add(barFillPlacement);
+                writer.Write(barFillSprite);
                 // The outline sits at depth 2, above the fill at depth 1, so the border stays
                 // visible over the growing bar. Both are shifted by minus half the shape size so
                 // the strip, drawn from (0,0), lines up with the centred mask.
-                obj4 = new PlaceObject2(shape3.CharacterID, 2);
-                obj4.Matrix = new Matrix();
-                obj4.Matrix.Translation = new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10));
-                sprite.Tags.Add(obj4);
-                obj5 = new PlaceObject2(sprite2.CharacterID, 1);
-                obj5.Name = "percentLoaded";
-                obj5.Matrix = new Matrix();
-                obj5.Matrix.Translation = new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10));
-                sprite.Tags.Add(obj5);
-                writer.Write(sprite);
+                barOutlinePlacement = new PlaceObject2(barOutlineShape.CharacterID, 2);
+                barOutlinePlacement.Matrix = new Matrix();
+                barOutlinePlacement.Matrix.Translation = new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10));
+                loadingBarSprite.Tags.Add(barOutlinePlacement);
+                percentLoadedPlacement = new PlaceObject2(barFillSprite.CharacterID, 1);
+                percentLoadedPlacement.Name = "percentLoaded";
+                percentLoadedPlacement.Matrix = new Matrix();
+                percentLoadedPlacement.Matrix.Translation = new Point((-shape.Bounds.Width * 10), (-shape.Bounds.Height * 10));
+                loadingBarSprite.Tags.Add(percentLoadedPlacement);
+                writer.Write(loadingBarSprite);
                 // The whole bar is placed in the outer sprite at depth 3 as loadingAnim, the name
                 // that frame two's script uses to show, hide and scale it.
-                obj6 = new PlaceObject2();
-                obj6.Depth = 3;
-                obj6.HasCharacterID = true;
-                obj6.CharacterID = sprite.CharacterID;
-                obj6.Name = "loadingAnim";
-                sprite6.Tags.Add(obj6);
+                loadingAnimPlacement = new PlaceObject2();
+                loadingAnimPlacement.Depth = 3;
+                loadingAnimPlacement.HasCharacterID = true;
+                loadingAnimPlacement.CharacterID = loadingBarSprite.CharacterID;
+                loadingAnimPlacement.Name = "loadingAnim";
+                mediaSprite.Tags.Add(loadingAnimPlacement);
             }
             // The mask is added after the bar, but depth, not tag order, decides stacking.
-            sprite6.Tags.Add(obj2);
+            mediaSprite.Tags.Add(maskPlacement);
             // Frame one: if this.container does not exist yet, create an empty clip named
             // container at depth 1 and call its loadMovie with _root.MediaRoot joined to the file
             // name. As used throughout, BeginIfBlock enters its block when the value on the stack
@@ -393,7 +393,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             }
             // Frame one now holds, in order: loadingAnim (video only), the mask, the load script
             // and the function definition.
-            sprite6.Tags.Add(doAction);
+            mediaSprite.Tags.Add(doAction);
             // Defines SubAnimationDone with no parameters on the outer sprite. If this.looped is
             // true, it sends the container back to "start" and plays it; otherwise it stops the
             // container. Both tests compare looped with true, so a looped that was never set
@@ -440,18 +440,18 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             actions.Emit(ActionCode.CallMethod);
             actions.Emit(ActionCode.Pop);
             actions.EndIfBlock();
-            sprite6.Tags.Add(action3);
+            mediaSprite.Tags.Add(action3);
             // Two ShowFrame tags make a two-frame sprite with no stop action, so it loops. Frame
             // one's guarded load does nothing once container exists, and frame two's checks repeat
             // on each cycle.
-            sprite6.Tags.Add(new ShowFrame());
-            sprite6.Tags.Add(action2);
-            sprite6.Tags.Add(new ShowFrame());
+            mediaSprite.Tags.Add(new ShowFrame());
+            mediaSprite.Tags.Add(action2);
+            mediaSprite.Tags.Add(new ShowFrame());
             // The outer sprite is written last, after every character it places.
-            writer.Write(sprite6);
+            writer.Write(mediaSprite);
             // ids, depths and rects grow together, so one index refers to this sprite's ID, depth
             // and bounds.
-            ids.Add(sprite6.CharacterID);
+            ids.Add(mediaSprite.CharacterID);
             // The depth is currentDepth plus twice defShapes.Length; with currentDepth 5 and three
             // entries it is 11. The ushort cast wraps any result above 65535.
             depths.Add((ushort)(currentDepth + (defShapes.Length * 2)));

@@ -70,124 +70,124 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			// then their count, then the object, then the method name. The Push Int 0 is that
 			// argument count, and the trailing Pop drops the unused return value. This method runs
 			// this.Slide.stop(), sets this.paused to true and calls this._parent.StopSounds().
-			ByteCodeGenerator pullRope1 = pauseSlideFunction.GetByteCodeGenerator();
-			pullRope1.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope1.Emit(ActionCode.GetVariable);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope1.Emit(ActionCode.GetMember);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "stop");
-			pullRope1.Emit(ActionCode.CallMethod);
-			pullRope1.Emit(ActionCode.Pop);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope1.Emit(ActionCode.GetVariable);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "paused");
-			pullRope1.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
-			pullRope1.Emit(ActionCode.SetMember);
-			pullRope1.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope1.Emit(ActionCode.GetVariable);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "_parent");
-			pullRope1.Emit(ActionCode.GetMember);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "StopSounds");
-			pullRope1.Emit(ActionCode.CallMethod);
-			pullRope1.Emit(ActionCode.Pop);
+			ByteCodeGenerator pauseSlideCode = pauseSlideFunction.GetByteCodeGenerator();
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			pauseSlideCode.Emit(ActionCode.GetVariable);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			pauseSlideCode.Emit(ActionCode.GetMember);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "stop");
+			pauseSlideCode.Emit(ActionCode.CallMethod);
+			pauseSlideCode.Emit(ActionCode.Pop);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			pauseSlideCode.Emit(ActionCode.GetVariable);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "paused");
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
+			pauseSlideCode.Emit(ActionCode.SetMember);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			pauseSlideCode.Emit(ActionCode.GetVariable);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "_parent");
+			pauseSlideCode.Emit(ActionCode.GetMember);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "StopSounds");
+			pauseSlideCode.Emit(ActionCode.CallMethod);
+			pauseSlideCode.Emit(ActionCode.Pop);
 			// Host notification test: OLPOptions & 2 is compared with 0. As with the explicit
 			// Not/If jumps further down, the block opened by BeginIfBlock runs only when the
 			// pushed test is false. So PostHostCommand("pause") is sent only when bit 2 of
 			// OLPOptions is set.
-			pullRope1.Emit(ActionCode.Push, PushType.String, "OLPOptions");
-			pullRope1.Emit(ActionCode.GetVariable);
-			pullRope1.Emit(ActionCode.Push, PushType.Int, 2);
-			pullRope1.Emit(ActionCode.BitAnd);
-			pullRope1.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope1.Emit(ActionCode.Equal2);
-			pullRope1.BeginIfBlock();
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "OLPOptions");
+			pauseSlideCode.Emit(ActionCode.GetVariable);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Int, 2);
+			pauseSlideCode.Emit(ActionCode.BitAnd);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			pauseSlideCode.Emit(ActionCode.Equal2);
+			pauseSlideCode.BeginIfBlock();
 			// CallFunction pops the name, then the count 1, then one argument, so this is
 			// PostHostCommand("pause").
-			pullRope1.Emit(ActionCode.Push, PushType.String, "pause");
-			pullRope1.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope1.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
-			pullRope1.Emit(ActionCode.CallFunction);
-			pullRope1.Emit(ActionCode.Pop);
-			pullRope1.EndIfBlock();
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "pause");
+			pauseSlideCode.Emit(ActionCode.Push, PushType.Int, 1);
+			pauseSlideCode.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
+			pauseSlideCode.Emit(ActionCode.CallFunction);
+			pauseSlideCode.Emit(ActionCode.Pop);
+			pauseSlideCode.EndIfBlock();
 			
 			MethodBuilder playSlideFunction = slideClass.DefineMethod("PlaySlide", new string[] {}, true);
 			// PlaySlide mirrors PauseSlide: it runs this.Slide.play(), sets paused to false, calls
 			// this._parent.StartSounds(), and applies the same bit-2 test before
 			// PostHostCommand("play"). Keep the two methods in step when changing either.
-			ByteCodeGenerator pullRope2 = playSlideFunction.GetByteCodeGenerator();
-			pullRope2.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope2.Emit(ActionCode.GetVariable);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope2.Emit(ActionCode.GetMember);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "play");
-			pullRope2.Emit(ActionCode.CallMethod);
-			pullRope2.Emit(ActionCode.Pop);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope2.Emit(ActionCode.GetVariable);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "paused");
-			pullRope2.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-			pullRope2.Emit(ActionCode.SetMember);
-			pullRope2.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope2.Emit(ActionCode.GetVariable);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "_parent");
-			pullRope2.Emit(ActionCode.GetMember);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "StartSounds");
-			pullRope2.Emit(ActionCode.CallMethod);
-			pullRope2.Emit(ActionCode.Pop);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "OLPOptions");
-			pullRope2.Emit(ActionCode.GetVariable);
-			pullRope2.Emit(ActionCode.Push, PushType.Int, 2);
-			pullRope2.Emit(ActionCode.BitAnd);
-			pullRope2.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope2.Emit(ActionCode.Equal2);
-			pullRope2.BeginIfBlock();
-			pullRope2.Emit(ActionCode.Push, PushType.String, "play");
-			pullRope2.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope2.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
-			pullRope2.Emit(ActionCode.CallFunction);
-			pullRope2.Emit(ActionCode.Pop);
-			pullRope2.EndIfBlock();
+			ByteCodeGenerator playSlideCode = playSlideFunction.GetByteCodeGenerator();
+			playSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			playSlideCode.Emit(ActionCode.GetVariable);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			playSlideCode.Emit(ActionCode.GetMember);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "play");
+			playSlideCode.Emit(ActionCode.CallMethod);
+			playSlideCode.Emit(ActionCode.Pop);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			playSlideCode.Emit(ActionCode.GetVariable);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "paused");
+			playSlideCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+			playSlideCode.Emit(ActionCode.SetMember);
+			playSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "this");
+			playSlideCode.Emit(ActionCode.GetVariable);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "_parent");
+			playSlideCode.Emit(ActionCode.GetMember);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "StartSounds");
+			playSlideCode.Emit(ActionCode.CallMethod);
+			playSlideCode.Emit(ActionCode.Pop);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "OLPOptions");
+			playSlideCode.Emit(ActionCode.GetVariable);
+			playSlideCode.Emit(ActionCode.Push, PushType.Int, 2);
+			playSlideCode.Emit(ActionCode.BitAnd);
+			playSlideCode.Emit(ActionCode.Push, PushType.Int, 0);
+			playSlideCode.Emit(ActionCode.Equal2);
+			playSlideCode.BeginIfBlock();
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "play");
+			playSlideCode.Emit(ActionCode.Push, PushType.Int, 1);
+			playSlideCode.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
+			playSlideCode.Emit(ActionCode.CallFunction);
+			playSlideCode.Emit(ActionCode.Pop);
+			playSlideCode.EndIfBlock();
 			
 			MethodBuilder togglePauseFunction = slideClass.DefineMethod("TogglePause", new string[] {}, true);
 			// TogglePause compares this.paused with true, and the guarded block runs when that
 			// test is false. In that case a playing slide is paused and the method returns true.
 			// Otherwise it falls through, resumes the slide and returns false, so the return value
 			// is the new paused state.
-			ByteCodeGenerator pullRope3 = togglePauseFunction.GetByteCodeGenerator();
-			pullRope3.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope3.Emit(ActionCode.GetVariable);
-			pullRope3.Emit(ActionCode.Push, PushType.String, "paused");
-			pullRope3.Emit(ActionCode.GetMember);
-			pullRope3.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
-			pullRope3.Emit(ActionCode.Equal2);
-			pullRope3.BeginIfBlock();
-			pullRope3.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope3.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope3.Emit(ActionCode.GetVariable);
-			pullRope3.Emit(ActionCode.Push, PushType.String, "PauseSlide");
-			pullRope3.Emit(ActionCode.CallMethod);
-			pullRope3.Emit(ActionCode.Pop);
-			pullRope3.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
-			pullRope3.Emit(ActionCode.Return);
-			pullRope3.EndIfBlock();
-			pullRope3.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope3.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope3.Emit(ActionCode.GetVariable);
-			pullRope3.Emit(ActionCode.Push, PushType.String, "PlaySlide");
-			pullRope3.Emit(ActionCode.CallMethod);
-			pullRope3.Emit(ActionCode.Pop);
-			pullRope3.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-			pullRope3.Emit(ActionCode.Return);
+			ByteCodeGenerator togglePauseCode = togglePauseFunction.GetByteCodeGenerator();
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "this");
+			togglePauseCode.Emit(ActionCode.GetVariable);
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "paused");
+			togglePauseCode.Emit(ActionCode.GetMember);
+			togglePauseCode.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
+			togglePauseCode.Emit(ActionCode.Equal2);
+			togglePauseCode.BeginIfBlock();
+			togglePauseCode.Emit(ActionCode.Push, PushType.Int, 0);
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "this");
+			togglePauseCode.Emit(ActionCode.GetVariable);
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "PauseSlide");
+			togglePauseCode.Emit(ActionCode.CallMethod);
+			togglePauseCode.Emit(ActionCode.Pop);
+			togglePauseCode.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
+			togglePauseCode.Emit(ActionCode.Return);
+			togglePauseCode.EndIfBlock();
+			togglePauseCode.Emit(ActionCode.Push, PushType.Int, 0);
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "this");
+			togglePauseCode.Emit(ActionCode.GetVariable);
+			togglePauseCode.Emit(ActionCode.Push, PushType.String, "PlaySlide");
+			togglePauseCode.Emit(ActionCode.CallMethod);
+			togglePauseCode.Emit(ActionCode.Pop);
+			togglePauseCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+			togglePauseCode.Emit(ActionCode.Return);
 			
 			MethodBuilder nextSequenceFunction = slideClass.DefineMethod("NextSequence", new string[] {}, true);
 			// NextSequence chooses among three outcomes in order: leave the slide, end the final
 			// sequence, or play the next sequence. The two early exits are prebuilt record lists,
 			// so their byte size can be measured before the If that jumps over them is emitted.
-			ByteCodeGenerator pullRope4 = nextSequenceFunction.GetByteCodeGenerator();
+			ByteCodeGenerator nextSequenceCode = nextSequenceFunction.GetByteCodeGenerator();
 
 			// Native code that advances to the next slide
 			ActionRecordCollection records = new ActionRecordCollection();
@@ -213,39 +213,39 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			}
 			
 			// Check to see if we should call the actual advancement method
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "advanceNext");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
-			pullRope4.Emit(ActionCode.Equal2);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "advanceNext");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
+			nextSequenceCode.Emit(ActionCode.Equal2);
 			
 			// Check to see if there are advancement sequences
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "sequenceCount");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope4.Emit(ActionCode.Equal2);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "sequenceCount");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			nextSequenceCode.Emit(ActionCode.Equal2);
 			
 			// Check to see if we have the OLP set to advance on next click
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "advanceOnClick");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-			pullRope4.Emit(ActionCode.Equal2);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "advanceOnClick");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+			nextSequenceCode.Emit(ActionCode.Equal2);
 			// Pushes C = not (advanceOnClick == false). And then combines B with C, and Or adds A,
 			// giving A or (B and C).
-			pullRope4.Emit(ActionCode.Not);
-			pullRope4.Emit(ActionCode.And);
-			pullRope4.Emit(ActionCode.Or);
-			pullRope4.Emit(ActionCode.Not);
+			nextSequenceCode.Emit(ActionCode.Not);
+			nextSequenceCode.Emit(ActionCode.And);
+			nextSequenceCode.Emit(ActionCode.Or);
+			nextSequenceCode.Emit(ActionCode.Not);
 			// Not inverts A or (B and C), so the If skips the leave-slide records whenever that
 			// expression is false. Example: advanceNext false, sequenceCount 0 and advanceOnClick
 			// true give false or (true and true), so NextSlide runs.
-			pullRope4.Emit(ActionCode.If, (ushort)codeSize);
-			foreach (ActionRecord record in records) pullRope4.Emit(record);
+			nextSequenceCode.Emit(ActionCode.If, (ushort)codeSize);
+			foreach (ActionRecord record in records) nextSequenceCode.Emit(record);
 			
 			// Last-sequence branch: call this.EndSequence(), then set this.advanceNext to true so
 			// the next NextSequence call takes the leave-slide branch, then return null.
@@ -272,174 +272,174 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			}
 			
 			// End sequence and wait for the next advance if we are on the last sequence
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "sequenceCount");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Decrement);
-			pullRope4.Emit(ActionCode.Decrement);
-			pullRope4.Emit(ActionCode.Greater);
-			pullRope4.Emit(ActionCode.Not);
-			pullRope4.Emit(ActionCode.If, (ushort)codeSize);
-			foreach (ActionRecord record in records) pullRope4.Emit(record);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "sequenceCount");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Decrement);
+			nextSequenceCode.Emit(ActionCode.Decrement);
+			nextSequenceCode.Emit(ActionCode.Greater);
+			nextSequenceCode.Emit(ActionCode.Not);
+			nextSequenceCode.Emit(ActionCode.If, (ushort)codeSize);
+			foreach (ActionRecord record in records) nextSequenceCode.Emit(record);
 			
 			// Start the next sequence
-			pullRope4.Emit(ActionCode.Push, PushType.String, "sequence_");
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Increment);
-			pullRope4.Emit(ActionCode.StringAdd);
-			pullRope4.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-			pullRope4.Emit(ActionCode.CallMethod);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "OLPOptions");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.Int, 2);
-			pullRope4.Emit(ActionCode.BitAnd);
-			pullRope4.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope4.Emit(ActionCode.Equal2);
-			pullRope4.BeginIfBlock();
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence_");
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Increment);
+			nextSequenceCode.Emit(ActionCode.StringAdd);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+			nextSequenceCode.Emit(ActionCode.CallMethod);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "OLPOptions");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Int, 2);
+			nextSequenceCode.Emit(ActionCode.BitAnd);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			nextSequenceCode.Emit(ActionCode.Equal2);
+			nextSequenceCode.BeginIfBlock();
 			// Host report: PostHostCommand("advance", this._parent.currentSlide, currentSequence +
 			// 2), with the arguments popped in that order after the count 3. currentSequence 0
 			// reports 2. The same bit-2 gate as in PauseSlide applies.
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Increment);
-			pullRope4.Emit(ActionCode.Increment);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope4.Emit(ActionCode.GetVariable);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "_parent");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "currentSlide");
-			pullRope4.Emit(ActionCode.GetMember);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "advance");
-			pullRope4.Emit(ActionCode.Push, PushType.Int, 3);
-			pullRope4.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
-			pullRope4.Emit(ActionCode.CallFunction);
-			pullRope4.Emit(ActionCode.Pop);
-			pullRope4.EndIfBlock();
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Increment);
+			nextSequenceCode.Emit(ActionCode.Increment);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			nextSequenceCode.Emit(ActionCode.GetVariable);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "_parent");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSlide");
+			nextSequenceCode.Emit(ActionCode.GetMember);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "advance");
+			nextSequenceCode.Emit(ActionCode.Push, PushType.Int, 3);
+			nextSequenceCode.Emit(ActionCode.Push, PushType.String, "PostHostCommand");
+			nextSequenceCode.Emit(ActionCode.CallFunction);
+			nextSequenceCode.Emit(ActionCode.Pop);
+			nextSequenceCode.EndIfBlock();
 			
 			// GotoSequence takes a sequence number where n plays the frame label sequence_(n-1)
 			// and sets currentSequence to n - 1, while 0 restarts at sequence_start.
 			MethodBuilder gotoSequenceFunction = slideClass.DefineMethod("GotoSequence", new string[]{"sequence"}, true);
-			ByteCodeGenerator pullRope5 = gotoSequenceFunction.GetByteCodeGenerator();
+			ByteCodeGenerator gotoSequenceCode = gotoSequenceFunction.GetByteCodeGenerator();
 			
 			// Past the last sequence: go to the last one and end it
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequenceCount");
-			pullRope5.Emit(ActionCode.GetMember);
-			pullRope5.Emit(ActionCode.Greater);
-			pullRope5.Emit(ActionCode.Not);
-			pullRope5.BeginIfBlock();
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequenceCount");
-			pullRope5.Emit(ActionCode.GetMember);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "GotoSequence");
-			pullRope5.Emit(ActionCode.CallMethod);
-			pullRope5.Emit(ActionCode.Pop);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "EndSequence");
-			pullRope5.Emit(ActionCode.CallMethod);
-			pullRope5.Emit(ActionCode.Return);
-			pullRope5.EndIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequenceCount");
+			gotoSequenceCode.Emit(ActionCode.GetMember);
+			gotoSequenceCode.Emit(ActionCode.Greater);
+			gotoSequenceCode.Emit(ActionCode.Not);
+			gotoSequenceCode.BeginIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequenceCount");
+			gotoSequenceCode.Emit(ActionCode.GetMember);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "GotoSequence");
+			gotoSequenceCode.Emit(ActionCode.CallMethod);
+			gotoSequenceCode.Emit(ActionCode.Pop);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "EndSequence");
+			gotoSequenceCode.Emit(ActionCode.CallMethod);
+			gotoSequenceCode.Emit(ActionCode.Return);
+			gotoSequenceCode.EndIfBlock();
 			
 			// Only act if the sequence is in range
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope5.Emit(ActionCode.Less2);
-			pullRope5.Emit(ActionCode.Not);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequenceCount");
-			pullRope5.Emit(ActionCode.GetMember);
-			pullRope5.Emit(ActionCode.Greater);
-			pullRope5.Emit(ActionCode.Not);
-			pullRope5.Emit(ActionCode.And);
-			pullRope5.Emit(ActionCode.Not);
-			pullRope5.BeginIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			gotoSequenceCode.Emit(ActionCode.Less2);
+			gotoSequenceCode.Emit(ActionCode.Not);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequenceCount");
+			gotoSequenceCode.Emit(ActionCode.GetMember);
+			gotoSequenceCode.Emit(ActionCode.Greater);
+			gotoSequenceCode.Emit(ActionCode.Not);
+			gotoSequenceCode.Emit(ActionCode.And);
+			gotoSequenceCode.Emit(ActionCode.Not);
+			gotoSequenceCode.BeginIfBlock();
 			
 			// Start a numbered sequence
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope5.Emit(ActionCode.Equal2);
-			pullRope5.BeginIfBlock();
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence_");
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Decrement);
-			pullRope5.Emit(ActionCode.StringAdd);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope5.Emit(ActionCode.GetMember);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-			pullRope5.Emit(ActionCode.CallMethod);
-			pullRope5.Emit(ActionCode.Pop);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Decrement);
-			pullRope5.Emit(ActionCode.SetMember);
-			pullRope5.EndIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			gotoSequenceCode.Emit(ActionCode.Equal2);
+			gotoSequenceCode.BeginIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence_");
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Decrement);
+			gotoSequenceCode.Emit(ActionCode.StringAdd);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			gotoSequenceCode.Emit(ActionCode.GetMember);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+			gotoSequenceCode.Emit(ActionCode.CallMethod);
+			gotoSequenceCode.Emit(ActionCode.Pop);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Decrement);
+			gotoSequenceCode.Emit(ActionCode.SetMember);
+			gotoSequenceCode.EndIfBlock();
 			
 			// Start from the beginning of the slide
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope5.Emit(ActionCode.Equal2);
-			pullRope5.Emit(ActionCode.Not);
-			pullRope5.BeginIfBlock();
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence_start");
-			pullRope5.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope5.Emit(ActionCode.GetMember);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-			pullRope5.Emit(ActionCode.CallMethod);
-			pullRope5.Emit(ActionCode.Pop);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope5.Emit(ActionCode.Push, PushType.String, "sequence");
-			pullRope5.Emit(ActionCode.GetVariable);
-			pullRope5.Emit(ActionCode.Decrement);
-			pullRope5.Emit(ActionCode.SetMember);
-			pullRope5.EndIfBlock();
-			pullRope5.EndIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			gotoSequenceCode.Emit(ActionCode.Equal2);
+			gotoSequenceCode.Emit(ActionCode.Not);
+			gotoSequenceCode.BeginIfBlock();
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence_start");
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			gotoSequenceCode.Emit(ActionCode.GetMember);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+			gotoSequenceCode.Emit(ActionCode.CallMethod);
+			gotoSequenceCode.Emit(ActionCode.Pop);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			gotoSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence");
+			gotoSequenceCode.Emit(ActionCode.GetVariable);
+			gotoSequenceCode.Emit(ActionCode.Decrement);
+			gotoSequenceCode.Emit(ActionCode.SetMember);
+			gotoSequenceCode.EndIfBlock();
+			gotoSequenceCode.EndIfBlock();
 
 			MethodBuilder previousSequenceFunction = slideClass.DefineMethod("PreviousSequence", new string[] {}, true);
 			// PreviousSequence. When currentSequence is 0, the guarded records call
 			// this._parent.PreviousSlide(); for any other value the If skips them.
-			ByteCodeGenerator pullRope7 = previousSequenceFunction.GetByteCodeGenerator();
+			ByteCodeGenerator previousSequenceCode = previousSequenceFunction.GetByteCodeGenerator();
 
 			// Native code that goes back to the previous slide
 			records = new ActionRecordCollection();
@@ -460,84 +460,84 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 			}
 			// Pushes not (currentSequence == 0), and the If jumps over the PreviousSlide records
 			// when that value is true.
-			pullRope7.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope7.Emit(ActionCode.GetVariable);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope7.Emit(ActionCode.GetMember);
-			pullRope7.Emit(ActionCode.Push, PushType.Int, 0);
-			pullRope7.Emit(ActionCode.Equal2);
-			pullRope7.Emit(ActionCode.Not);
-			pullRope7.Emit(ActionCode.If, (ushort)codeSize);
-			foreach (ActionRecord record in records) pullRope7.Emit(record);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			previousSequenceCode.Emit(ActionCode.GetVariable);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			previousSequenceCode.Emit(ActionCode.GetMember);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.Int, 0);
+			previousSequenceCode.Emit(ActionCode.Equal2);
+			previousSequenceCode.Emit(ActionCode.Not);
+			previousSequenceCode.Emit(ActionCode.If, (ushort)codeSize);
+			foreach (ActionRecord record in records) previousSequenceCode.Emit(record);
 			
 			// Start previous sequence
-			pullRope7.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope7.Emit(ActionCode.GetVariable);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "advanceNext");
-			pullRope7.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-			pullRope7.Emit(ActionCode.SetMember);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "sequence_");
-			pullRope7.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope7.Emit(ActionCode.GetVariable);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope7.Emit(ActionCode.GetMember);
-			pullRope7.Emit(ActionCode.Decrement);
-			pullRope7.Emit(ActionCode.StringAdd);
-			pullRope7.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope7.Emit(ActionCode.GetVariable);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope7.Emit(ActionCode.GetMember);
-			pullRope7.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-			pullRope7.Emit(ActionCode.CallMethod);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			previousSequenceCode.Emit(ActionCode.GetVariable);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "advanceNext");
+			previousSequenceCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+			previousSequenceCode.Emit(ActionCode.SetMember);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence_");
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			previousSequenceCode.Emit(ActionCode.GetVariable);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			previousSequenceCode.Emit(ActionCode.GetMember);
+			previousSequenceCode.Emit(ActionCode.Decrement);
+			previousSequenceCode.Emit(ActionCode.StringAdd);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			previousSequenceCode.Emit(ActionCode.GetVariable);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			previousSequenceCode.Emit(ActionCode.GetMember);
+			previousSequenceCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+			previousSequenceCode.Emit(ActionCode.CallMethod);
 			
 			MethodBuilder endSequenceFunction = slideClass.DefineMethod("EndSequence", new string[]{}, true);
 			// EndSequence jumps this.Slide to the label "sequence_" + currentSequence + "e" and
 			// stops there; currentSequence 2 gives sequence_2e. NextSequence and GotoSequence call
 			// it to finish the final sequence.
-			ByteCodeGenerator pullRope8 = endSequenceFunction.GetByteCodeGenerator();
-			pullRope8.Emit(ActionCode.Push, PushType.String, "sequence_");
-			pullRope8.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope8.Emit(ActionCode.GetVariable);
-			pullRope8.Emit(ActionCode.Push, PushType.String, "currentSequence");
-			pullRope8.Emit(ActionCode.GetMember);
-			pullRope8.Emit(ActionCode.StringAdd);
-			pullRope8.Emit(ActionCode.Push, PushType.String, "e");
-			pullRope8.Emit(ActionCode.StringAdd);
-			pullRope8.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope8.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope8.Emit(ActionCode.GetVariable);
-			pullRope8.Emit(ActionCode.Push, PushType.String, "Slide");
-			pullRope8.Emit(ActionCode.GetMember);
-			pullRope8.Emit(ActionCode.Push, PushType.String, "gotoAndStop");
-			pullRope8.Emit(ActionCode.CallMethod);
-			pullRope8.Emit(ActionCode.Pop);
+			ByteCodeGenerator endSequenceCode = endSequenceFunction.GetByteCodeGenerator();
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "sequence_");
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			endSequenceCode.Emit(ActionCode.GetVariable);
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "currentSequence");
+			endSequenceCode.Emit(ActionCode.GetMember);
+			endSequenceCode.Emit(ActionCode.StringAdd);
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "e");
+			endSequenceCode.Emit(ActionCode.StringAdd);
+			endSequenceCode.Emit(ActionCode.Push, PushType.Int, 1);
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "this");
+			endSequenceCode.Emit(ActionCode.GetVariable);
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "Slide");
+			endSequenceCode.Emit(ActionCode.GetMember);
+			endSequenceCode.Emit(ActionCode.Push, PushType.String, "gotoAndStop");
+			endSequenceCode.Emit(ActionCode.CallMethod);
+			endSequenceCode.Emit(ActionCode.Pop);
 
 			MethodBuilder playMainFunction = slideClass.DefineMethod("PlayMainAnimation", new string[] {}, true);
 			// PlayMainAnimation stops this on its Main frame label. It then uses GotoFrame2 with
 			// flag value 1, which in the SWF GotoFrame2 action sets the play bit, to jump to the
 			// label sequence_start taken from the stack and play from there.
-			ByteCodeGenerator pullRope9 = playMainFunction.GetByteCodeGenerator();
-			pullRope9.Emit(ActionCode.Push, PushType.String, "Main");
-			pullRope9.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope9.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope9.Emit(ActionCode.GetVariable);
-			pullRope9.Emit(ActionCode.Push, PushType.String, "gotoAndStop");
-			pullRope9.Emit(ActionCode.CallMethod);
-			pullRope9.Emit(ActionCode.Pop);
-			pullRope9.Emit(ActionCode.Push, PushType.String, "sequence_start");
-			pullRope9.Emit(ActionCode.GotoFrame2, (byte)1);
+			ByteCodeGenerator playMainCode = playMainFunction.GetByteCodeGenerator();
+			playMainCode.Emit(ActionCode.Push, PushType.String, "Main");
+			playMainCode.Emit(ActionCode.Push, PushType.Int, 1);
+			playMainCode.Emit(ActionCode.Push, PushType.String, "this");
+			playMainCode.Emit(ActionCode.GetVariable);
+			playMainCode.Emit(ActionCode.Push, PushType.String, "gotoAndStop");
+			playMainCode.Emit(ActionCode.CallMethod);
+			playMainCode.Emit(ActionCode.Pop);
+			playMainCode.Emit(ActionCode.Push, PushType.String, "sequence_start");
+			playMainCode.Emit(ActionCode.GotoFrame2, (byte)1);
 			
 			MethodBuilder playExitFunction = slideClass.DefineMethod("PlayExitTransition", new string[] {}, true);
 			// PlayExitTransition calls this.gotoAndPlay("Exit") and discards the result.
-			ByteCodeGenerator pullRope10 = playExitFunction.GetByteCodeGenerator();
-			pullRope10.Emit(ActionCode.Push, PushType.String, "Exit");
-			pullRope10.Emit(ActionCode.Push, PushType.Int, 1);
-			pullRope10.Emit(ActionCode.Push, PushType.String, "this");
-			pullRope10.Emit(ActionCode.GetVariable);
-			pullRope10.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-			pullRope10.Emit(ActionCode.CallMethod);
-			pullRope10.Emit(ActionCode.Pop);
+			ByteCodeGenerator playExitCode = playExitFunction.GetByteCodeGenerator();
+			playExitCode.Emit(ActionCode.Push, PushType.String, "Exit");
+			playExitCode.Emit(ActionCode.Push, PushType.Int, 1);
+			playExitCode.Emit(ActionCode.Push, PushType.String, "this");
+			playExitCode.Emit(ActionCode.GetVariable);
+			playExitCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+			playExitCode.Emit(ActionCode.CallMethod);
+			playExitCode.Emit(ActionCode.Pop);
 			
 			// Don't forget to enqueue the actions!
 			writer.Write(doInitClassApi);

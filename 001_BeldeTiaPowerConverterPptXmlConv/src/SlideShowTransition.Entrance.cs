@@ -748,77 +748,77 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				{
 					// A static DefineShape3 rather than a morph, since only the rectangle's alpha
 					// changes.
-					DefineShape3	dissolveQuad = new DefineShape3();
-					dissolveQuad.CharacterID = (ushort)ConversionContext.Current.GetNextID();
+					DefineShape3	blackRect = new DefineShape3();
+					blackRect.CharacterID = (ushort)ConversionContext.Current.GetNextID();
 
-						SolidFillStyle	dissolveQuadFillStyle= new SolidFillStyle(Color.FromArgb(0, 0, 0));
-						ShapeWithStyle	dissolveQuadShape = new ShapeWithStyle();
-						dissolveQuadShape.FillStyles.Add(dissolveQuadFillStyle);
+						SolidFillStyle	blackRectFillStyle= new SolidFillStyle(Color.FromArgb(0, 0, 0));
+						ShapeWithStyle	blackRectShape = new ShapeWithStyle();
+						blackRectShape.FillStyles.Add(blackRectFillStyle);
 
-						dissolveQuadShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left,  stageRect.Top), dissolveQuadFillStyle));
-						dissolveQuadShape.Records.Add(new ShapeRecordStraight(new Size(stageRect.Width, 0)));
-						dissolveQuadShape.Records.Add(new ShapeRecordStraight(new Size(0, stageRect.Height)));
-						dissolveQuadShape.Records.Add(new ShapeRecordStraight(new Size(-stageRect.Width, 0)));
-						dissolveQuadShape.Records.Add(new ShapeRecordStraight(new Size(0, -stageRect.Height)));
+						blackRectShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left,  stageRect.Top), blackRectFillStyle));
+						blackRectShape.Records.Add(new ShapeRecordStraight(new Size(stageRect.Width, 0)));
+						blackRectShape.Records.Add(new ShapeRecordStraight(new Size(0, stageRect.Height)));
+						blackRectShape.Records.Add(new ShapeRecordStraight(new Size(-stageRect.Width, 0)));
+						blackRectShape.Records.Add(new ShapeRecordStraight(new Size(0, -stageRect.Height)));
 
-						dissolveQuad.Shape = dissolveQuadShape;
+						blackRect.Shape = blackRectShape;
 
-					writer.Write(dissolveQuad);
+					writer.Write(blackRect);
 
-					AnimatedObject	dissolveQuadObject = new AnimatedObject();
-					dissolveQuadObject.Depth		=	(ushort)(0);
-					dissolveQuadObject.ID			=	dissolveQuad.CharacterID;
+					AnimatedObject	blackRectObject = new AnimatedObject();
+					blackRectObject.Depth		=	(ushort)(0);
+					blackRectObject.ID			=	blackRect.CharacterID;
 					// Bounds come from the drawn outline, which spans the whole stage.
-					dissolveQuadObject.Bounds		=	dissolveQuadShape.GetBounds();
-					dissolveQuadObject.Visibility	=	1;
+					blackRectObject.Bounds		=	blackRectShape.GetBounds();
+					blackRectObject.Visibility	=	1;
 
 					// The rectangle is placed at frame 0 and faded from alpha 0 to 255 over
 					// FrameDuration / 2 frames. RemoveAtEnd is false, so it stays for the second
 					// entry below.
-					Animation	dissolveQuad_start_animation = new Animation();
-					dissolveQuad_start_animation.PlaceAtBegin		=	true;
-					dissolveQuad_start_animation.RemoveAtEnd		=	false;
-					dissolveQuad_start_animation.StartPosition		=	0;
-					dissolveQuad_start_animation.EndPosition		=	255;
-					dissolveQuad_start_animation.StartTime			=	0;
-					dissolveQuad_start_animation.Duration			=	FrameDuration / 2;
-					dissolveQuad_start_animation.Property			=	"Alpha";
+					Animation	blackRect_start_animation = new Animation();
+					blackRect_start_animation.PlaceAtBegin		=	true;
+					blackRect_start_animation.RemoveAtEnd		=	false;
+					blackRect_start_animation.StartPosition		=	0;
+					blackRect_start_animation.EndPosition		=	255;
+					blackRect_start_animation.StartTime			=	0;
+					blackRect_start_animation.Duration			=	FrameDuration / 2;
+					blackRect_start_animation.Property			=	"Alpha";
 
-					table.Insert(dissolveQuadObject, dissolveQuad_start_animation);
+					table.Insert(blackRectObject, blackRect_start_animation);
 
 					// Holds the slide at alpha 0 (start and end both 0) during the first half, so
 					// only the darkening rectangle shows.
-					Animation	diveComp_start_animation = new Animation();
-					diveComp_start_animation.Property	= "Alpha";
-					diveComp_start_animation.StartTime = 0;
-					diveComp_start_animation.Duration = FrameDuration / 2;
-					diveComp_start_animation.StartPosition = 0;
-					diveComp_start_animation.EndPosition = 0;
+					Animation	slide_start_animation = new Animation();
+					slide_start_animation.Property	= "Alpha";
+					slide_start_animation.StartTime = 0;
+					slide_start_animation.Duration = FrameDuration / 2;
+					slide_start_animation.StartPosition = 0;
+					slide_start_animation.EndPosition = 0;
 
-					table.Insert(slide, diveComp_start_animation);
+					table.Insert(slide, slide_start_animation);
 
 					// A second entry for the same rectangle. It starts at FrameDuration / 2, does
 					// not place the rectangle again (PlaceAtBegin false), and is flagged for
 					// removal at its end. Its X start and end are left at the Animation defaults.
-					Animation	dissolveQuad_stop_animation = new Animation();
-					dissolveQuad_stop_animation.PlaceAtBegin	= false;
-					dissolveQuad_stop_animation.RemoveAtEnd		= true;
-					dissolveQuad_stop_animation.StartTime		= FrameDuration / 2;
-					dissolveQuad_stop_animation.Duration		= FrameDuration / 2;
-					dissolveQuad_stop_animation.Property		= "X";
+					Animation	blackRect_stop_animation = new Animation();
+					blackRect_stop_animation.PlaceAtBegin	= false;
+					blackRect_stop_animation.RemoveAtEnd		= true;
+					blackRect_stop_animation.StartTime		= FrameDuration / 2;
+					blackRect_stop_animation.Duration		= FrameDuration / 2;
+					blackRect_stop_animation.Property		= "X";
 
-					table.Insert(dissolveQuadObject, dissolveQuad_stop_animation);
+					table.Insert(blackRectObject, blackRect_stop_animation);
 
 					// Slide alpha rises from 0 to 255 over the second half, starting at the frame
 					// where the first half ended.
-					Animation	diveComp_stop_animation = new Animation();
-					diveComp_stop_animation.Property	= "Alpha";
-					diveComp_stop_animation.StartTime	= FrameDuration / 2;
-					diveComp_stop_animation.Duration	= FrameDuration / 2;
-					diveComp_stop_animation.StartPosition = 0;
-					diveComp_stop_animation.EndPosition	= 255;
+					Animation	slide_stop_animation = new Animation();
+					slide_stop_animation.Property	= "Alpha";
+					slide_stop_animation.StartTime	= FrameDuration / 2;
+					slide_stop_animation.Duration	= FrameDuration / 2;
+					slide_stop_animation.StartPosition = 0;
+					slide_stop_animation.EndPosition	= 255;
 
-					table.Insert(slide, diveComp_stop_animation);
+					table.Insert(slide, slide_stop_animation);
 
 					break;
 				}
@@ -2039,19 +2039,18 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						double		pieceDegree		=	-Math.PI / 2;
 						double		nextPieceDegree	=	0d;
 
-						// The quarters are named xskeletor60, xskeletor240, xskeletor60_2 and
-						// xskeletor240_2 in construction order, and the sprite puts them at depths
+						// The four quarters are built in turn, and the sprite puts them at depths
 						// 1, 2, 3 and 4.
-						DefineMorphShape	xskeletor60 = new DefineMorphShape();
-						xskeletor60.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
-						xskeletor60.FillStyles.Add(morphFillStyle);
-						xskeletor60.StartShape		=	new Shape();
-						xskeletor60.EndShape		=	new Shape();
+						DefineMorphShape	firstQuarter = new DefineMorphShape();
+						firstQuarter.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
+						firstQuarter.FillStyles.Add(morphFillStyle);
+						firstQuarter.StartShape		=	new Shape();
+						firstQuarter.EndShape		=	new Shape();
 
-						xskeletor60.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor60.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
-						xskeletor60.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
-						xskeletor60.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
+						firstQuarter.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						firstQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
+						firstQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
+						firstQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
 
 						int thisPieceX;
 						int thisPieceY;
@@ -2063,87 +2062,87 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						nextPieceX	=	(int)(Math.Cos(nextPieceDegree) * numPieces);
 						nextPieceY	=	(int)(Math.Sin(nextPieceDegree) * numPieces);
 						
-						xskeletor60.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor60.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
-						xskeletor60.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
-						xskeletor60.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
+						firstQuarter.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						firstQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
+						firstQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
+						firstQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
 
 						pieceDegree			+=	(Math.PI / 2);
 						nextPieceDegree		+=	(Math.PI / 2);
 
-						DefineMorphShape	xskeletor240 = new DefineMorphShape();
-						xskeletor240.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
-						xskeletor240.FillStyles.Add(morphFillStyle);
-						xskeletor240.StartShape		=	new Shape();
-						xskeletor240.EndShape		=	new Shape();
+						DefineMorphShape	secondQuarter = new DefineMorphShape();
+						secondQuarter.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
+						secondQuarter.FillStyles.Add(morphFillStyle);
+						secondQuarter.StartShape		=	new Shape();
+						secondQuarter.EndShape		=	new Shape();
 
-						xskeletor240.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor240.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
-						xskeletor240.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
-						xskeletor240.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
+						secondQuarter.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						secondQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
+						secondQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
+						secondQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
 
 						thisPieceX	=	(int)(Math.Cos(pieceDegree) * numPieces);
 						thisPieceY	=	(int)(Math.Sin(pieceDegree) * numPieces);
 						nextPieceX	=	(int)(Math.Cos(nextPieceDegree) * numPieces);
 						nextPieceY	=	(int)(Math.Sin(nextPieceDegree) * numPieces);
 						
-						xskeletor240.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor240.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
-						xskeletor240.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
-						xskeletor240.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
+						secondQuarter.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						secondQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
+						secondQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
+						secondQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
 
 						pieceDegree			+=	(Math.PI / 2);
 						nextPieceDegree		+=	(Math.PI / 2);
 
-						DefineMorphShape	xskeletor60_2 = new DefineMorphShape();
-						xskeletor60_2.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
-						xskeletor60_2.FillStyles.Add(morphFillStyle);
-						xskeletor60_2.StartShape		=	new Shape();
-						xskeletor60_2.EndShape		=	new Shape();
+						DefineMorphShape	thirdQuarter = new DefineMorphShape();
+						thirdQuarter.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
+						thirdQuarter.FillStyles.Add(morphFillStyle);
+						thirdQuarter.StartShape		=	new Shape();
+						thirdQuarter.EndShape		=	new Shape();
 
-						xskeletor60_2.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor60_2.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
-						xskeletor60_2.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
-						xskeletor60_2.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
+						thirdQuarter.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						thirdQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
+						thirdQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
+						thirdQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
 
 						thisPieceX	=	(int)(Math.Cos(pieceDegree) * numPieces);
 						thisPieceY	=	(int)(Math.Sin(pieceDegree) * numPieces);
 						nextPieceX	=	(int)(Math.Cos(nextPieceDegree) * numPieces);
 						nextPieceY	=	(int)(Math.Sin(nextPieceDegree) * numPieces);
 						
-						xskeletor60_2.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor60_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
-						xskeletor60_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
-						xskeletor60_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
+						thirdQuarter.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						thirdQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
+						thirdQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
+						thirdQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
 
 						pieceDegree			+=	(Math.PI / 2);
 						nextPieceDegree		+=	(Math.PI / 2);
 
-						DefineMorphShape	xskeletor240_2 = new DefineMorphShape();
-						xskeletor240_2.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
-						xskeletor240_2.FillStyles.Add(morphFillStyle);;
-						xskeletor240_2.StartShape		=	new Shape();
-						xskeletor240_2.EndShape		=	new Shape();
+						DefineMorphShape	fourthQuarter = new DefineMorphShape();
+						fourthQuarter.CharacterID		=	(ushort)ConversionContext.Current.GetNextID();
+						fourthQuarter.FillStyles.Add(morphFillStyle);;
+						fourthQuarter.StartShape		=	new Shape();
+						fourthQuarter.EndShape		=	new Shape();
 
-						xskeletor240_2.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor240_2.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
-						xskeletor240_2.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
-						xskeletor240_2.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
+						fourthQuarter.StartShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						fourthQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(Math.Cos(pieceDegree) * numPieces), (int)(Math.Sin(pieceDegree) * numPieces))));
+						fourthQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size(20, 20)));
+						fourthQuarter.StartShape.Records.Add(new ShapeRecordStraight(new Size((int)(-Math.Cos(pieceDegree) * numPieces - 20), (int)(-Math.Sin(pieceDegree) * numPieces - 20))));
 
 						thisPieceX	=	(int)(Math.Cos(pieceDegree) * numPieces);
 						thisPieceY	=	(int)(Math.Sin(pieceDegree) * numPieces);
 						nextPieceX	=	(int)(Math.Cos(nextPieceDegree) * numPieces);
 						nextPieceY	=	(int)(Math.Sin(nextPieceDegree) * numPieces);
 						
-						xskeletor240_2.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
-						xskeletor240_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
-						xskeletor240_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
-						xskeletor240_2.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
+						fourthQuarter.EndShape.Records.Add(new ShapeRecordChange(new Point(stageRect.Left + stageRect.Width / 2, stageRect.Top + stageRect.Height / 2), morphFillStyle));
+						fourthQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(thisPieceX, thisPieceY)));
+						fourthQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(nextPieceX - thisPieceX, nextPieceY - thisPieceY)));
+						fourthQuarter.EndShape.Records.Add(new ShapeRecordStraight(new Size(-nextPieceX, -nextPieceY)));
 
-						writer.Write(xskeletor60);
-						writer.Write(xskeletor240);
-						writer.Write(xskeletor60_2);
-						writer.Write(xskeletor240_2);
+						writer.Write(firstQuarter);
+						writer.Write(secondQuarter);
+						writer.Write(thirdQuarter);
+						writer.Write(fourthQuarter);
 
 						DefineSprite	maskSprite = new DefineSprite();
 						maskSprite.CharacterID = (ushort)ConversionContext.Current.GetNextID();
@@ -2161,7 +2160,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	1;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor60.CharacterID;
+							place.CharacterID		=	firstQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);
@@ -2170,7 +2169,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	3;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor60_2.CharacterID;
+							place.CharacterID		=	thirdQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);
@@ -2183,7 +2182,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	1;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor60.CharacterID;
+							place.CharacterID		=	firstQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);
@@ -2192,7 +2191,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	3;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor60_2.CharacterID;
+							place.CharacterID		=	thirdQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);
@@ -2208,7 +2207,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	2;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor240.CharacterID;
+							place.CharacterID		=	secondQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);
@@ -2217,7 +2216,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							place.Depth				=	4;
 							place.Ratio				=	(ushort)(i * 65535 / (tweenDuration / 2));
 							place.HasRatio			=	true;
-							place.CharacterID		=	xskeletor240_2.CharacterID;
+							place.CharacterID		=	fourthQuarter.CharacterID;
 							place.HasCharacterID	=	true;
 							place.Move				=	i > 0;
 							maskSprite.Tags.Add(place);

@@ -288,7 +288,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             byteCodeGen.Emit(ActionCode.Push, PushType.Str, "LoadingMC");
             byteCodeGen.Emit(ActionCode.GetMember);
             byteCodeGen.Emit(ActionCode.Push, PushType.Str, "_visible");
-            byteCodeGen.Emit(ActionCode.Push, PushType.Byte, (byte)0);
+            byteCodeGen.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
             byteCodeGen.Emit(ActionCode.SetMember);
 
             // totalFrameLength is zero only for an empty MainSequence; then, on a slide that
@@ -300,7 +300,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 byteCodeGen.Emit(ActionCode.Push, PushType.Str, "_parent");
                 byteCodeGen.Emit(ActionCode.GetMember);
                 byteCodeGen.Emit(ActionCode.Push, PushType.Str, "advanceOnClick");
-                byteCodeGen.Emit(ActionCode.Push, PushType.Byte, (byte)0);
+                byteCodeGen.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
                 byteCodeGen.Emit(ActionCode.SetMember);
             }
 
@@ -588,7 +588,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             doAction.Actions.Add(new ComplexActionRecord(ActionCode.Push, PushType.Str, "_parent"));
             doAction.Actions.Add(new SimpleActionRecord(ActionCode.GetMember));
             doAction.Actions.Add(new ComplexActionRecord(ActionCode.Push, PushType.Str, "advanceNext"));
-            doAction.Actions.Add(new ComplexActionRecord(ActionCode.Push, PushType.Byte, (byte)1));
+            doAction.Actions.Add(new ComplexActionRecord(ActionCode.Push, PushType.Boolean, (byte)1));
             doAction.Actions.Add(new SimpleActionRecord(ActionCode.SetMember));
             animateAction.ExtraData = doAction;
             table.Insert(VirtualObject.Action, animateAction);
