@@ -52,19 +52,19 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             ByteCodeGenerator gen = action.GetActionBuilder().GetByteCodeGenerator();
             // Each sequence pushes _root, a member name and a value, then SetMember assigns
             // _root[name] = value.
-            gen.Emit(ActionCode.Push, (PushType)PushType.String, "_root");
+            gen.Emit(ActionCode.Push, PushType.String, "_root");
             gen.Emit(ActionCode.GetVariable);
             // Names use the zero-based audio index, so AudioIndex 1 gives stopAudio_0_After.
-            gen.Emit(ActionCode.Push, (PushType)PushType.String, "stopAudio_" + (((ShapeInfo)shape.Source).AudioIndex - 1) + "_After");
+            gen.Emit(ActionCode.Push, PushType.String, "stopAudio_" + (((ShapeInfo)shape.Source).AudioIndex - 1) + "_After");
             // Slide index 3 with StopAfterSlides 2 stores 2 + 3 - 1 = 4.
-            gen.Emit(ActionCode.Push, (PushType)PushType.Integer, effect.EffectInformation.PlaySettings.StopAfterSlides + ConversionContext.Current.CurrentSlide.Index - 1);
+            gen.Emit(ActionCode.Push, PushType.Integer, effect.EffectInformation.PlaySettings.StopAfterSlides + ConversionContext.Current.CurrentSlide.Index - 1);
             gen.Emit(ActionCode.SetMember);
 
-            gen.Emit(ActionCode.Push, (PushType)PushType.String, "_root");
+            gen.Emit(ActionCode.Push, PushType.String, "_root");
             gen.Emit(ActionCode.GetVariable);
-            gen.Emit(ActionCode.Push, (PushType)PushType.String, "stopAudio_" + (((ShapeInfo)shape.Source).AudioIndex - 1) + "_Before");
+            gen.Emit(ActionCode.Push, PushType.String, "stopAudio_" + (((ShapeInfo)shape.Source).AudioIndex - 1) + "_Before");
             // The current slide as a zero-based index, so index 3 stores 2.
-            gen.Emit(ActionCode.Push, (PushType)PushType.Integer, ConversionContext.Current.CurrentSlide.Index - 1);
+            gen.Emit(ActionCode.Push, PushType.Integer, ConversionContext.Current.CurrentSlide.Index - 1);
             gen.Emit(ActionCode.SetMember);
 
             b.ExtraData = action;
@@ -88,12 +88,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						gen = action.GetActionBuilder().GetByteCodeGenerator();
 
 						// Sets this.Media<ID>.looped to 0 when the effect does not loop.
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, "this");
+						gen.Emit(ActionCode.Push, PushType.String, "this");
 						gen.Emit(ActionCode.GetVariable);
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, actionVarName);
+						gen.Emit(ActionCode.Push, PushType.String, actionVarName);
 						gen.Emit(ActionCode.GetMember);
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, "looped");
-						gen.Emit(ActionCode.Push, (PushType)PushType.Boolean, (byte)0);
+						gen.Emit(ActionCode.Push, PushType.String, "looped");
+						gen.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
 						gen.Emit(ActionCode.SetMember);
 
 						b.ExtraData = action;
@@ -114,16 +114,16 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 						action = new DoAction();
 						gen = action.GetActionBuilder().GetByteCodeGenerator();
 
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, "this");
+						gen.Emit(ActionCode.Push, PushType.String, "this");
 						gen.Emit(ActionCode.GetVariable);
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, actionVarName);
+						gen.Emit(ActionCode.Push, PushType.String, actionVarName);
 						gen.Emit(ActionCode.GetMember);
 						// When looping, the flag is set one level deeper, on
 						// this.Media<ID>.container.looped, to 1.
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, "container");
+						gen.Emit(ActionCode.Push, PushType.String, "container");
 						gen.Emit(ActionCode.GetMember);
-						gen.Emit(ActionCode.Push, (PushType)PushType.String, "looped");
-						gen.Emit(ActionCode.Push, (PushType)PushType.Boolean, (byte)1);
+						gen.Emit(ActionCode.Push, PushType.String, "looped");
+						gen.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
 						gen.Emit(ActionCode.SetMember);
 
 						b.ExtraData = action;

@@ -474,8 +474,6 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             Matrix M = new Matrix();
             M.Translation = new Point(-20 * (this.Bounds.Left + this.Bounds.Width / 2), -20 * (this.Bounds.Top + this.Bounds.Height / 2));
             M.Scale = new PointF(20, 20);
-            Matrix M2 = new Matrix();
-            M2.Scale = new PointF(20, 20);
             // Example: Left 10, Top 10, Width 100, Height 50 puts the centre at (1200, 700) twips,
             // so the move goes to (-1000, -500) and the edges are (2000,0), (0,1000), (-2000,0)
             // and (0,-1000).

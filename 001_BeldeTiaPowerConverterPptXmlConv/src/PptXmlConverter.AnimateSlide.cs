@@ -65,9 +65,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 if (e.Type == AnimateType.Move || e.Type == AnimateType.Show)
                 {
                     PlaceObject2 po = new PlaceObject2();
-                    po.Depth = (ushort)o.Depth;
+                    po.Depth = o.Depth;
                     po.HasCharacterID = true;
-                    po.CharacterID = (ushort)o.ID;
+                    po.CharacterID = o.ID;
                     if (ConversionContext.Current.InstanceNames[o.ID] != null)
                         po.Name = ConversionContext.Current.InstanceNames[o.ID].ToString();
                     foreach (ClipActionRecord c in e.ClipActions)
@@ -212,8 +212,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     //Remove
                     AnimatedObject obj = e.Target as AnimatedObject;
                     RemoveObject ro = new RemoveObject();
-                    ro.Depth = (ushort)obj.Depth;
-                    ro.CharacterID = (ushort)obj.ID;
+                    ro.Depth = obj.Depth;
+                    ro.CharacterID = obj.ID;
                     spr.Tags.Add(ro);
                 }
             }

@@ -1266,7 +1266,6 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					if (EntryEffect == PpEntryEffect.StripsRightUp)
 					{
 						sx -= stageRect.Width;
-						endX = endX ;
 					}
 					// RightDown: X goes from −W to +W, a travel of 2W (28800 twips).
 					if (EntryEffect == PpEntryEffect.StripsRightDown)
@@ -1278,7 +1277,6 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 					if (EntryEffect == PpEntryEffect.StripsLeftUp)
 					{
 						sx += stageRect.Width;
-						endX = endX;
 					}
 					// LeftDown: X goes from +W to −W.
 					if (EntryEffect == PpEntryEffect.StripsLeftDown)
