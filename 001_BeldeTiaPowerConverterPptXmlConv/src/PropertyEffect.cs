@@ -210,7 +210,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // Effect type 0 on raw property 8 gets fixed visibility points: 0 until 40% of the
             // duration, then 0 to 255 over the next 10%. Unlike the adjustments above, this is not
             // stored back to Points.
-            if (effect.EffectType == 0 && PropertyInt == 8)
+            if (effect.EffectType == 0 && Property == MsoAnimProperty.Visibility)
             {
                 // Appear effect (visibility)
                 points = new PropertyEffectPoint[3];

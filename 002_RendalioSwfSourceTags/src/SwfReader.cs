@@ -92,8 +92,8 @@ namespace Rendalio.SwfSource.Tags
 			RegisterTag(2, typeof(DefineShape));
 			RegisterTag(22, typeof(DefineShape2));
 			RegisterTag(32, typeof(DefineShape3));
-			RegisterTag(39, typeof(DefineSprite));
-			RegisterTag(38, typeof(DefineMovie));
+			RegisterTag(Codes.DefineSprite, typeof(DefineSprite));
+			RegisterTag(Codes.DefineMovie, typeof(DefineMovie));
 			RegisterTag(7, typeof(DefineButton));
 			RegisterTag(34, typeof(DefineButton2));
 			RegisterTag(11, typeof(DefineText));

@@ -25,7 +25,7 @@ namespace Rendalio.SwfSource.Tags.Actions
 		/// </summary>
 		public override void Write(BitStreamWriter writer)
 		{
-			writer.Write((byte)0x9D);
+			writer.Write((byte)ActionCode.If);
 			writer.Write((ushort)2);
 			writer.Write((ushort)(Length - 2));
 

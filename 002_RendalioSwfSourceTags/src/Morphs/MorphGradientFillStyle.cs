@@ -65,10 +65,10 @@ namespace Rendalio.SwfSource.Tags.Morphs
 			{
 				case GradientType.Linear:
 					// In the fill-type byte, 0x10 marks a linear gradient and 0x12 a radial one.
-					writer.Write((byte)0x10);
+					writer.Write((byte)GradientType.Linear);
 					break;
 				case GradientType.Radial:
-					writer.Write((byte)0x12);
+					writer.Write((byte)GradientType.Radial);
 					break;
 			}
 

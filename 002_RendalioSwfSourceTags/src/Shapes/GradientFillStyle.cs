@@ -55,10 +55,10 @@ namespace Rendalio.SwfSource.Tags.Shapes
 			switch(_gradientType)
 			{
 				case GradientType.Linear:
-					writer.Write((byte)0x10);
+					writer.Write((byte)GradientType.Linear);
 					break;
 				case GradientType.Radial:
-					writer.Write((byte)0x12);
+					writer.Write((byte)GradientType.Radial);
 					break;
 			}
 		
