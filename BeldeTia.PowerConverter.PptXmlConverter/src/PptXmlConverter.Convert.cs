@@ -455,18 +455,18 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                     speakerNotesContainer.Tags.Add(new ShowFrame());
                 }
 
-                // serverIncrement is the slide's position among the processed slides. The
+                // convertedSlideIndex is the slide's position among the processed slides. The
                 // slide-writing loop further down counts it the same way, so thumbnails, titles,
                 // hidden-slide entries and written slides share the same numbers.
-                int serverIncrement = 0;
+                int convertedSlideIndex = 0;
 
                 for (i = 0; i < slides.Count; i++)
                 {
                     // One DoAction with a single Stop is shared by the park, start and end frames
                     // of this slide's sprites. Each labelled frame halts playback, so a sprite
                     // stays on whichever label a script sends it to.
-                    DoAction showSlides = new DoAction();
-                    showSlides.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
+                    DoAction stopAction = new DoAction();
+                    stopAction.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
 
                     // Progress is counted against pres.Slides.Length, the full count including
                     // rejected slides, so the total can exceed the number of slides written.
@@ -480,7 +480,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         if (slide.Hidden)
                         {
                             // For a hidden slide that is still converted, adds a main-timeline
-                            // action that calls HiddenSlides.push(serverIncrement) and drops the
+                            // action that calls HiddenSlides.push(convertedSlideIndex) and drops the
                             // result. For example, if the third processed slide is hidden, 2 is
                             // pushed.
                             DoAction hiddenSlides = new DoAction();
@@ -490,7 +490,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                             generator.Emit(ActionCode.Push,
                                 new object[] {PushType.Int,
-                                              serverIncrement});
+                                              convertedSlideIndex});
                             generator.Emit(ActionCode.Push,
                                 new object[] {PushType.Int, 1});
                             generator.Emit(ActionCode.Push,
@@ -519,12 +519,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                             slideContainer.Tags.Add(
                                 new LabelFrame("park"));
-                            slideContainer.Tags.Add(showSlides);
+                            slideContainer.Tags.Add(stopAction);
                             slideContainer.Tags.Add(new ShowFrame());
 
                             slideContainer.Tags.Add(
                                 new LabelFrame("start"));
-                            slideContainer.Tags.Add(showSlides);
+                            slideContainer.Tags.Add(stopAction);
 
                             // Only shapes marked Thumbnail go into this sprite. The text and
                             // object maps returned by WriteShape are discarded.
@@ -594,11 +594,11 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                                     // The button action calls the _root method named below with
                                     // three arguments, in call order: false, "gotoslide" and
-                                    // serverIncrement. Pop then drops the return value.
+                                    // convertedSlideIndex. Pop then drops the return value.
                                     buttonGen.Emit(
                                         ActionCode.Push,
                                         new object[] {PushType.Int,
-                                                      serverIncrement});
+                                                      convertedSlideIndex});
                                     buttonGen.Emit(
                                         ActionCode.Push,
                                         new object[] {PushType.String,
@@ -646,7 +646,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             // shared Stop.
                             slideContainer.Tags.Add(new ShowFrame());
                             slideContainer.Tags.Add(new LabelFrame("end"));
-                            slideContainer.Tags.Add(showSlides);
+                            slideContainer.Tags.Add(stopAction);
                             slideContainer.Tags.Add(new ShowFrame());
 
                             // The sprite definition goes to the main buffer. Its placement goes
@@ -663,7 +663,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                 @"Thumbnail_" + i;
 
                             // The clip action on the placed thumbnail calls
-                            // this._parent.PresentationMC.GotoSlide(serverIncrement), passing the
+                            // this._parent.PresentationMC.GotoSlide(convertedSlideIndex), passing the
                             // slide's processed-slide number.
                             ClipActionRecord clipActions =
                                 new ClipActionRecord();
@@ -672,7 +672,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             generator.Emit(
                                 ActionCode.Push,
                                 new object[] { PushType.Int,
-                                               serverIncrement});
+                                               convertedSlideIndex});
                             generator.Emit(
                                 ActionCode.Push,
                                 new object[] { PushType.Int, 1});
@@ -709,12 +709,12 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                             thumbTitles.Tags.Add(
                                 new LabelFrame("park"));
-                            thumbTitles.Tags.Add(showSlides);
+                            thumbTitles.Tags.Add(stopAction);
                             thumbTitles.Tags.Add(new ShowFrame());
 
                             thumbTitles.Tags.Add(
                                 new LabelFrame("start"));
-                            thumbTitles.Tags.Add(showSlides);
+                            thumbTitles.Tags.Add(stopAction);
 
                             foreach (ShapeInfo shapeInfo in slide.Shapes)
                             {
@@ -776,7 +776,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                     buttonGen.Emit(
                                         ActionCode.Push,
                                         new object[] {PushType.Int,
-                                                      serverIncrement});
+                                                      convertedSlideIndex});
                                     buttonGen.Emit(
                                         ActionCode.Push,
                                         new object[] {PushType.String,
@@ -819,7 +819,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                             thumbTitles.Tags.Add(new ShowFrame());
                             thumbTitles.Tags.Add(new LabelFrame("end"));
-                            thumbTitles.Tags.Add(showSlides);
+                            thumbTitles.Tags.Add(stopAction);
                             thumbTitles.Tags.Add(new ShowFrame());
 
                             swfWriter.Write(thumbTitles);
@@ -835,7 +835,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                 @"SlideTitle_" + i;
 
                             // Unlike the thumbnail action, this one calls
-                            // this.PresentationMC.GotoSlide(serverIncrement) without going through
+                            // this.PresentationMC.GotoSlide(convertedSlideIndex) without going through
                             // _parent.
                             clipActions = new ClipActionRecord();
                             generator =
@@ -843,7 +843,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             generator.Emit(
                                 ActionCode.Push,
                                 new object[] { PushType.Int,
-                                               serverIncrement});
+                                               convertedSlideIndex});
                             generator.Emit(
                                 ActionCode.Push,
                                 new object[] { PushType.Int, 1});
@@ -913,7 +913,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     // Advances for every entry in slides, in step with the numbering in the
                     // slide-writing loop.
-                    serverIncrement++;
+                    convertedSlideIndex++;
                 }
 
                 // Gather the thumbnail and slide titles
@@ -995,7 +995,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                     // For each of the ActualSlides slides, builds new oThumbnail(i + 1,
                     // Thumbnail_i, name) and pushes it onto ThumbnailList. SlideIdx is one-based:
-                    // the first thumbnail gets 1, while its clip action passes serverIncrement 0.
+                    // the first thumbnail gets 1, while its clip action passes convertedSlideIndex 0.
                     // The name is that of converted slide i.
                     for (i = 0; i < ConversionContext.Current.ActualSlides; i++)
                     {
@@ -1210,7 +1210,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                 // Restarts the numbering so each written slide gets the same number its thumbnail,
                 // title and hidden entry received above.
-                serverIncrement = 0;
+                convertedSlideIndex = 0;
 
                 for (i = 0; i < slides.Count; i++)
                 {
@@ -1223,8 +1223,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         throw new Exception("User canceled conversion");
                     }
 
-                    DoAction showSlides = new DoAction();
-                    showSlides.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
+                    DoAction stopAction = new DoAction();
+                    stopAction.Actions.Add(new SimpleActionRecord(ActionCode.Stop));
 
                     if (StatusMessageInternal != null)
                         StatusMessageInternal(this, new StatusMessageEventArgs("Writing Slide " + i + "...", i, pres.Slides.Length, StatusMessageClass.General));
@@ -1250,7 +1250,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							// is not read afterwards.
 							int frameIncrement = this.WriteSlide(swfWriter,
 								presentation, slide, pptXml,
-								serverIncrement,
+								convertedSlideIndex,
 								out slideContainer, next); 
 
                             frames += frameIncrement;
@@ -1263,9 +1263,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 							// slide 0; otherwise it fires after slide 2, the third. The action
 							// calls this.PresentationMC.GotoSlideWithTransition(0) and then sets
 							// _highquality to 2.
-							if (serverIncrement == 0
+							if (convertedSlideIndex == 0
 								&& ConversionContext.Current.ActualSlides < 3
-								|| (serverIncrement == 2
+								|| (convertedSlideIndex == 2
 									&& ConversionContext.Current.ActualSlides >= 3))
 							{
 								DoAction loaded = new DoAction();
@@ -1301,7 +1301,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         }
                         catch (Exception ex)
                         {
-                            // A failing slide is reported and the loop moves on. serverIncrement
+                            // A failing slide is reported and the loop moves on. convertedSlideIndex
                             // still advances below, so later slides keep the numbers the
                             // navigation scripts expect.
                             if (StatusMessageInternal != null)
@@ -1311,7 +1311,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                                 ex.StackTrace));
                         }
 
-                        serverIncrement++;
+                        convertedSlideIndex++;
                     }
                 }
 

@@ -78,7 +78,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter {
 
 
             // Names the audio movie after the mp3, for example "intro.mp3" becomes "intro.swf".
-            String mediaFilename2 = mediaFilename.Replace(".mp3", ".swf");
+            String swfFilename = mediaFilename.Replace(".mp3", ".swf");
             MemoryStream stream = new MemoryStream();
             BitStreamWriter spriteWriter = new BitStreamWriter(stream);
             DoAction spriteInitActions = new DoAction();
@@ -163,17 +163,17 @@ namespace BeldeTia.PowerConverter.PptXmlConverter {
 
             spriteWriter.Write(new ShowFrame());
             // The file is registered right after it is created, before its contents are written.
-            Stream mp3File = File.Create(mediaFilename2);
-            ConversionContext.Current.RegisterExternalFile(mediaFilename2);
+            Stream swfFile = File.Create(swfFilename);
+            ConversionContext.Current.RegisterExternalFile(swfFilename);
             try {
                 // Writes a version 6 header at the configured frame rate around the tags collected
                 // in the memory stream.
-                SwfHeader.WriteSwf(mp3File, new SwfHeader(6,
+                SwfHeader.WriteSwf(swfFile, new SwfHeader(6,
                             0, new Rectangle(1000, 1000, 1000, 1000),
                             (float) ConversionContext.Current.ConversionOptions.FrameRate, 1), stream.ToArray());
             }
             finally {
-                mp3File.Close();
+                swfFile.Close();
             }
             DoAction endOfSlideActions = new DoAction();
             generator =
@@ -223,7 +223,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter {
             // Moves the depth on by 2, as the return value is the depth for the next shape.
             currentDepth += 2;
             // Only the file name is stored, without its folder.
-            ConversionContext.Current.AudioFiles.Add(Path.GetFileName(mediaFilename2));
+            ConversionContext.Current.AudioFiles.Add(Path.GetFileName(swfFilename));
             ConversionContext.Current.EmbeddedAudios.Add(sprite.CharacterID);
 
             return currentDepth;

@@ -66,19 +66,19 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // current slide's Index minus one as startSlide. The sound stays silent until the
             // control sprite sends it to frame 2.
             DoAction playDoAction = new DoAction();
-            ByteCodeGenerator dag = new ByteCodeGenerator(playDoAction);
-            dag.Emit(ActionCode.Stop);
-            dag.Emit(ActionCode.Push, PushType.String, "this");
-            dag.Emit(ActionCode.GetVariable);
-            dag.Emit(ActionCode.Push, PushType.String, "playing");
-            dag.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-            dag.Emit(ActionCode.SetMember);
+            ByteCodeGenerator playCode = new ByteCodeGenerator(playDoAction);
+            playCode.Emit(ActionCode.Stop);
+            playCode.Emit(ActionCode.Push, PushType.String, "this");
+            playCode.Emit(ActionCode.GetVariable);
+            playCode.Emit(ActionCode.Push, PushType.String, "playing");
+            playCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+            playCode.Emit(ActionCode.SetMember);
 
-            dag.Emit(ActionCode.Push, PushType.String, "this");
-            dag.Emit(ActionCode.GetVariable);
-            dag.Emit(ActionCode.Push, PushType.String, "startSlide");
-            dag.Emit(ActionCode.Push, PushType.Integer, ConversionContext.Current.CurrentSlide.Index - 1);
-            dag.Emit(ActionCode.SetMember);
+            playCode.Emit(ActionCode.Push, PushType.String, "this");
+            playCode.Emit(ActionCode.GetVariable);
+            playCode.Emit(ActionCode.Push, PushType.String, "startSlide");
+            playCode.Emit(ActionCode.Push, PushType.Integer, ConversionContext.Current.CurrentSlide.Index - 1);
+            playCode.Emit(ActionCode.SetMember);
 
             streamSprite.Tags.Add(playDoAction);
             streamSprite.Tags.Add(new ShowFrame());
@@ -131,13 +131,13 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 // For a clip that plays once, the last frame stops it and clears playing, the same
                 // way frame 1 does.
                 DoAction stopAction = new DoAction();
-                dag = new ByteCodeGenerator(stopAction);
-                dag.Emit(ActionCode.Stop);
-                dag.Emit(ActionCode.Push, PushType.String, "this");
-                dag.Emit(ActionCode.GetVariable);
-                dag.Emit(ActionCode.Push, PushType.String, "playing");
-                dag.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
-                dag.Emit(ActionCode.SetMember);
+                playCode = new ByteCodeGenerator(stopAction);
+                playCode.Emit(ActionCode.Stop);
+                playCode.Emit(ActionCode.Push, PushType.String, "this");
+                playCode.Emit(ActionCode.GetVariable);
+                playCode.Emit(ActionCode.Push, PushType.String, "playing");
+                playCode.Emit(ActionCode.Push, PushType.Boolean, (byte)0);
+                playCode.Emit(ActionCode.SetMember);
 
                 streamSprite.Tags.Add(stopAction);
             }
@@ -163,47 +163,47 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // the main timeline, four _parent steps up, or with external slides on the slide
             // movie's own root, which is that content clip, one step up.
             int parentSteps = ConversionContext.Current.ConversionOptions.ExternalSlides ? 1 : 4;
-            DoAction asBuilder = new DoAction();
-            dag = asBuilder.GetActionBuilder().GetByteCodeGenerator();
-            dag.Emit(ActionCode.Push, PushType.Integer, 2);
-            dag.Emit(ActionCode.Push, PushType.Integer, 1);
-            dag.Emit(ActionCode.Push, PushType.String, "this");
-            dag.Emit(ActionCode.GetVariable);
+            DoAction playAudioAction = new DoAction();
+            playCode = playAudioAction.GetActionBuilder().GetByteCodeGenerator();
+            playCode.Emit(ActionCode.Push, PushType.Integer, 2);
+            playCode.Emit(ActionCode.Push, PushType.Integer, 1);
+            playCode.Emit(ActionCode.Push, PushType.String, "this");
+            playCode.Emit(ActionCode.GetVariable);
             for (int step = 0; step < parentSteps; step++)
             {
-                dag.Emit(ActionCode.Push, PushType.String, "_parent");
-                dag.Emit(ActionCode.GetMember);
+                playCode.Emit(ActionCode.Push, PushType.String, "_parent");
+                playCode.Emit(ActionCode.GetMember);
             }
 
-            dag.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
-            dag.Emit(ActionCode.GetMember);
+            playCode.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
+            playCode.Emit(ActionCode.GetMember);
 
-            dag.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
-            dag.Emit(ActionCode.CallMethod);
+            playCode.Emit(ActionCode.Push, PushType.String, "gotoAndPlay");
+            playCode.Emit(ActionCode.CallMethod);
 
 
             // Discards the value returned by gotoAndPlay, leaving the stack empty before the next
             // statement.
-            dag.Emit(ActionCode.Pop);
+            playCode.Emit(ActionCode.Pop);
 
             // Sets playing to true on the same audio clip. Frame 1 and the stop action reset this
             // flag to false.
-            dag.Emit(ActionCode.Push, PushType.String, "this");
-            dag.Emit(ActionCode.GetVariable);
+            playCode.Emit(ActionCode.Push, PushType.String, "this");
+            playCode.Emit(ActionCode.GetVariable);
             for (int step = 0; step < parentSteps; step++)
             {
-                dag.Emit(ActionCode.Push, PushType.String, "_parent");
-                dag.Emit(ActionCode.GetMember);
+                playCode.Emit(ActionCode.Push, PushType.String, "_parent");
+                playCode.Emit(ActionCode.GetMember);
             }
 
-            dag.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
-            dag.Emit(ActionCode.GetMember);
+            playCode.Emit(ActionCode.Push, PushType.String, "audioMC_" + streamSprite.CharacterID);
+            playCode.Emit(ActionCode.GetMember);
 
-            dag.Emit(ActionCode.Push, PushType.String, "playing");
-            dag.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
-            dag.Emit(ActionCode.SetMember);
+            playCode.Emit(ActionCode.Push, PushType.String, "playing");
+            playCode.Emit(ActionCode.Push, PushType.Boolean, (byte)1);
+            playCode.Emit(ActionCode.SetMember);
 
-            controlSprite.Tags.Add(asBuilder);
+            controlSprite.Tags.Add(playAudioAction);
             controlSprite.Tags.Add(new ShowFrame());
 
             writer.Write(controlSprite);
