@@ -319,20 +319,32 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 return m;
             }
             m.Scale = new PointF((float)Math.Cos(Rotation * Math.PI / 180), (float)Math.Cos(Rotation * Math.PI / 180));
-            // Lines keep their unflipped scale here, because their direction is already carried by
-            // the start and end points in GetLineEdges.
-            if (ShapeType != MsoShapeType.Line)
-            {
-                if (HorizontalFlip) 
-                    m.Scale = new PointF(m.Scale.X * -1, m.Scale.Y);
-                if (VerticalFlip) 
-                    m.Scale = new PointF(m.Scale.X, m.Scale.Y * -1);
-            }
             // At 30 degrees this gives (0.5, -0.5); at 90 degrees the scale drops to about 0 and
             // the rotation pair becomes (1, -1).
             m.Rotation = new PointF((float)Math.Sin(Rotation * Math.PI / 180), (-(float)(Math.Sin(Rotation * Math.PI / 180))));
+            // Lines stay unflipped here, because their direction is already carried by the start
+            // and end points in GetLineEdges.
+            if (ShapeType != MsoShapeType.Line)
+                Mirror(m);
             return m;
             
+        }
+        /// <summary>
+        /// Mirrors a turned matrix on the flipped axes before its turn: each flip negates the scale
+        /// and turn terms that its axis feeds. Mirroring twice gives the matrix back.
+        /// </summary>
+        public void Mirror(Matrix m)
+        {
+            if (HorizontalFlip)
+            {
+                m.Scale = new PointF(-m.Scale.X, m.Scale.Y);
+                m.Rotation = new PointF(-m.Rotation.X, m.Rotation.Y);
+            }
+            if (VerticalFlip)
+            {
+                m.Scale = new PointF(m.Scale.X, -m.Scale.Y);
+                m.Rotation = new PointF(m.Rotation.X, -m.Rotation.Y);
+            }
         }
         /// <summary>
         /// True when any turn or mirror is set, even if the rotation is exactly zero.
@@ -757,8 +769,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
         /// <summary>
         /// Builds the placement from GetMatrix and then negates the scale axes for the flip flags,
-        /// unless GetMatrix already applied them (rotate true for a shape that is not a line). There
-        /// the turn's term of the mirrored axis is negated too, so the shape is mirrored, then turned.
+        /// unless GetMatrix already applied them (rotate true for a shape that is not a line).
         /// </summary>
         public Rendalio.SwfSource.Tags.Display.PlaceObject2 GetRestingPlacement(bool rotate, bool initiallyVisible)
         {
@@ -775,12 +786,8 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             po.Matrix = GetMatrix(rotate);
             if (HorizontalFlip && (!rotate || ShapeType == MsoShapeType.Line))
                 po.Matrix.Scale = new PointF(-po.Matrix.Scale.X, po.Matrix.Scale.Y);
-            else if (HorizontalFlip)
-                po.Matrix.Rotation = new PointF(-po.Matrix.Rotation.X, po.Matrix.Rotation.Y);
             if (VerticalFlip && (!rotate || ShapeType == MsoShapeType.Line))
                 po.Matrix.Scale = new PointF(po.Matrix.Scale.X, -po.Matrix.Scale.Y);
-            else if (VerticalFlip)
-                po.Matrix.Rotation = new PointF(po.Matrix.Rotation.X, -po.Matrix.Rotation.Y);
             return po;
         }
     }

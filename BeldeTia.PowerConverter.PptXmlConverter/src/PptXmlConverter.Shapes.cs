@@ -205,17 +205,9 @@ if (ConversionContext.Current.TextGroupMappings[ch.CharacterID] == null)
 else
 {
 (pl.ColorTransform as ColorTransformWithAlpha).Multiply = TransformColor.FromArgb(255, 255, 255, 255);
-// Text keeps its reading direction, as AnimateSlide leaves text pieces unflipped.
-if (shape.HorizontalFlip)
-{
-pl.Matrix.Scale = new PointF(-pl.Matrix.Scale.X, pl.Matrix.Scale.Y);
-pl.Matrix.Rotation = new PointF(-pl.Matrix.Rotation.X, pl.Matrix.Rotation.Y);
-}
-if (shape.VerticalFlip)
-{
-pl.Matrix.Scale = new PointF(pl.Matrix.Scale.X, -pl.Matrix.Scale.Y);
-pl.Matrix.Rotation = new PointF(pl.Matrix.Rotation.X, -pl.Matrix.Rotation.Y);
-}
+// Text keeps its reading direction, as AnimateSlide leaves text pieces unflipped: mirroring the
+// resting placement again undoes its flip.
+shape.Mirror(pl.Matrix);
 }
 
 // A clickable sound area is added only for media shapes whose mouse-click action code is 12 and
