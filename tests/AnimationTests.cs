@@ -218,7 +218,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DissolvePlacesEveryCellAndPlusStartsClosed()
+		public void DissolvePlacesEveryCellAndMaskOutlinesClose()
 		{
 			// Dissolve over the 6 frames of Speed 2, which do not divide its 625 cells: all are
 			// placed. Plus out starts from a thin plus whose edges come back to their start.
@@ -230,14 +230,17 @@ namespace Tests
 			mask = (PlaceObject2)((object[])AtDepth((DefineSprite)Slides(tags)[0], 0)[0])[1];
 			Assert.Equal(Size.Empty, Edges(((DefineMorphShape)Character(tags, mask.CharacterID)).StartShape));
 
-			// The box's Dissolve and Plus filters, whose frames do not divide 625 either, do the same.
+			// The box's Dissolve and Plus filters, whose frames do not divide 625 either, do the same,
+			// and so do the outlines of the Barn and horizontal Blinds filters.
 			string filter = "//Effect[@Shape='Box 2']/Behavior/FilterEffect|";
 			tags = Movie(filter + "Type", ((int)MsoFilterType.Dissolve).ToString());
 			mask = (PlaceObject2)((object[])AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4)[1])[1];
 			Assert.Equal(625, Conversion.Count(new ArrayList(Sprite(tags, mask.CharacterID).Tags), typeof(PlaceObject2)));
-			foreach (MsoFilterSubType subtype in new MsoFilterSubType[] { MsoFilterSubType.In, MsoFilterSubType.Out })
+			int[][] filters = { new int[] { (int)MsoFilterType.Plus, (int)MsoFilterSubType.In }, new int[] { (int)MsoFilterType.Plus, (int)MsoFilterSubType.Out },
+				new int[] { (int)MsoFilterType.Barn, (int)MsoFilterSubType.OutHorizontal }, new int[] { (int)MsoFilterType.Blinds, (int)MsoFilterSubType.Horizontal } };
+			foreach (int[] typeAndSubtype in filters)
 			{
-				tags = Movie(filter + "Type", ((int)MsoFilterType.Plus).ToString(), filter + "Subtype", ((int)subtype).ToString());
+				tags = Movie(filter + "Type", typeAndSubtype[0].ToString(), filter + "Subtype", typeAndSubtype[1].ToString());
 				mask = (PlaceObject2)((object[])AtDepth(Content(tags, (DefineSprite)Slides(tags)[0]), 4)[1])[1];
 				DefineMorphShape morph = (DefineMorphShape)Character(tags, mask.CharacterID);
 				Assert.Equal(Size.Empty, Edges(morph.StartShape));
@@ -1092,6 +1095,17 @@ namespace Tests
 					xs.Add(new double[] { animation.StartTime, animation.Duration, animation.StartPosition, animation.EndPosition });
 			Assert.Equal(new double[] { 10, 1, 2400, 2400 }, xs[0]);
 			Assert.Equal(new double[] { 11, 12, 2400, 2400 + 3600 }, xs[1]);
+
+			// Reversed, it comes back along the line in the second half of twice the time.
+			motion.AutoReverse = true;
+			table = new AnimationTable();
+			motion.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(1), table, piece, 10);
+			xs.Clear();
+			foreach (Animation animation in table[piece])
+				if (animation.Property == "X")
+					xs.Add(new double[] { animation.StartTime, animation.Duration, animation.StartPosition, animation.EndPosition });
+			Assert.Equal(new double[] { 23, 12, 2400 + 3600, 2400 }, xs[2]);
+			motion.AutoReverse = false;
 
 			// A path that goes nowhere leaves the shape at its centre.
 			motion.Path = "M 0 0 L 0 0";

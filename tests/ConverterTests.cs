@@ -301,6 +301,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CancelledConversionReportsItAndClosesTheMovie()
+		{
+			string folder = Conversion.Run("basic");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(folder, "ppt.xml"));
+			PptXmlConverter converter = new PptXmlConverter();
+			converter.OutputFilename = Path.Combine(folder, "cancelled.swf");
+			// The host cancels once the movie's file is made.
+			string status = "";
+			converter.StatusMessage += delegate(object sender, StatusMessageEventArgs e)
+			{
+				status += e.Message + "\n";
+				if (e.Message == "Process the slides")
+					converter.CancelConversion();
+			};
+			converter.ConvertPresentation(doc);
+
+			Assert.Contains("User canceled conversion", status);
+			using (File.Open(converter.OutputFilename, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+		}
+
+		[Fact]
 		public void ProgramReportsVersionAndMissingInput()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "conv" + Guid.NewGuid().ToString("N"));

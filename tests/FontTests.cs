@@ -79,6 +79,10 @@ namespace Tests
 				x += entries[i].Advance;
 			}
 			Assert.True(x > entries[0].Advance);
+
+			// Without a native font the glyph table gives the advances.
+			FontUtility.AddTextRecord(dt, df, 1024, "oL", Color.Black);
+			Assert.Equal(df.GlyphTable['o'].Advance, dt.Records[1].GlyphEntries[0].Advance);
 		}
 	}
 }

@@ -250,6 +250,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BooleanParametersArePackedEightToAByte()
+		{
+			// GetURL2's flags: two bits of send method, four reserved, LoadTarget and LoadVariables.
+			MemoryStream ms = new MemoryStream();
+			BitStreamWriter writer = new BitStreamWriter(ms);
+			writer.Write(new ComplexActionRecord(ActionCode.GetURL2, false, false, false, false, false, false, true, false));
+			writer.Flush();
+			Assert.Equal(new byte[] { 0x9A, 1, 0, 0x02 }, ms.ToArray());
+		}
+
+		[Fact]
 		public void ConstantPoolReadsBackWithItsCountAndWritesTheSameBytes()
 		{
 			MemoryStream ms = new MemoryStream();
@@ -386,6 +397,9 @@ namespace Tests
 			font2.Name = "Sans";
 			font2.Bold = true;
 			font2.UseLayout = true;
+			font2.Ascent = 900;
+			font2.Descent = 200;
+			font2.Leading = 40;
 			font2.Encoding = FontEncoding.Ansi;
 			font2.LanguageCode = LanguageCode.Latin;
 			foreach (char c in "AB") {
@@ -423,6 +437,12 @@ namespace Tests
 			}
 			text.Records.Add(record);
 			text.Records.Add(record);
+			// A record of 300 glyphs goes on after 255 in one that keeps its style.
+			TextRecord longRecord = new TextRecord();
+			longRecord.Font = font2;
+			for (int i = 0; i < 300; i++)
+				longRecord.GlyphEntries.Add(record.GlyphEntries[i % 3]);
+			text.Records.Add(longRecord);
 			DefineEditText edit = new DefineEditText();
 			edit.CharacterID = 4;
 			edit.Bounds = new Rectangle(0, 0, 2000, 400);
@@ -445,6 +465,7 @@ namespace Tests
 			Assert.Equal(new object[] { "Sans", true, false, FontEncoding.Ansi, LanguageCode.Latin }, new object[] { readFont2.Name, readFont2.Bold, readFont2.Italic, readFont2.Encoding, readFont2.LanguageCode });
 			Assert.Equal(new object[] { 'A', 'B' }, new ArrayList(readFont2.GlyphTable.Keys).ToArray());
 			Assert.Equal((short)('B' * 3), readFont2.GlyphTable['B'].Advance);
+			Assert.Equal(new short[] { 900, 200, 40 }, new[] { readFont2.Ascent, readFont2.Descent, readFont2.Leading });
 			DefineFontInfo2 readInfo2 = (DefineFontInfo2)tags[2];
 			Assert.Same(readFont, readInfo2.Font);
 			Assert.Equal(LanguageCode.Japanese, readInfo2.LanguageCode);
@@ -456,7 +477,9 @@ namespace Tests
 			DefineText2 readText = (DefineText2)tags[4];
 			Assert.Equal(text.Bounds, readText.Bounds);
 			Assert.Equal(new Point(5, 6), readText.Matrix.Translation);
-			Assert.Equal(2, readText.Records.Count);
+			Assert.Equal(4, readText.Records.Count);
+			Assert.Equal(new object[] { 255, 45, null }, new object[] { readText.Records[2].GlyphEntries.Count, readText.Records[3].GlyphEntries.Count, readText.Records[3].Font });
+			Assert.Equal('B', readText.Records[3].GlyphEntries[44].Code);
 			TextRecord readRecord = readText.Records[1];
 			Assert.Same(readFont2, readRecord.Font);
 			Assert.Equal(record.Color.ToArgb(), readRecord.Color.ToArgb());
@@ -708,6 +731,40 @@ namespace Tests
 			// 16380 bits of codes: 2048 bytes, the last holding one code in its top four bits.
 			Assert.Equal(2048, second.Data.Length);
 			Assert.Equal(new byte[] { 0x4B, 0x20 }, new[] { second.Data[0], first.Data[2047] });
+			Assert.Equal(WriteTags(sound), WriteTags(read));
+		}
+
+		[Fact]
+		public void AdpcmStereoPacketsArePackedBitToBit()
+		{
+			// One stereo packet with 2-bit codes: a sample and a 6-bit index a side, then 8190
+			// codes, 16380 bits.
+			MemoryStream raw = new MemoryStream();
+			BitStreamWriter bits = new BitStreamWriter(raw);
+			bits.WriteBits((uint)AdpcmCodeSize.Bits2, 2);
+			bits.Write((ushort)0x0100);
+			bits.WriteBits(5, 6);
+			bits.Write((ushort)0x1234);
+			bits.WriteBits(9, 6);
+			for (int i = 0; i < 8190; i++)
+				bits.WriteBits((uint)(i & 3), 2);
+			bits.Flush();
+			UnknownSoundData data = new UnknownSoundData();
+			data.RawData = raw.ToArray();
+			DefineSound sound = new DefineSound();
+			sound.CharacterID = 1;
+			sound.Format = SoundFormat.Adpcm;
+			sound.Rate = SoundRate.Rate22050;
+			sound.Bits = SoundBits.Bits16;
+			sound.Stereo = true;
+			sound.SampleCount = 4096;
+			sound.Data = data;
+
+			DefineSound read = (DefineSound)ReadBack(sound)[0];
+			AdpcmStereoPacket packet = (AdpcmStereoPacket)Assert.Single(((AdpcmSoundData)read.Data).Packets);
+			Assert.Equal(new object[] { (ushort)0x0100, (byte)5, (ushort)0x1234, (byte)9 }, new object[] { packet.InitialSampleLeft, packet.InitialIndexLeft, packet.InitialSampleRight, packet.InitialIndexRight });
+			Assert.Equal(2048, packet.Data.Length);
+			Assert.Equal(new byte[] { 0x1B, 0x10 }, new[] { packet.Data[0], packet.Data[2047] });
 			Assert.Equal(WriteTags(sound), WriteTags(read));
 		}
 

@@ -122,6 +122,8 @@ namespace Tests
 			string preloader = Conversion.Script(SpritePushing(tags, "audioToPreload").Tags);
 			Assert.Contains("|_root|GetVariable|MediaRoot|GetMember|StoreRegister|PopStack|", preloader);
 			Assert.Contains("|_root|GetVariable|audioToPreload|GetMember|1|Less2|Not|If|", preloader);
+			// Its bytes are checked with calls that take no arguments.
+			Assert.Contains("|0|_root|GetVariable|audioMC_|_root|GetVariable|audioToPreload|GetMember|Decrement|ToString|StringAdd|GetMember|getBytesLoaded|CallMethod|", preloader);
 			// The slide's sprite plays it.
 			DefineSprite start = SpritePushing(tags, "audioMC_0");
 			Has(Pushed(tags, start), "gotoAndPlay");
@@ -131,7 +133,8 @@ namespace Tests
 		[Fact]
 		public void VideoAndFlashClipsAreLoadedByTheirSprites()
 		{
-			string folder = Conversion.Run("media", "FlvBuffer", "5");
+			string sound = "//Shape[@Name='Media 4']/MediaFormat|";
+			string folder = Conversion.Run("media", "FlvBuffer", "5", sound + "MediaWidth", "0", sound + "MediaHeight", "0");
 			byte[] flv = File.ReadAllBytes(Path.Combine(folder, "clip.flv"));
 			Assert.Equal("FLV", System.Text.Encoding.ASCII.GetString(flv, 0, 3));
 			// The clip is encoded at its shape's width and height.
@@ -151,9 +154,12 @@ namespace Tests
 			Has(pushed, "_xscale");
 			Has(pushed, 400);
 
-			// Other media get a progress bar that waits for VideoLoadPercent.
+			// Other media get a progress bar that waits for VideoLoadPercent, and are sized to
+			// their shape even when their own size is not known.
 			DefineSprite other = SpritePushing(tags, "tone.wav");
 			Has(Pushed(tags, other), 40);
+			Has(Pushed(tags, other), 80);
+			Has(Pushed(tags, other), 60);
 			Assert.True(Placed(tags, other.CharacterID));
 		}
 

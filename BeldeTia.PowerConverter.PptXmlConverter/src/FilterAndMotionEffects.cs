@@ -903,10 +903,10 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             animAlpha.Relative = false;
             t.Insert(shapeObj, animAlpha);
 
-            // For AutoReverse the array is doubled, and the second half is the first half in
-            // reverse order: [A, B, C] becomes [A, B, C, C, B, A]. Each copied element keeps its
-            // own type and points, so a reversed Curve still runs from its own start to its own
-            // end.
+            // For AutoReverse the array is doubled, and the second half runs each element of the
+            // first half backwards, from the last to the first, ending where that element
+            // started: [Move A, Line B, Line C] returns along Line B, Line A and a Move to A
+            // where it already is. A reversed Curve swaps its ends and its control points.
             MotionPath[] path = MotionPath.GetPath(Path);
             if (AutoReverse)
             {
@@ -914,7 +914,24 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 for (int i = 0; i < path.Length; i++)
                     path1[i] = path[i];
                 for (int i = 0; i < path.Length; i++)
-                    path1[i + path.Length] = path[path.Length - 1 - i];
+                {
+                    MotionPath forward = path[path.Length - 1 - i], before = path[Math.Max(0, path.Length - 2 - i)], back = new MotionPath();
+                    back.PathType = forward.PathType;
+                    if (forward.PathType == MotionPathType.Curve)
+                    {
+                        back.V1 = forward.V7; back.V2 = forward.V8; back.V3 = forward.V5; back.V4 = forward.V6;
+                        back.V5 = forward.V3; back.V6 = forward.V4; back.V7 = forward.V1; back.V8 = forward.V2;
+                    }
+                    else if (before.PathType == MotionPathType.Curve)
+                    {
+                        back.V1 = before.V7; back.V2 = before.V8;
+                    }
+                    else
+                    {
+                        back.V1 = before.V1; back.V2 = before.V2;
+                    }
+                    path1[i + path.Length] = back;
+                }
                 path = path1;
             }
             double x, y;

@@ -44,6 +44,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // run sets a stage of its own.
             PostStatusMessage(ConversionContext.Current.ProcessingStage);
 
+            Stream output = null;
             try
             {
                 // Fixes the thread culture by its identifier 1033, so culture-sensitive formatting
@@ -113,7 +114,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                 // Creates or truncates the output file right away, before any SWF bytes exist.
                 // Nothing reaches it until the finished data is written near the end.
-                Stream output = File.Create(_outputFilename);
+                output = File.Create(_outputFilename);
 
                 // Reports the output file name to the host before the movie is built.
                 if (AddToPackageInternal != null)
@@ -1410,7 +1411,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                 // Any failure outside the per-slide catch ends the conversion and is reported with
                 // the stage set last. A cancellation, for example, reads "Error in REGION Set up
                 // Thumbnails, Slide Titles, and SpeakerNotes: User canceled conversion", because
-                // the stage is not changed during the slide loop.
+                // the stage is not changed during the slide loop. The output file is closed.
+                if (output != null)
+                    output.Close();
                 if (StatusMessageInternal != null)
                     StatusMessageInternal(this, new StatusMessageEventArgs(
                           String.Format("Error in REGION {0}: {1}", 

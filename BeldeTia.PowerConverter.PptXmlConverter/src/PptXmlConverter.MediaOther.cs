@@ -297,18 +297,16 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "container" });
             byteCodeGenerator.Emit(ActionCode.GetMember);
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "_width" });
-            // The target sizes are computed in C# at conversion time with integer arithmetic and
-            // pushed as literals in pixels, the unit of _width and _height. MediaWidth *
-            // Bounds.Width / MediaWidth gives back Bounds.Width, e.g. 320 * 400 / 320 = 400. A
-            // zero MediaWidth or MediaHeight throws DivideByZeroException here.
-            byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.IntLiteral, shape.MediaInfo.MediaWidth * shape.Bounds.Width / shape.MediaInfo.MediaWidth });
+            // The target sizes are the shape's width and height, pushed as literals in pixels,
+            // the unit of _width and _height.
+            byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.IntLiteral, shape.Bounds.Width });
             byteCodeGenerator.Emit(ActionCode.SetMember);
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "this" });
             byteCodeGenerator.Emit(ActionCode.GetVariable);
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "container" });
             byteCodeGenerator.Emit(ActionCode.GetMember);
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "_height" });
-            byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.IntLiteral, shape.MediaInfo.MediaHeight * shape.Bounds.Height / shape.MediaInfo.MediaHeight });
+            byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.IntLiteral, shape.Bounds.Height });
             byteCodeGenerator.Emit(ActionCode.SetMember);
             byteCodeGenerator.Emit(ActionCode.Push, new object[] { PushType.String, "this" });
             byteCodeGenerator.Emit(ActionCode.GetVariable);

@@ -322,14 +322,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 				byteCodeGenerator.EndIfBlock();
 			}
 
-			// Compare loaded and total bytes of the previous audio
-			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "audioMC_");
-			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
-			byteCodeGenerator.Emit(ActionCode.GetVariable);
-			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "audioToPreload");
-			byteCodeGenerator.Emit(ActionCode.GetMember);
-			byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, 500);
-			byteCodeGenerator.Emit(ActionCode.Add);
+			// Compare loaded and total bytes of the previous audio; as for the slides, the 0 is
+			// the argument count for getBytesLoaded.
+			byteCodeGenerator.Emit(ActionCode.Push, PushType.Integer, 0);
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "_root");
 			byteCodeGenerator.Emit(ActionCode.GetVariable);
 			byteCodeGenerator.Emit(ActionCode.Push, PushType.String, "audioMC_");

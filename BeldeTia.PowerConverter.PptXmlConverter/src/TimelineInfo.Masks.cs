@@ -311,7 +311,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 												barnMorph.EndShape.Records.Add(new ShapeRecordChange(new Point(bound.Left, bound.Bottom), fillMorph));
 												barnMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(0, -(bound.Height / 2))));
 												barnMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(bound.Width, 0)));
-												barnMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(0, -(bound.Height / 2))));
+												barnMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(0, bound.Height / 2)));
 												barnMorph.EndShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width, 0)));
 											}
 											else if (behavior.FilterEffect.SubType == MsoFilterSubType.OutVertical && reveal == true || behavior.FilterEffect.SubType == MsoFilterSubType.InVertical && reveal == false) {
@@ -425,7 +425,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 													newMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(bound.Width, 0)));
 													newMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, 1)));
 													newMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(-bound.Width, 0)));
-													newMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, 1)));
+													newMorph.StartShape.Records.Add(new ShapeRecordStraight(new Size(0, -1)));
 													// End stripes are full width and Height / 10 tall.
 													// Height 120 gives stripes 12 tall, 11 of them from
 													// Top to Top + 120.

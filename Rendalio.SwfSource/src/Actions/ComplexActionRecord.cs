@@ -162,7 +162,8 @@ namespace Rendalio.SwfSource.Tags.Actions
 				}
 				else if(parameter is bool)
 				{
-					writer.Write((byte)parameter);
+					// One bit a flag, eight to the byte, as Length counts them.
+					writer.Write((bool)parameter);
 				}
 				else if(parameter is Enum)
 				{

@@ -128,8 +128,8 @@ namespace Rendalio.SwfSource.Tags.Fonts
         /// </remarks>
         public short Ascent 
         { 
-            // Ascent, Descent and Leading are held only in fields here; WriteContent writes zero
-            // words in the layout block and ReadContent skips those words.
+            // Ascent, Descent and Leading open the layout block, written and read only when the
+            // font uses layout.
             get { return _ascent; } 
             set { _ascent = value; }
         }
@@ -253,11 +253,10 @@ namespace Rendalio.SwfSource.Tags.Fonts
             // Write the usage table if the font has layout information.
             if( _useLayout )
             {
-                // Three zero 16-bit words open the layout block; ReadContent reads and discards
-                // the same three words.
-                stream.Write( (ushort)0 );
-                stream.Write( (ushort)0 );
-                stream.Write( (ushort)0 );
+                // Ascent, Descent and Leading open the layout block.
+                stream.Write( (ushort)_ascent );
+                stream.Write( (ushort)_descent );
+                stream.Write( (ushort)_leading );
 
                 foreach( char key in GlyphTable.Keys )
                 {
@@ -361,9 +360,9 @@ namespace Rendalio.SwfSource.Tags.Fonts
             // Read the usage table if the font has layout information.
             if( _useLayout )
             {
-                stream.ReadWord();
-                stream.ReadWord();
-                stream.ReadWord();
+                _ascent = (short)stream.ReadWord();
+                _descent = (short)stream.ReadWord();
+                _leading = (short)stream.ReadWord();
 
                 // Advances are matched to glyphs through the codes list, in the order the codes
                 // were read.

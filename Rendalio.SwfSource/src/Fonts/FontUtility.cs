@@ -263,7 +263,7 @@ namespace Rendalio.SwfSource.Tags.Fonts
 				using(Graphics gfx = Graphics.FromImage(bmp)) {
 					IntPtr hdc = gfx.GetHdc();
 					IntPtr fontHandle = font.ToHfont();
-					SelectObject(hdc, fontHandle);
+					IntPtr previousFont = SelectObject(hdc, fontHandle);
 
 					// Itemize the string so it gets shaped
 					ScriptItem[] items = new ScriptItem[10];
@@ -419,6 +419,8 @@ namespace Rendalio.SwfSource.Tags.Fonts
 							throw new Exception("Could not retrieve glyph (GDI Error: 0x" + GetLastError().ToString("X") + ")");
 						}
 					} finally {
+						// The font is taken out of the context before it is deleted.
+						SelectObject(hdc, previousFont);
 						DeleteObject(fontHandle);
 						gfx.ReleaseHdc(hdc);
 						Marshal.FreeHGlobal(buffer);
@@ -578,7 +580,8 @@ namespace Rendalio.SwfSource.Tags.Fonts
 		/// <returns>The next Y co-ordinate in twips.</returns>
 		/// <exception cref="InvalidOperationException">Thrown if a glyph is not found in table.</exception>
 		public static int AddTextRecord(DefineText defineText, DefineFont font, int twipHeight, string text, Color c) {
-			// Delegates with addMissing set to false and no native font.
+			// Delegates with addMissing set to false and no native font, so the advances are the
+			// glyph table's.
 			return AddTextRecord(defineText, font, twipHeight, text, c, false, null);
 		}
 
@@ -647,8 +650,9 @@ namespace Rendalio.SwfSource.Tags.Fonts
 			record.Color = c;
 			record.FontHeight = (ushort)twipHeight;
 
-			// if text record added, obtain the associated unscaled advance info
-			int[] advanceInfo = FontUtility.GetAdvanceInfo(nativeFont, text);
+			// if text record added, obtain the associated unscaled advance info; without a native
+			// font the advances come from the glyph table alone
+			int[] advanceInfo = nativeFont == null ? null : FontUtility.GetAdvanceInfo(nativeFont, text);
 
 			// GetAdvanceInfo runs once for the whole string before the loop, so advanceInfo[i]
 			// lines up with text[i].
@@ -668,14 +672,17 @@ namespace Rendalio.SwfSource.Tags.Fonts
 				entry.Advance = (short)(font.GlyphTable[ch].Advance * twipHeight / 1024);
 				// Uses the same scaling as the single-character overload. Repeated characters each
 				// get their own entry but share one glyph in the table.
-				entry.Advance = (short)(advanceInfo[i] * twipHeight / 1024);
+				if (advanceInfo != null)
+					entry.Advance = (short)(advanceInfo[i] * twipHeight / 1024);
 				record.GlyphEntries.Add(entry);
 			}
 			defineText.Records.Add(record);
 		
-			double ascent, descent;
-			FontUtility.GetAscentDescent(nativeFont, out ascent, out descent);
-			// Returns the same descent-based value as the single-character overload.
+			double ascent = 0, descent = 0;
+			if (nativeFont != null)
+				FontUtility.GetAscentDescent(nativeFont, out ascent, out descent);
+			// Returns the same descent-based value as the single-character overload, and 0
+			// without a native font to measure.
 			return (int)(-descent * twipHeight);
 		}
 

@@ -125,13 +125,21 @@ namespace Rendalio.SwfSource.Tags.Fonts
 			if (_font != null)
 				writer.Write(_fontHeight);
 
-			// The count is cast to a byte, so it can only hold 0 to 255; 300 entries would give
-			// 44.
-			writer.Write((byte)_glyphEntries.Count);
+			// The count is a byte, so it can only hold 0 to 255. After each 255 entries the record
+			// ends, and the rest go on in a record that sets no style (0x80) and so keeps this
+			// one's font, colour and pen: 300 entries write 255 and then 45.
+			writer.Write((byte)Math.Min(255, _glyphEntries.Count));
 			uint glyphBits = (uint)writer.Context["glyphBits"];
 			uint advanceBits = (uint)writer.Context["advanceBits"];
 
+			int written = 0;
 			foreach (GlyphEntry entry in _glyphEntries) {
+				if (written > 0 && written % 255 == 0) {
+					writer.Align();
+					writer.Write((byte)0x80);
+					writer.Write((byte)Math.Min(255, _glyphEntries.Count - written));
+				}
+				written++;
 				// Each glyph is written as its position in the font's glyph table rather than its
 				// character code, followed by its advance, each using the bit width taken from the
 				// context.

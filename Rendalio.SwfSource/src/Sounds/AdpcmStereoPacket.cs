@@ -53,21 +53,25 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			_initialSampleRight = reader.ReadWord();
 			_initialIndexRight = (byte)reader.ReadBits(6);
 
-			// Twice as large as mono
-			int size = 8192 * ((int)this.Parent.CodeSize + 2);
+			// Twice as many codes as mono, 8190 of them bit to bit; the last byte holds the
+			// remaining bits at its top.
+			int bits = 8190 * ((int)this.Parent.CodeSize + 2);
+			int size = (bits + 7) / 8;
 
 			_data = new byte[size];
 
 			for(int i = 0; i < size; i++)
 			{
-				_data[i] = reader.ReadByte();
+				int n = Math.Min(8, bits - i * 8);
+				_data[i] = (byte)(reader.ReadBits((uint)n) << (8 - n));
 			}
 			
 		}
 
 		public override void Write(BitStreamWriter writer)
 		{
-			int size = 8192 * ((int)this.Parent.CodeSize + 2);
+			int bits = 8190 * ((int)this.Parent.CodeSize + 2);
+			int size = (bits + 7) / 8;
 
 			if(size != _data.Length)
 			{
@@ -79,9 +83,10 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			writer.Write(_initialSampleRight);
 			writer.WriteBits(_initialIndexRight, 6);
 
-			foreach(byte b in _data)
+			for(int i = 0; i < size; i++)
 			{
-				writer.Write(b);
+				int n = Math.Min(8, bits - i * 8);
+				writer.WriteBits((uint)(_data[i] >> (8 - n)), (uint)n);
 			}
 		}
 
