@@ -694,6 +694,24 @@ namespace Tests
 			Assert.Equal(new Size(0, 200), ((ShapeRecordStraight)readMorph.EndShape.Records[1]).Offset);
 		}
 
+		/// <summary>
+		/// A 16-bit 22 kHz ADPCM sound holding the bytes written to raw.
+		/// </summary>
+		static DefineSound AdpcmSound(MemoryStream raw, bool stereo, uint sampleCount)
+		{
+			UnknownSoundData data = new UnknownSoundData();
+			data.RawData = raw.ToArray();
+			DefineSound sound = new DefineSound();
+			sound.CharacterID = 1;
+			sound.Format = SoundFormat.Adpcm;
+			sound.Rate = SoundRate.Rate22050;
+			sound.Bits = SoundBits.Bits16;
+			sound.Stereo = stereo;
+			sound.SampleCount = sampleCount;
+			sound.Data = data;
+			return sound;
+		}
+
 		[Fact]
 		public void AdpcmMonoPacketsArePackedBitToBit()
 		{
@@ -711,15 +729,7 @@ namespace Tests
 			}
 			bits.Flush();
 			Assert.Equal((2 + 2 * 16402 + 7) / 8, (int)raw.Length);
-			UnknownSoundData data = new UnknownSoundData();
-			data.RawData = raw.ToArray();
-			DefineSound sound = new DefineSound();
-			sound.CharacterID = 1;
-			sound.Format = SoundFormat.Adpcm;
-			sound.Rate = SoundRate.Rate22050;
-			sound.Bits = SoundBits.Bits16;
-			sound.SampleCount = 2 * 4096;
-			sound.Data = data;
+			DefineSound sound = AdpcmSound(raw, false, 2 * 4096);
 
 			DefineSound read = (DefineSound)ReadBack(sound)[0];
 			AdpcmSoundData adpcm = (AdpcmSoundData)read.Data;
@@ -749,16 +759,7 @@ namespace Tests
 			for (int i = 0; i < 8190; i++)
 				bits.WriteBits((uint)(i & 3), 2);
 			bits.Flush();
-			UnknownSoundData data = new UnknownSoundData();
-			data.RawData = raw.ToArray();
-			DefineSound sound = new DefineSound();
-			sound.CharacterID = 1;
-			sound.Format = SoundFormat.Adpcm;
-			sound.Rate = SoundRate.Rate22050;
-			sound.Bits = SoundBits.Bits16;
-			sound.Stereo = true;
-			sound.SampleCount = 4096;
-			sound.Data = data;
+			DefineSound sound = AdpcmSound(raw, true, 4096);
 
 			DefineSound read = (DefineSound)ReadBack(sound)[0];
 			AdpcmStereoPacket packet = (AdpcmStereoPacket)Assert.Single(((AdpcmSoundData)read.Data).Packets);

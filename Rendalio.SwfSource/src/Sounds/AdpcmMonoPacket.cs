@@ -37,17 +37,8 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			_initialSample = reader.ReadWord();
 			_initialIndex = (byte)reader.ReadBits(6);
 
-			// 4095 codes follow bit to bit; the last byte holds the remaining bits at its top.
-			int bits = 4095 * ((int)this.Parent.CodeSize + 2);
-			int size = (bits + 7) / 8;
-
-			_data = new byte[size];
-
-			for(int i = 0; i < size; i++)
-			{
-				int n = Math.Min(8, bits - i * 8);
-				_data[i] = (byte)(reader.ReadBits((uint)n) << (8 - n));
-			}
+			// 4095 codes follow bit to bit.
+			_data = ReadCodes(reader, 4095 * ((int)this.Parent.CodeSize + 2));
 		}
 
 		public override void Write(BitStreamWriter writer)
@@ -64,11 +55,7 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			writer.Write(_initialSample);
 			writer.WriteBits(_initialIndex, 6);
 
-			for(int i = 0; i < size; i++)
-			{
-				int n = Math.Min(8, bits - i * 8);
-				writer.WriteBits((uint)(_data[i] >> (8 - n)), (uint)n);
-			}
+			WriteCodes(writer, _data, bits);
 		}
 
 	}

@@ -53,18 +53,8 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			_initialSampleRight = reader.ReadWord();
 			_initialIndexRight = (byte)reader.ReadBits(6);
 
-			// Twice as many codes as mono, 8190 of them bit to bit; the last byte holds the
-			// remaining bits at its top.
-			int bits = 8190 * ((int)this.Parent.CodeSize + 2);
-			int size = (bits + 7) / 8;
-
-			_data = new byte[size];
-
-			for(int i = 0; i < size; i++)
-			{
-				int n = Math.Min(8, bits - i * 8);
-				_data[i] = (byte)(reader.ReadBits((uint)n) << (8 - n));
-			}
+			// Twice as many codes as mono, 8190 of them bit to bit.
+			_data = ReadCodes(reader, 8190 * ((int)this.Parent.CodeSize + 2));
 			
 		}
 
@@ -83,11 +73,7 @@ namespace Rendalio.SwfSource.Tags.Sounds
 			writer.Write(_initialSampleRight);
 			writer.WriteBits(_initialIndexRight, 6);
 
-			for(int i = 0; i < size; i++)
-			{
-				int n = Math.Min(8, bits - i * 8);
-				writer.WriteBits((uint)(_data[i] >> (8 - n)), (uint)n);
-			}
+			WriteCodes(writer, _data, bits);
 		}
 
 	}
