@@ -420,6 +420,19 @@ namespace Tests
 			foreach (object tag in All(Content(tags, (DefineSprite)slides[3])))
 				Assert.False(tag is PlaceObject2 && ((PlaceObject2)tag).Depth > 10000);
 
+			// A navigation shape that the slide wipes in and then out has a mask for each wipe.
+			string wipe = "<Effect DisplayName='Wipe' EffectType='22' Exit='{0}' Index='{1}' Shape='__nav__Logo'><Timing Duration='1' TriggerType='2' TriggerDelayTime='0' /><EffectInformation TextUnitEffect='0' AnimateBackground='0' AfterEffect='0' /><Behavior Type='7'><Timing Duration='1' /><FilterEffect Type='18' Subtype='23' Reveal='{2}' /></Behavior></Effect>";
+			tags = Movie("//Slide[@Name='Navigation']/Shapes|", "<Shape Name='Logo' Left='20' Top='500' Width='60' Height='30'><Fill Type='1' Visible='-1' Transparency='0'><ForeColor Type='1' RGB='255' /></Fill></Shape>",
+				"//Slide[@Name='Intro']/TimeLine/MainSequence|", string.Format(wipe, 0, 6, -1) + string.Format(wipe, -1, 7, 0));
+			ArrayList masks = new ArrayList();
+			foreach (object tag in All(Content(tags, (DefineSprite)Slides(tags)[0])))
+				if (tag is PlaceObject2 && ((PlaceObject2)tag).HasClipDepth && !masks.Contains(((PlaceObject2)tag).CharacterID))
+					masks.Add(((PlaceObject2)tag).CharacterID);
+			foreach (object tag in All(intro))
+				if (tag is PlaceObject2 && ((PlaceObject2)tag).HasClipDepth)
+					masks.Remove(((PlaceObject2)tag).CharacterID);
+			Assert.Equal(2, masks.Count);
+
 			tags = Movie("AllowBackwardNavigation", "False");
 			intro = Content(tags, (DefineSprite)Slides(tags)[0]);
 			Assert.Single(AtDepth(intro, 9998));
@@ -965,6 +978,32 @@ namespace Tests
 			spin.GetAnimation(spinEffect, Behavior(1), table, piece, 0);
 			Assert.Equal(3, spin.Points.Length);
 			Assert.Equal(new double[] { 10, 370, 370, 10 }, new double[] { Nth(table, piece, 0).StartPosition, Nth(table, piece, 0).EndPosition, Nth(table, piece, 1).StartPosition, Nth(table, piece, 1).EndPosition });
+
+			// A spin by a value, with no points, turns from the shape's angle and back once.
+			PropertyEffect spinBy = new PropertyEffect();
+			spinBy.PropertyInt = (int)MsoAnimProperty.Rotation;
+			spinBy.By = "90";
+			table = new AnimationTable();
+			spinBy.GetAnimation(spinEffect, Behavior(1), table, piece, 0);
+			Assert.Equal(new double[] { 10, 100, 100, 10 }, new double[] { Nth(table, piece, 0).StartPosition, Nth(table, piece, 0).EndPosition, Nth(table, piece, 1).StartPosition, Nth(table, piece, 1).EndPosition });
+
+			// Both ends given as fractions of the slide are turned into twips.
+			PropertyEffect across = new PropertyEffect();
+			across.PropertyInt = (int)MsoAnimProperty.X;
+			across.Points = new PropertyEffectPoint[] { Point(0, "0.1"), Point(1, "0.5") };
+			table = new AnimationTable();
+			across.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(1), table, piece, 0);
+			Assert.Equal(new double[] { 1440, 7200 }, new double[] { Only(table, piece, "X").StartPosition, Only(table, piece, "X").EndPosition });
+
+			// An auto-reversed path that ends halfway returns to 0 over the rest of the duration.
+			PropertyEffect drop = new PropertyEffect();
+			drop.PropertyInt = (int)MsoAnimProperty.Y;
+			drop.Points = new PropertyEffectPoint[] { Point(0, "#ppt_y"), Point(0.5, "#ppt_y+0.2") };
+			TimelineEffectBehavior reversed = Behavior(1);
+			reversed.Timing.AutoReverse = -1;
+			table = new AnimationTable();
+			drop.GetAnimation(Effect(1, TextUnitEffect.None), reversed, table, piece, 30);
+			Assert.Equal(new double[] { 30, 12, 1200 + 2160, 0 }, new double[] { Nth(table, piece, 1).StartTime, Nth(table, piece, 1).Duration, Nth(table, piece, 1).StartPosition, Nth(table, piece, 1).EndPosition });
 		}
 
 		[Fact]
@@ -982,6 +1021,15 @@ namespace Tests
 			Assert.Equal(new double[] { 255, 0 }, new double[] { Only(table, piece, "ColorR").StartPosition, Only(table, piece, "ColorR").EndPosition });
 			Assert.Equal(new double[] { 128, 0 }, new double[] { Only(table, piece, "ColorG").StartPosition, Only(table, piece, "ColorG").EndPosition });
 			Assert.Equal(new double[] { 0, 255 }, new double[] { Only(table, piece, "ColorB").StartPosition, Only(table, piece, "ColorB").EndPosition });
+
+			// Without From, a fill colour starts from the shape's own fill.
+			PropertyEffect fill = new PropertyEffect();
+			fill.PropertyInt = (int)MsoAnimProperty.ShapeFillColor;
+			fill.To = "#FF0000";
+			((ShapeInfo)piece.Source).FillInfo.ForeColor.Color = Color.FromArgb(0, 128, 255);
+			table = new AnimationTable();
+			fill.GetAnimation(Effect(1, TextUnitEffect.None), Behavior(1), table, piece, 5);
+			Assert.Equal(new double[] { 0, 255, 128, 0, 255, 0 }, new double[] { Only(table, piece, "ColorR").StartPosition, Only(table, piece, "ColorR").EndPosition, Only(table, piece, "ColorG").StartPosition, Only(table, piece, "ColorG").EndPosition, Only(table, piece, "ColorB").StartPosition, Only(table, piece, "ColorB").EndPosition });
 
 			// A swivel formula hands the frames to a calculator: the width in twips times a sine.
 			PropertyEffect swivel = new PropertyEffect();

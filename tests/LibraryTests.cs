@@ -258,27 +258,39 @@ namespace Tests
 			writer.Write(new ComplexActionRecord(ActionCode.GetURL2, false, false, false, false, false, false, true, false));
 			writer.Flush();
 			Assert.Equal(new byte[] { 0x9A, 1, 0, 0x02 }, ms.ToArray());
+
+			// Fewer than eight flags still take their byte, padded, before the next action.
+			ms = new MemoryStream();
+			writer = new BitStreamWriter(ms);
+			writer.Write(new ComplexActionRecord(ActionCode.GetURL2, true, false, true));
+			writer.Write((byte)0);
+			writer.Flush();
+			Assert.Equal(new byte[] { 0x9A, 1, 0, 0xA0, 0 }, ms.ToArray());
 		}
 
 		[Fact]
-		public void ConstantPoolReadsBackWithItsCountAndWritesTheSameBytes()
+		public void ConstantPoolAndPushesReadBackAndWriteTheSameBytes()
 		{
 			MemoryStream ms = new MemoryStream();
 			BitStreamWriter writer = new BitStreamWriter(ms);
 			writer.Write(new ComplexActionRecord(ActionCode.ConstantPool, (ushort)2, "a", "bc"));
+			// A Push of the double 1.0.
+			foreach (byte b in new byte[] { 0x96, 9, 0, (byte)PushType.Double, 0, 0, 0xF0, 0x3F, 0, 0, 0, 0 })
+				writer.Write(b);
 			writer.Write((byte)0);
 			writer.Flush();
 			byte[] written = ms.ToArray();
 			ms.Position = 0;
-			ComplexActionRecord read = null;
+			List<ComplexActionRecord> read = new List<ComplexActionRecord>();
 			ActionReader reader = new ActionReader();
-			reader.ActionRead += (s, e) => read = (ComplexActionRecord)e.Action;
+			reader.ActionRead += (s, e) => read.Add((ComplexActionRecord)e.Action);
 			reader.Read(new BitStreamReader(ms));
 
-			Assert.Equal(new object[] { (ushort)2, "a", "bc" }, read.Parameters);
+			Assert.Equal(new object[] { (ushort)2, "a", "bc" }, read[0].Parameters);
 			MemoryStream again = new MemoryStream();
 			writer = new BitStreamWriter(again);
-			writer.Write(read);
+			foreach (ComplexActionRecord record in read)
+				writer.Write(record);
 			writer.Write((byte)0);
 			writer.Flush();
 			Assert.Equal(written, again.ToArray());
@@ -950,6 +962,18 @@ namespace Tests
 			Color bottomLeft = picture.GetPixel(0, 19);
 			Assert.Equal(new[] { bottomLeft.B, bottomLeft.G, bottomLeft.R }, new[] { packet.ImageBlocks[0].Data[0], packet.ImageBlocks[0].Data[1], packet.ImageBlocks[0].Data[2] });
 			Assert.Equal(8 * 4 * 3, packet.ImageBlocks[5].Data.Length);
+
+			// A blank 256 by 256 block, 196608 bytes of pixels, is written within its 16-bit size.
+			ImageBlock big = ScreenVideoPacket.FromBitmap(null, new Bitmap(256, 256), BlockSize.Size256, BlockSize.Size256).ImageBlocks[0];
+			MemoryStream ms = new MemoryStream();
+			BitStreamWriter writer = new BitStreamWriter(ms);
+			writer.Write(big);
+			writer.Flush();
+			Assert.Equal(ms.Length - 2, ms.GetBuffer()[0] << 8 | ms.GetBuffer()[1]);
+			ms.Position = 0;
+			ImageBlock bigRead = new ImageBlock();
+			bigRead.Read(new BitStreamReader(ms));
+			Assert.Equal(big.Data, bigRead.Data);
 
 			string file = Path.GetTempFileName() + ".swf";
 			File.WriteAllBytes(file, swf);

@@ -570,9 +570,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                                 ushort depth = maskdepths[k];
 
                                 AnimatedObject o = new AnimatedObject();
-                                // Navigation masks take the rectangle at the same index as the
-                                // mask, one rectangle per mask.
-                                o.Bounds = boundsRange[k];
+                                // Each mask takes the bounds of the character it masks, found
+                                // through the context's Masks table, as for the slide's shapes.
+                                o.Bounds = boundsRange[Array.IndexOf(ids, (ushort)ConversionContext.Current.Masks[id])];
                                 o.ID = id;
                                 o.Depth = depth;
                                 o.ClipDepth = (ushort)(depth + 1);

@@ -189,7 +189,7 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
             // at Time 1. The loop below adds shape.Rotation to every value, so the spin ends at
             // the shape's base angle.
             if (Property == MsoAnimProperty.Rotation && effect.EffectType == 35
-                && Points.Length == 2)
+                && Points != null && Points.Length == 2)
             {
                 points = new PropertyEffectPoint[3];
                 points[0] = Points[0];
@@ -285,9 +285,9 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             val = "#ppt_h";
                             break;
                         case MsoAnimProperty.Rotation:
-                            // Rotation uses the shape's current angle as a number instead of a
-                            // token.
-                            val = shape.Rotation.ToString();
+                            // Rotation starts from 0, as the track loop adds the shape's current
+                            // angle to every value.
+                            val = "0";
                             break;
                         default:
                             break;
@@ -420,8 +420,16 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
 
                         // Values are read as a marker character followed by six hex digits, with
                         // characters 1–6 holding RRGGBB; e.g. "#FF8000" gives R 255, G 128, B 0. A
-                        // shorter value makes Substring throw.
-                        start = points[i].Value.Substring(1, 6);
+                        // shorter value makes Substring throw. A point without a value, as when From
+                        // is left out, starts from the shape's own colour: its fill for a fill
+                        // colour, else its first run's font colour.
+                        if (points[i].Value == null)
+                        {
+                            System.Drawing.Color own = Property == MsoAnimProperty.ShapeFillColor ? ((ShapeInfo)shape.Source).FillInfo.ForeColor.GetActualColor(ConversionContext.Current.ColorScheme) : ((ShapeInfo)shape.Source).TextInfo.Paragraphs[0].TextCollections[0].TextRuns[0].FontInfo.Color;
+                            start = own.R.ToString("X2") + own.G.ToString("X2") + own.B.ToString("X2");
+                        }
+                        else
+                            start = points[i].Value.Substring(1, 6);
                         end = points[i + 1].Value.Substring(1, 6);
 
                         // For effect type 27, segments of 2 frames or less keep the start color
@@ -575,18 +583,18 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                             {
                                 // Values in [-1, 1] are read as fractions of the slide and
                                 // multiplied by the presentation size times 20; e.g. 0.5 with
-                                // height 540 gives 5400. The start is converted if it qualifies,
-                                // and only otherwise is the end checked.
+                                // height 540 gives 5400. The start and the end are each converted
+                                // if they qualify.
                                 if (anim.StartPosition <= 1 && anim.StartPosition >= -1)
                                     anim.StartPosition = anim.StartPosition * ConversionContext.Current.Presentation.Height * 20;
-                                else if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
+                                if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
                                     anim.EndPosition = anim.EndPosition * ConversionContext.Current.Presentation.Height * 20;
                             }
                             else if (mapping == "X")
                             {
                                 if (anim.StartPosition <= 1 && anim.StartPosition >= -1)
                                     anim.StartPosition = anim.StartPosition * ConversionContext.Current.Presentation.Width * 20;
-                                else if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
+                                if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
                                     anim.EndPosition = anim.EndPosition * ConversionContext.Current.Presentation.Width * 20;
                             }
                         }
@@ -616,30 +624,27 @@ namespace BeldeTia.PowerConverter.PptXmlConverter
                         anim = new Animation();
                         anim.Property = mapping;
                         // Begins at startFrame as the loop left it (the start of the last segment)
-                        // and runs for duration − startFrame frames, from the last point's value
-                        // to 0.
-                        int len = duration - startFrame;
+                        // and runs for the rest of the duration from there, from the last point's
+                        // value to 0.
+                        int len = duration - (startFrame - holdStart);
                         anim.Duration = len;
                         anim.StartTime = startFrame + delay;
                         anim.StartPosition = points[points.Length - 1].GetRealValue(shape);
                         anim.EndPosition = 0;
 
-                        // EndPosition is 0 here, so when the start is outside [-1, 1] the else
-                        // branch runs and sets the end to the full presentation size times 20
-                        // instead of scaling it.
                         if (mapping == "Y")
                         {
                             if (anim.StartPosition <= 1 && anim.StartPosition >= -1)
                                 anim.StartPosition = anim.StartPosition * ConversionContext.Current.Presentation.Height * 20;
                             else if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
-                                anim.EndPosition = ConversionContext.Current.Presentation.Height * 20;
+                                anim.EndPosition = anim.EndPosition * ConversionContext.Current.Presentation.Height * 20;
                         }
                         else if (mapping == "X")
                         {
                             if (anim.StartPosition <= 1 && anim.StartPosition >= -1)
                                 anim.StartPosition = anim.StartPosition * ConversionContext.Current.Presentation.Width * 20;
                             else if (anim.EndPosition <= 1 && anim.EndPosition >= -1)
-                                anim.EndPosition = ConversionContext.Current.Presentation.Width * 20;
+                                anim.EndPosition = anim.EndPosition * ConversionContext.Current.Presentation.Width * 20;
                         }
 
 

@@ -71,8 +71,8 @@ namespace Rendalio.SwfSource.Tags.Actions
 			get
 			{
 				// Sums the byte size of each parameter by its runtime type. Booleans are counted
-				// separately and add one byte for each full eight, so one to seven booleans add
-				// nothing. The parameters ushort 5, string "ab" and true give 2 + 3 + 0 = 5.
+				// separately and add one byte for each eight or part of eight, so one to seven
+				// booleans add one. The parameters ushort 5, string "ab" and true give 2 + 3 + 1 = 6.
 				ushort length = 0;
 				ushort remainingFlags = 0;
 				foreach(object parameter in _parameters)
@@ -98,6 +98,10 @@ namespace Rendalio.SwfSource.Tags.Actions
 					{
 						length += 4;
 					}
+					else if(parameter is ulong)
+					{
+						length += 8;
+					}
 					else if(parameter is int)
 					{
 						length += 4;
@@ -116,7 +120,7 @@ namespace Rendalio.SwfSource.Tags.Actions
 					}
 				}
 
-				return (ushort)(length + (remainingFlags >> 3));
+				return (ushort)(length + ((remainingFlags + 7) >> 3));
 			}
 		}
 
@@ -156,6 +160,10 @@ namespace Rendalio.SwfSource.Tags.Actions
 				{
 					writer.Write((uint)parameter);
 				}
+				else if(parameter is ulong)
+				{
+					writer.Write((ulong)parameter);
+				}
 				else if(parameter is int)
 				{
 					writer.Write((uint)Convert.ToInt32(parameter));
@@ -176,6 +184,8 @@ namespace Rendalio.SwfSource.Tags.Actions
 					throw new Exception("Invalid object type passed as action parameter");
 				}
 			}
+			// Booleans that do not fill their last byte are padded to it.
+			writer.Align();
 		}
 
 		protected override void ReadContent(BitStreamReader reader)

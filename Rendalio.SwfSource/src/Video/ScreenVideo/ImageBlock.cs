@@ -22,7 +22,7 @@ namespace Rendalio.SwfSource.Tags.Video.ScreenVideo
             {
                     MemoryStream stream = new MemoryStream();
 
-                    Deflater deflater = new Deflater(Deflater.NO_COMPRESSION, false);
+                    Deflater deflater = new Deflater(Deflater.DEFAULT_COMPRESSION, false);
                     DeflaterOutputStream dos = new DeflaterOutputStream(stream, deflater);
 
                 dos.Write(_data, 0, _data.Length);
